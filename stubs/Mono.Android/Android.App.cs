@@ -1,9 +1,13 @@
 // Stand-in for the Android platform (Mono.Android), namespaces Android.App, Android.Content,
-// Android.Content.PM, Android.OS and Android.Net: compile surface only. Written from the callers in
-// 003 (and the MainActivity that 003 expects); only the members they use. Bodies are minimal:
-// starting activities and services does nothing yet, and lookups return null.
+// Android.Content.PM, Android.OS and Android.Net. Written from the callers in 003 (and the
+// MainActivity that 003 expects); only the members they use. An intent goes to the other apps of
+// StandIn/OtherApps.cs (an activity result comes back later, on the starting thread's
+// SynchronizationContext); the media router service is the one of the second screen; a
+// Presentation shows on that screen and is recorded into DeviceLog.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Android.StandIn;
 
 namespace Android.App
 {
@@ -29,37 +33,67 @@ namespace Android.App
 
 	public class Activity : Android.Content.Context
 	{
+		/// <summary>
+		/// Marks the activity as running (StartActivity of an intent for its class brings it to
+		/// front).
+		/// </summary>
 		protected virtual void OnCreate (Android.OS.Bundle savedInstanceState)
 		{
+			OtherApps.Created (this);
 		}
 
 		protected virtual void OnActivityResult (int requestCode, Result resultCode, Android.Content.Intent data)
 		{
 		}
 
+		/// <summary>
+		/// Starts the app that answers the intent's action; its answer comes later through
+		/// OnActivityResult. With no such app: ActivityNotFoundException.
+		/// </summary>
 		public virtual void StartActivityForResult (Android.Content.Intent intent, int requestCode)
 		{
+			OtherApps.Start (intent, this, requestCode);
+		}
+
+		internal void DeliverResult (int requestCode, Result resultCode, Android.Content.Intent data)
+		{
+			OnActivityResult (requestCode, resultCode, data);
 		}
 	}
 
 	public class Dialog : Java.Lang.Object
 	{
+		bool created;
+
 		public Dialog (Android.Content.Context context)
 		{
 		}
+
+		internal IList<Android.Views.View> Content { get; private set; } = new Android.Views.View [0];
 
 		protected virtual void OnCreate (Android.OS.Bundle savedInstanceState)
 		{
 		}
 
+		/// <summary>
+		/// The views of the layout as Layouts.Define gave them (none for a layout not defined).
+		/// </summary>
 		public virtual void SetContentView (int layoutResID)
 		{
+			Content = Layouts.Inflate (layoutResID);
 		}
 
-		public virtual Android.Views.View FindViewById (int id) => null;
+		public virtual Android.Views.View FindViewById (int id) => Content.FirstOrDefault (v => v.Id == id);
 
+		/// <summary>
+		/// The first Show runs OnCreate.
+		/// </summary>
 		public virtual void Show ()
 		{
+			if (!created) {
+				created = true;
+				OnCreate (null);
+			}
 		}
 
 		public virtual void Dismiss ()
@@ -67,11 +101,27 @@ namespace Android.App
 		}
 	}
 
+	/// <summary>
+	/// Shown on its display, the device's second screen: each Show and Dismiss is recorded into
+	/// DeviceLog ("second-screen") with the texts and images of its views.
+	/// </summary>
 	public class Presentation : Dialog
 	{
 		public Presentation (Android.Content.Context outerContext, Android.Views.Display display)
 			: base (outerContext)
 		{
+		}
+
+		public override void Show ()
+		{
+			base.Show ();
+			DeviceLog.Write ("second-screen", "show", string.Join (" | ", Content.Select (v => v.Describe ())));
+		}
+
+		public override void Dismiss ()
+		{
+			base.Dismiss ();
+			DeviceLog.Write ("second-screen", "dismiss");
 		}
 	}
 }
@@ -89,13 +139,32 @@ namespace Android.Content
 	{
 		public const string MediaRouterService = "media_router";
 
-		public virtual Android.Content.PM.PackageManager PackageManager => null;
+		public virtual Android.Content.PM.PackageManager PackageManager => OtherApps.PackageManager;
 
+		/// <summary>
+		/// Starts the app that answers the intent (see Activity.StartActivityForResult), with no
+		/// result.
+		/// </summary>
 		public virtual void StartActivity (Intent intent)
 		{
+			OtherApps.Start (intent, null, null);
 		}
 
-		public virtual Java.Lang.Object GetSystemService (string name) => null;
+		/// <summary>
+		/// The media router (of the second screen); null for other services.
+		/// </summary>
+		public virtual Java.Lang.Object GetSystemService (string name) => name == MediaRouterService ? Android.Media.MediaRouter.Instance : null;
+	}
+
+	/// <summary>
+	/// No installed app answers the intent.
+	/// </summary>
+	public class ActivityNotFoundException : Exception
+	{
+		public ActivityNotFoundException (string message)
+			: base (message)
+		{
+		}
 	}
 
 	/// <summary>
@@ -162,6 +231,30 @@ namespace Android.Content
 		{
 			string value;
 			return extras.TryGetValue (name, out value) ? value : null;
+		}
+
+		public virtual string Action => action;
+
+		public virtual Android.Net.Uri Data => data;
+
+		internal string Package { get; set; }
+
+		internal Type ComponentType => component;
+
+		public override string ToString ()
+		{
+			var what = component != null ? component.Name : action;
+			if (Package != null)
+				what += " " + Package;
+			if (type != null)
+				what += " type " + type;
+			if (data != null)
+				what += " data " + data;
+			if (flags != 0)
+				what += " flags " + flags;
+			foreach (var extra in extras)
+				what += $" {extra.Key}={extra.Value}";
+			return what;
 		}
 	}
 }

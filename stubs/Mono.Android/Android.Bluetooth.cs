@@ -1,34 +1,53 @@
-// Stand-in for the Android platform (Mono.Android), namespace Android.Bluetooth: compile surface
-// only. Written from the callers in 003 (PosxService); only the members they use. For now there is
-// no adapter (DefaultAdapter is null), so nothing connects.
+// Stand-in for the Android platform (Mono.Android), namespace Android.Bluetooth. Written from the
+// callers in 003 (PosxService); only the members they use. The default adapter is on and has one
+// bonded device, the printer of Devices/BluetoothPrinter.cs; a socket to it connects at once and
+// its OutputStream goes to that printer.
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using Android.StandIn.Devices;
 
 namespace Android.Bluetooth
 {
 	public class BluetoothAdapter : Java.Lang.Object
 	{
-		public static BluetoothAdapter DefaultAdapter => null;
+		public static BluetoothAdapter DefaultAdapter { get; } = new BluetoothAdapter ();
 
-		public virtual bool IsEnabled => false;
+		public virtual bool IsEnabled => true;
 
-		public virtual ICollection<BluetoothDevice> BondedDevices => new List<BluetoothDevice> ();
+		public virtual ICollection<BluetoothDevice> BondedDevices => new List<BluetoothDevice> { new BluetoothDevice (BluetoothPrinter.Name) };
 	}
 
 	public class BluetoothDevice : Java.Lang.Object
 	{
-		public virtual string Name => null;
+		readonly string name;
 
-		public virtual BluetoothSocket CreateRfcommSocketToServiceRecord (Java.Util.UUID uuid) => null;
+		internal BluetoothDevice (string name)
+		{
+			this.name = name;
+		}
+
+		public virtual string Name => name;
+
+		public virtual BluetoothSocket CreateRfcommSocketToServiceRecord (Java.Util.UUID uuid) => new BluetoothSocket ();
 	}
 
 	public class BluetoothSocket : Java.Lang.Object
 	{
-		public virtual bool IsConnected => false;
+		Stream outputStream;
 
-		public virtual Stream OutputStream => null;
+		internal BluetoothSocket ()
+		{
+		}
 
-		public virtual Task ConnectAsync () => Task.CompletedTask;
+		public virtual bool IsConnected => outputStream != null;
+
+		public virtual Stream OutputStream => outputStream;
+
+		public virtual Task ConnectAsync ()
+		{
+			outputStream = BluetoothPrinter.OpenStream ();
+			return Task.CompletedTask;
+		}
 	}
 }

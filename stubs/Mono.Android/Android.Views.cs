@@ -1,15 +1,27 @@
 // Stand-in for the Android platform (Mono.Android), namespaces Android.Views, Android.Widget and
-// Android.Media: compile surface only. Written from the callers in 003; only the members they use.
-// Bodies are minimal: toasts show nothing, and no media route or display is found yet.
+// Android.Media. Written from the callers in 003; only the members they use. A shown toast raises
+// Toast.Shown and is recorded into DeviceLog ("toast"); the media router's live-video route has a
+// presentation display, the device's second screen (an HP customer-facing screen); views keep what
+// is set on them.
+using Android.StandIn;
 
 namespace Android.Views
 {
 	public class View : Java.Lang.Object
 	{
+		public int Id { get; set; }
+
+		internal virtual string Describe () => "#" + Id;
 	}
 
 	public class Display : Java.Lang.Object
 	{
+		internal Display (string name)
+		{
+			Name = name;
+		}
+
+		public string Name { get; }
 	}
 }
 
@@ -23,23 +35,39 @@ namespace Android.Widget
 
 	public class Toast : Java.Lang.Object
 	{
-		public static Toast MakeText (Android.Content.Context context, string text, ToastLength duration) => new Toast ();
+		/// <summary>
+		/// Raised with the text of each toast shown: the host prints it, tests read it.
+		/// </summary>
+		public static event System.Action<string> Shown;
+
+		string text;
+
+		public static Toast MakeText (Android.Content.Context context, string text, ToastLength duration) => new Toast { text = text };
 
 		public virtual void Show ()
 		{
+			DeviceLog.Write ("toast", "show", text);
+			Shown?.Invoke (text);
 		}
 	}
 
 	public class TextView : Android.Views.View
 	{
 		public string Text { get; set; }
+
+		internal override string Describe () => "\"" + Text + "\"";
 	}
 
 	public class ImageView : Android.Views.View
 	{
+		int resId;
+
 		public virtual void SetImageResource (int resId)
 		{
+			this.resId = resId;
 		}
+
+		internal override string Describe () => "image #" + resId;
 	}
 }
 
@@ -53,11 +81,26 @@ namespace Android.Media
 
 	public class MediaRouter : Java.Lang.Object
 	{
-		public virtual RouteInfo GetSelectedRoute (MediaRouteType type) => null;
+		internal static MediaRouter Instance { get; } = new MediaRouter ();
+
+		readonly RouteInfo liveVideo = new RouteInfo (new Android.Views.Display ("HP second screen"));
+
+		MediaRouter ()
+		{
+		}
+
+		public virtual RouteInfo GetSelectedRoute (MediaRouteType type) => (type & MediaRouteType.LiveVideo) != 0 ? liveVideo : null;
 
 		public class RouteInfo : Java.Lang.Object
 		{
-			public virtual Android.Views.Display PresentationDisplay => null;
+			readonly Android.Views.Display display;
+
+			internal RouteInfo (Android.Views.Display display)
+			{
+				this.display = display;
+			}
+
+			public virtual Android.Views.Display PresentationDisplay => display;
 		}
 	}
 }

@@ -1,9 +1,10 @@
 // Stand-in for the Android platform (Mono.Android), namespaces Java.Lang, Java.Interop, Java.Util
-// and Java.IO: compile surface only. Written from the callers in 001, 003, 004 and 005; only the
-// members they use. GetObject and the lookups return defaults (null) for now; a fake JVM behind
-// Android.Runtime.JNIEnv can later fill them in.
+// and Java.IO. Written from the callers in 001, 003, 004 and 005; only the members they use. A
+// Java.Lang.Object is the managed peer of an object of the in-memory Java VM (StandIn/JavaVM.cs);
+// TypeManager's lookups return defaults (null).
 using System;
 using Android.Runtime;
+using Android.StandIn;
 
 namespace Java.Lang
 {
@@ -14,21 +15,35 @@ namespace Java.Lang
 	public class Object : IJavaObject, IDisposable
 	{
 		IntPtr handle;
+		readonly bool managedOnly;
 
+		/// <summary>
+		/// An object made in managed code: it gets a handle (its own Java object in the stand-in
+		/// VM) the first time Handle is read, e.g. when it is passed to Java.
+		/// </summary>
 		public Object ()
 		{
+			managedOnly = true;
 		}
 
 		public Object (IntPtr handle, JniHandleOwnership transfer)
 		{
 			this.handle = handle;
+			JavaVM.AddPeer (handle, this);
 		}
 
-		public IntPtr Handle => handle;
+		public IntPtr Handle {
+			get {
+				if (handle == IntPtr.Zero && managedOnly)
+					handle = JavaVM.HandleOf (this);
+				return handle;
+			}
+		}
 
 		protected void SetHandle (IntPtr value, JniHandleOwnership transfer)
 		{
 			handle = value;
+			JavaVM.AddPeer (value, this);
 		}
 
 		protected virtual IntPtr ThresholdClass => IntPtr.Zero;
@@ -38,13 +53,23 @@ namespace Java.Lang
 		public static T GetObject<T> (IntPtr handle, JniHandleOwnership transfer)
 			where T : class, IJavaObject
 		{
-			return null;
+			return (T) JavaVM.GetObject (handle, typeof (T));
 		}
 
 		public static T GetObject<T> (IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer)
 			where T : class, IJavaObject
 		{
 			return GetObject<T> (handle, transfer);
+		}
+
+		/// <summary>
+		/// The Java object's toString() (an enum constant's name) for a peer of a Java object.
+		/// </summary>
+		public override string ToString ()
+		{
+			if (handle == IntPtr.Zero || managedOnly)
+				return base.ToString ();
+			return JavaVM.ValueOf (handle)?.ToString ();
 		}
 
 		public void Dispose ()

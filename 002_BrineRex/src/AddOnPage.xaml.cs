@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BrineRex.DtoModels;
-using BrineRex.Processor;
-using BrineRex.Services;
-using BrineRex.Utilities;
-using BrineRex.SqlDatabase;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Linq;

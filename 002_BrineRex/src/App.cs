@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using System.Threading.Tasks;
 
-using System.Diagnostics;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.NetworkInformation;

@@ -104,6 +104,14 @@ namespace BrineRex
         public static bool ReportVeryDetailed { get; internal set; }
         public static bool UseEloPaypoint { get; internal set; }
         public static bool UsePOSX { get; internal set; }
+        public static RoleControlEnums TerminalUserRoleElevated { get; set; }
+        public static bool SupervisedPaymentOptions { get; internal set; }
+        public static bool FullCloudConnection { get; internal set; }
+        public static bool FullCloudStorage { get; internal set; }
+        public static decimal FullTurnAmount { get; internal set; }
+        public static int Turn_Count_Option { get; internal set; }
+        public static decimal SurchargeRate { get; internal set; }
+        public static long WalleteGiftBusinessId { get; internal set; }
         /// <summary>
         /// These static collections are shared by all pages. Changes raise collection notifications
         /// to every bound view.

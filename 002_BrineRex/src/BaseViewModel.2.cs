@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace BrineRex
 {
-    public class BaseViewModel : INotifyPropertyChanged
+    public partial class BaseViewModel : INotifyPropertyChanged
     {
         public BaseViewModel()
         {

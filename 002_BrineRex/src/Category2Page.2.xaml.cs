@@ -1,12 +1,4 @@
 using BrineRex.Models;
-using BrineRex.Services;
-using BrineRex.Services.AccessControl;
-using BrineRex.Services.DTOModel;
-using BrineRex.Services.Helpers;
-using BrineRex.Services.RESTServices.Category;
-using BrineRex.Services.RESTServices.CustomerOrder;
-using BrineRex.Services.RESTServices.DeliveryDriver;
-using BrineRex.Services.RESTServices.Terminal;
 using DLToolkit.Forms.Controls;
 using ImageCircle.Forms.Plugin.Abstractions;
 using System;
@@ -17,11 +9,8 @@ using ZXing.Mobile;
 
 namespace BrineRex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Category2Page : ContentPage
     {
-        private static IConfigLoader configLoader;
-
         private CircleImage refreshCategories;
         private CircleImage shoppingCart;
         private Entry CustomerPhoneEntry;
@@ -33,16 +22,11 @@ namespace BrineRex
         private ListView ticketListView;
         private Entry DiscountEntry;
 
-        public Category2Page ()
-        {
-            InitializeComponent ();
-        }
-
         private void InitializeComponent()
         {
-            SetBinding(Page.TitleProperty, "Title");
-            SetBinding(Page.IconProperty, "Icon");
-            SetBinding(Page.IsBusyProperty, "IsBusy");
+            this.SetBinding(Page.TitleProperty, "Title");
+            this.SetBinding(Page.IconProperty, "Icon");
+            this.SetBinding(Page.IsBusyProperty, "IsBusy");
             AutomationProperties.SetIsInAccessibleTree(this, false);
 
             Color ticketBlue = Color.FromHex("#1976D2");
@@ -562,120 +546,6 @@ namespace BrineRex
             pageGrid.Children.Add(busyLayout);
 
             Content = pageGrid;
-        }
-
-        /// <summary>
-        /// Runs when the scanner reads a code: shows the text as a phone number and asks before
-        /// copying it to the order. Always returns true, so the answer is not awaited.
-        /// </summary>
-        bool CustomerPhoneMask(Object sender, ZXing.Result result, ZXing.Net.Mobile.Forms.ZXingScannerPage scanPage)
-        {
-            String customerPhone = GeneralHelpers.FormatPhoneNumber(result.Text);
-
-            DisplayAlert("Do you want to use this number for the customer?", customerPhone, "Yes", "No")
-                .ContinueWith(t =>
-                {
-                    // ContinueWith runs off the UI thread, so closing the scanner is sent back to
-                    // the main thread; "No" leaves the scanner open.
-                    if (t.Result)
-                    {
-                        viewModel.SaleOrder.CustomerPhone = customerPhone;
-
-                        Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
-                        {
-                            Device.BeginInvokeOnMainThread(() =>
-                            {
-                                Navigation.PopModalAsync();
-                            });
-                        });
-                    }
-                });
-
-            return true;
-        }
-
-        /// <summary>
-        /// Car service needs a selected customer and at least one ticket line in the "CAR"
-        /// category; otherwise it alerts and stops.
-        /// </summary>
-        void CarSelect_Clicked(System.Object sender, System.EventArgs e)
-        {
-            if(viewModel.SelectedCustomer == null)
-            {
-                DisplayAlert("ERROR", "Customer is required to start car service. Scan customer code or search for customer.", "Back");
-                return;
-            }
-
-            if (viewModel.SaleOrderItems.Where(m => m.CategoryAbbreviation == "CAR").Count() == 0)
-            {
-                DisplayAlert("ERROR", "You must first add car service to start car service.", "Back");
-                return;
-            }
-
-            ISaleOrder saleOrderService = Configs.RESTServicesConfig.RequestProvider.ServiceFor<ISaleOrder>();
-            // The customer is tied to the order only when a staff member is active. The car screen
-            // opens either way, without waiting for that update.
-            if (configLoader.ActiveStaffID > 0)
-            {
-                saleOrderService.UpdateCustomer(viewModel.SaleOrder.ID, viewModel.SelectedCustomer.ID, "CAR")
-                .ContinueWith(t =>
-                {
-                    int carID = t.Result;
-
-                    // An ID of -1 means no car service was found for the order. Any other ID marks
-                    // the matching car as in service; an ID missing from CarList gives a null
-                    // here.
-                    if (carID == -1)
-                        DisplayAlert("WARN", "You must first add car service to start car service.", "Back");
-                    else
-                        viewModel.SaleOrder.CarList.Where(m => m.ID == carID).FirstOrDefault().InCarStatus = true;
-                });
-            }
-
-            Navigation.PushAsync(new carModal(ref viewModel));
-        }
-
-        void CustomerPhone_Unfocused(System.Object sender, Xamarin.Forms.FocusEventArgs e)
-        {
-            // An empty field skips the lookup; a null Text does not.
-            if (CustomerPhoneEntry.Text == "")
-                return;
-
-            viewModel.SelectCustomerByPhone(CustomerPhoneEntry.Text);
-        }
-
-        void DiscountEntry_Completed(System.Object sender, System.EventArgs e)
-        {
-            if (DiscountEntry.Text == "" || DiscountEntry.Text == null)
-            {
-                viewModel.SaleOrder.DiscountPercentage = 0;
-                DiscountEntry.Text = "0";
-                return;
-            }
-
-            // Text that does not parse yields 0, and negatives are stored as 0, so the rate is
-            // never below zero. Example: "-5" stores 0 and shows "0", while "12.5" stores 12.5.
-            double discountPercentage;
-            double.TryParse(DiscountEntry.Text, out discountPercentage);
-
-            if(viewModel.SaleOrder.DiscountPercentage != discountPercentage)
-            {
-                viewModel.SaleOrder.DiscountPercentage = discountPercentage >= 0 ? discountPercentage : 0;
-                DiscountEntry.Text = discountPercentage >= 0 ? discountPercentage.ToString() : "0";
-            }            
-        }
-
-        void DiscountEntry_Focused(System.Object sender, Xamarin.Forms.FocusEventArgs e)
-        {
-            // Selects the whole value so the next keystroke replaces it.
-            DiscountEntry.CursorPosition = 0;
-            DiscountEntry.SelectionLength = DiscountEntry.Text != null ? DiscountEntry.Text.Length : 1;
-        }
-
-        void TicketListView_ItemTapped(System.Object sender, Xamarin.Forms.ItemTappedEventArgs e)
-        {
-            // Wraps the tapped line in a new model instead of using it directly.
-            viewModel.SelectedSaleOrderItem = new CustomerOrderLineModel((CustomerOrderLine)e.Item);
         }
     }
 }

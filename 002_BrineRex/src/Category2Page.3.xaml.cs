@@ -5,19 +5,12 @@ namespace BrineRex
     public partial class Category2Page : ContentPage
     {
         /// <summary>
-        /// Builds the cell templates in code: category tiles for the flow list and editable lines
-        /// for the ticket list. Handlers wired here (Quantity_Completed, Price_Completed and the
-        /// Focused ones) must exist in the other part of this partial class.
+        /// Builds one category tile for the flow list.
         /// </summary>
-        public Category2Page()
+        private object LoadCategoryTemplate()
         {
-
-            InitializeComponent();
-
             // Each tile is a dark grey outer grid with a 2-unit margin, wrapping an inner grid
             // whose 1-unit margin leaves a thin border around the name and colour strip.
-            listView.FlowColumnTemplate = new DataTemplate(() =>
-            {
                 Label nameLabel = new Label
                 {
                     BackgroundColor = Color.FloralWhite,
@@ -64,10 +57,14 @@ namespace BrineRex
                 };
 
                 return mainGrid;
-            });
+        }
 
-            ticketListView.ItemTemplate = new DataTemplate(() =>
-            {
+        /// <summary>
+        /// Builds one editable ticket line; the handlers wired here (Quantity_Completed,
+        /// Price_Completed and the Focused ones) are in the other part of this partial class.
+        /// </summary>
+        private object LoadTicketItemTemplate()
+        {
                 Entry quantityLabel = new Entry
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -138,7 +135,6 @@ namespace BrineRex
 
 
                 return new ViewCell { View = grid };
-            });
         }
     }
 }

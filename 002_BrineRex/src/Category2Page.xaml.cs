@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using BrineRex.ViewModels;
 using BrineRex.DtoModels;
 using BrineRex.Interfaces;
 using BrineRex.Helpers;

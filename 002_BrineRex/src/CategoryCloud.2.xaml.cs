@@ -1,4 +1,3 @@
-using BrineRex.ViewModels;
 using BrineRex.Payment;
 using BrineRex.Helpers;
 using System;
@@ -9,13 +8,9 @@ using Xamarin.Forms.Xaml;
 using BrineRex.Interfaces;
 using System.Threading.Tasks;
 using BrineRex.DtoModels;
-using BrineRex.DIServices.PrintingServices;
-using BrineRex.WebAPI;
 using ZXing.Net.Mobile.Forms;
 using ZXing.Mobile;
-using BrineRex.CustomViews;
 using Xamarin.Essentials;
-using BrineRex.CustomControls;
 
 namespace BrineRex
 {
@@ -79,7 +74,7 @@ namespace BrineRex
             //get single order from cloud if launch from other apps
             if (App.FullCloudConnection && App.BusinessType.Contains("DineIn") && App.SaleOrderIdToOpen > 0)
             {
-                vm.LoadSingleOrderTask = vm.LoadSingleOrder(App.SaleOrderIdToOpen);
+                vm.LoadSingleOrder(App.SaleOrderIdToOpen);
                 App.SaleOrderIdToOpen = 0;
             }
         }
@@ -416,25 +411,6 @@ namespace BrineRex
                         App.SaleOrder.CustomerEmailAddress = string.Empty;
                     }
                 }
-
-                // Offered only to known customers with no SerialNo, which this check takes to mean
-                // no membership card has been issued yet.
-                if (App.Membership && string.IsNullOrEmpty(customer.SerialNo))
-                {
-                    if (await DisplayAlert("Membership Card for Smart Phone", "Want a membership card?", "YES, Get it", "NO"))
-                    {
-                        var action = await DisplayActionSheet("Select platform", "CANCEL", null, "Apple Wallet", "Google Pay");
-
-                        if(action == "Apple Wallet")
-                        {
-                            await vm.CreateMembershipCard(customer, "Apple");
-                        }
-                        else if (action == "Google Pay")
-                        {
-                            await vm.CreateMembershipCard(customer, "Google");
-                        }
-                    }
-                }
                 
             }
             else
@@ -644,45 +620,6 @@ namespace BrineRex
             {
                 button.Text = button.Text.Replace("$", "%");
             }
-        }
-        private async void TaxExempBtn_Clicked(object sender, EventArgs e)
-        {
-            // Only controllers may set the exemption. Anyone else is logged out and asked to
-            // authenticate again.
-            if (!App.TerminalUser.IsController)
-            {
-                await DisplayAlert("You are not authorized", "Please login as supervisor to continue", "OK");
-                App.TerminalAuthenticated = false;
-                GetAuthenticated();
-                return;
-            }
-
-            if (await DisplayAlert("TAX EXEMPTION", "Are you sure to set this order SalesTax Exemption? \nYou need to log-in again", "YES", "NO"))
-            {
-                // Exemption is recorded by setting IsEBT on every item. Saying NO clears it and
-                // recomputes each item's values.
-                foreach (var item in App.SaleOrder.SaleOrderItems)
-                {
-                    item.IsEBT = true;
-                }
-
-                vm.UpdateCart();
-            }
-            else
-            {
-                foreach (var item in App.SaleOrder.SaleOrderItems)
-                {
-                    item.IsEBT = false;
-                    item.ComputeValues();
-                }
-
-                vm.UpdateCart();
-            }
-
-            // Either answer ends the session, so a supervisor does not stay logged in after the
-            // change.
-            App.TerminalAuthenticated = false;
-            GetAuthenticated();
         }
     }
 }

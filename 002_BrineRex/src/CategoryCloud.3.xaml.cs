@@ -1,10 +1,7 @@
 using Autofac;
 using DLToolkit.Forms.Controls;
-using BrineRex.Constants;
 using BrineRex.Helpers;
 using BrineRex.Models;
-using BrineRex.Services;
-using BrineRex.ViewModels;
 using ImageCircle.Forms.Plugin.Abstractions;
 using System;
 using Xamarin.Essentials;
@@ -13,13 +10,25 @@ using Xamarin.Forms.Xaml;
 
 namespace BrineRex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CategoryCloud : ContentPage
     {
-        public CategoryCloud()
-        {
-            InitializeComponent();
-        }
+        private Entry CustomerPhoneEntry;
+        private Entry OrderNotesEntry;
+        private CircleImage carSelect;
+        private CircleImage guestsSelect;
+        private CircleImage scrollUpTicket;
+        private CircleImage resetTicket;
+        private ScrollView ticketScrollView;
+        private ListView ticketListView;
+        private Button TaxExempBtn;
+        private Button discountLblBtn;
+        private Entry DiscountEntry;
+        private Grid tableColumn;
+        private Image phoneOrder;
+        private FlowListView providerListView;
+        private FlowListView listProductListView;
+        private CircleImage refreshCategories;
+        private FlowListView categoryListView;
 
         /// <summary>
         /// Builds the whole page in code and binds against the BindingContext by property name. The
@@ -28,9 +37,9 @@ namespace BrineRex
         /// </summary>
         private void InitializeComponent()
         {
-            SetBinding(TitleProperty, "Title");
-            SetBinding(IconProperty, "Icon");
-            SetBinding(IsBusyProperty, "IsBusy");
+            this.SetBinding(TitleProperty, "Title");
+            this.SetBinding(IconProperty, "Icon");
+            this.SetBinding(IsBusyProperty, "IsBusy");
 
             Color headerColor = Color.FromHex("#1976D2");
 
@@ -145,7 +154,7 @@ namespace BrineRex
                 HasUnevenRows = true,
                 IsPullToRefreshEnabled = false,
                 SeparatorVisibility = SeparatorVisibility.None,
-                ItemTemplate = new DataTemplate(new TicketItemTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate)
+                ItemTemplate = new DataTemplate(CreateTicketItemCell)
             };
             AbsoluteLayout.SetLayoutBounds(ticketListView, new Rectangle(0, 0, 1, 1));
             AbsoluteLayout.SetLayoutFlags(ticketListView, AbsoluteLayoutFlags.All);
@@ -247,7 +256,6 @@ namespace BrineRex
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button)),
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
-            TaxExempBtn.Clicked += TaxExempBtn_Clicked;
 
             discountLblBtn = new Button
             {
@@ -424,8 +432,7 @@ namespace BrineRex
             providerListView.SetBinding(FlowListView.FlowItemTappedCommandProperty, "SelectTableCommand");
             providerListView.SetBinding(FlowListView.FlowItemsSourceProperty, "TableList");
             providerListView.SetBinding(FlowListView.FlowLastTappedItemProperty, "SelectedTable");
-            providerListView.SetValue(FlowListView.FlowColumnTemplateProperty,
-                new DataTemplate(new TableTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate));
+            providerListView.SetValue(FlowListView.FlowColumnTemplateProperty, new DataTemplate(CreateNameTileView));
 
             var tableScrollView = new ScrollView
             {
@@ -465,8 +472,7 @@ namespace BrineRex
             listProductListView.SetBinding(FlowListView.FlowItemsSourceProperty, "ListProducts");
             listProductListView.SetBinding(FlowListView.FlowLastTappedItemProperty, "SelectedListProduct");
             listProductListView.SetBinding(ListView.RefreshCommandProperty, "LoadItemsCommand");
-            listProductListView.SetValue(FlowListView.FlowColumnTemplateProperty,
-                new DataTemplate(new ListProductTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate));
+            listProductListView.SetValue(FlowListView.FlowColumnTemplateProperty, new DataTemplate(LoadItemTemplate));
 
             var productScrollView = new ScrollView
             {
@@ -512,8 +518,7 @@ namespace BrineRex
             categoryListView.SetBinding(FlowListView.FlowItemsSourceProperty, "Categories");
             categoryListView.SetBinding(FlowListView.FlowLastTappedItemProperty, "SelectedCategory");
             categoryListView.SetBinding(ListView.RefreshCommandProperty, "LoadItemsCommand");
-            categoryListView.SetValue(FlowListView.FlowColumnTemplateProperty,
-                new DataTemplate(new CategoryTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate));
+            categoryListView.SetValue(FlowListView.FlowColumnTemplateProperty, new DataTemplate(CreateCategoryItemView));
 
             var categoryScrollView = new ScrollView
             {
@@ -592,37 +597,6 @@ namespace BrineRex
             rootGrid.Children.Add(busyLayout);
 
             Content = rootGrid;
-        }
-
-        /// <summary>
-        /// The handlers cast BindingContext directly, so the page must be bound to a
-        /// CategoryCloudViewModel or these handlers throw.
-        /// </summary>
-        private void CustomerPhoneEntry_Unfocused(object sender, FocusEventArgs e)
-        {
-            ((CategoryCloudViewModel)this.BindingContext).CustomerPhoneUnfocus();
-        }
-        private void DiscountEntry_Completed(object sender, EventArgs e)
-        {
-
-        }
-        private void discountLblBtn_Clicked(object sender, EventArgs e)
-        {
-            ((CategoryCloudViewModel)this.BindingContext).GrantDiscount();
-        }
-        private void TaxExempBtn_Clicked(object sender, EventArgs e)
-        {
-            ((CategoryCloudViewModel)this.BindingContext).GrantTaxExempption();
-        }
-        private void ticketListView_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            // If the tapped item is not a SaleOrderItem, `as` gives null, and that null is passed
-            // on.
-            Helpers.SaleOrderItem saleOrderItem = e.Item as Helpers.SaleOrderItem;
-            ((CategoryCloudViewModel)this.BindingContext).OnItemSelected(saleOrderItem);
-        }
-        private void DiscountEntry_Focused(object sender, FocusEventArgs e)
-        {
         }
     }
 }

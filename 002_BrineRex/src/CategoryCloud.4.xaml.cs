@@ -1,6 +1,4 @@
 using DLToolkit.Forms.Controls;
-using BrineRex.Services.Data;
-using BrineRex.Services.Model;
 using BrineRex.Helpers;
 using ZXing.Net.Mobile.Forms;
 using Xamarin.Forms;
@@ -8,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrineRex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CategoryCloud : ContentPage
     {
         /// <summary>
@@ -16,34 +13,6 @@ namespace BrineRex
         /// closes, so each new page sees whatever the last one left behind.
         /// </summary>
         public static bool isSelectedCar = false,isSelectedGuests=false, isSelectedCategory = false,userSelNotes=false,userSelOrderNotes=false;
-
-        /// <summary>
-        /// Loads the XAML and then looks up each named element by hand. Each string must match an
-        /// x:Name in the XAML exactly; a mismatch leaves the field null with no error.
-        /// </summary>
-        private void __InitComponentRuntime()
-        {
-            // Must run before the FindByName calls, because the name scope they search exists only
-            // after the XAML is loaded.
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml<CategoryCloud>(this, typeof(CategoryCloud));
-            CustomerPhoneEntry = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Entry>((global::Xamarin.Forms.Element)this, "CustomerPhoneEntry");
-            OrderNotesEntry = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Entry>((global::Xamarin.Forms.Element)this, "OrderNotesEntry");
-            carSelect = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::ImageCircle.Forms.Plugin.Abstractions.CircleImage>((global::Xamarin.Forms.Element)this, "carSelect");
-            guestsSelect = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::ImageCircle.Forms.Plugin.Abstractions.CircleImage>((global::Xamarin.Forms.Element)this, "guestsSelect");
-            scrollUpTicket = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::ImageCircle.Forms.Plugin.Abstractions.CircleImage>((global::Xamarin.Forms.Element)this, "scrollUpTicket");
-            resetTicket = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::ImageCircle.Forms.Plugin.Abstractions.CircleImage>((global::Xamarin.Forms.Element)this, "resetTicket");
-            ticketScrollView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.ScrollView>((global::Xamarin.Forms.Element)this, "ticketScrollView");
-            ticketListView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.ListView>((global::Xamarin.Forms.Element)this, "ticketListView");
-            TaxExempBtn = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Button>((global::Xamarin.Forms.Element)this, "TaxExempBtn");
-            discountLblBtn = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Button>((global::Xamarin.Forms.Element)this, "discountLblBtn");
-            DiscountEntry = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Entry>((global::Xamarin.Forms.Element)this, "DiscountEntry");
-            tableColumn = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid>((global::Xamarin.Forms.Element)this, "tableColumn");
-            phoneOrder = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Image>((global::Xamarin.Forms.Element)this, "phoneOrder");
-            providerListView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::DLToolkit.Forms.Controls.FlowListView>((global::Xamarin.Forms.Element)this, "providerListView");
-            listProductListView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::DLToolkit.Forms.Controls.FlowListView>((global::Xamarin.Forms.Element)this, "listProductListView");
-            refreshCategories = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::ImageCircle.Forms.Plugin.Abstractions.CircleImage>((global::Xamarin.Forms.Element)this, "refreshCategories");
-            categoryListView = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::DLToolkit.Forms.Controls.FlowListView>((global::Xamarin.Forms.Element)this, "categoryListView");
-        }
 
         /// <summary>
         /// Builds the row for one ticket line: name and notes in a star column, the price in 60

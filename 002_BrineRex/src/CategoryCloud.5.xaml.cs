@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 
-using Utils = BrineRex.Helpers.Utils;
 using BrineRex.Models;
 using ImageCircle.Forms.Plugin.Abstractions;
 using BrineRex.Helpers;

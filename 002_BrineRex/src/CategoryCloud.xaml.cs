@@ -40,11 +40,9 @@ namespace BrineRex
                 ToolbarItems.Add(new ToolbarItem("Pending-Tickets ", null, async () => await GotoPendingTickets(), ToolbarItemOrder.Secondary, 0));
                 ToolbarItems.Add(new ToolbarItem("Online-Orders ", null, async () => await OnlineOrders(), ToolbarItemOrder.Secondary, 0));
                 
-                ToolbarItems.Add(new ToolbarItem("Report ", null, async () => await GotoSaleReport(), ToolbarItemOrder.Secondary, 0));
-
                 // The Bluebamboo N910 terminal gets no card-payments entry; elsewhere in this page
                 // that terminal's transactions are titled "Order" instead of "Transaction".
-                if (App.TerminalType != (int)TerminalTypes.Bluebamboo_N910)
+                if (App.TerminalType != PaymentTerminalType.Bluebamboo_N910)
                 {
                     ToolbarItems.Add(new ToolbarItem("Card Payments ", null, async () => await DisplayTrans(""), ToolbarItemOrder.Secondary, 0));
                 }
@@ -71,7 +69,7 @@ namespace BrineRex
 
         private async Task OnlineOrders()
         {
-            await openAppService.LaunchAppAsync("com.prinozo.orderman");
+            await openAppService.LaunchUriScheme("com.prinozo.orderman");
         }
 
         private async Task ClearTerm()
@@ -161,18 +159,6 @@ namespace BrineRex
 
         protected void GestureInit()
         {
-            refreshCategories.GestureRecognizers.Add(new TapGestureRecognizer
-            {
-                Command = new Command(async () =>
-                {
-                    // IsBusy is cleared only when loading finishes normally; if
-                    // OnLoadCategoriesAsync throws, the busy flag stays set.
-                    vm.IsBusy = true;
-                    await vm.OnLoadCategoriesAsync(true);
-                    vm.IsBusy = false;
-                })
-            });
-
             phoneOrder.GestureRecognizers.Add(new TapGestureRecognizer
             {
                 Command = new Command(async () =>
@@ -361,7 +347,7 @@ namespace BrineRex
                     message = message + "Timestamp: " + trans.Timestamp + "\n";
 
                     var myTitle = "Transaction";
-                    if (App.TerminalType == (int)TerminalTypes.Bluebamboo_N910)
+                    if (App.TerminalType == PaymentTerminalType.Bluebamboo_N910)
                     {
                         myTitle = "Order";
                     }
@@ -557,10 +543,6 @@ namespace BrineRex
         private async Task GotoPendingTickets()
         {
             await this.Navigation.PushAsync(new Checkout2Page());
-        }
-        private async Task GotoSaleReport()
-        {
-            await this.Navigation.PushAsync(new TechAccountPage(App.TerminalUser.UserName));
         }
 
         /// <summary>

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using BrineRex.Assets;
-using BrineRex.Data;
 using BrineRex.Helpers;
-using BrineRex.Helpers.Printing;
 using BrineRex.Models;
 using Xamarin.Forms;
 
@@ -12,37 +9,6 @@ namespace BrineRex
 {
     public partial class CategoryPage : ContentPage
     {
-        private readonly GRestClient_OfflineBackOffice _client;
-
-        private EventHandler receiptUpdateEventHandler;
-        private Action<IList<CartItem>> cartUpdatedAction;
-        private EventHandler<CartItem> cartItemDeletedHandler;
-        private EventHandler lineItemsChangedHandler;
-        private EventHandler cartSaveHandler;
-
-        private EventHandler pinEventHandler;
-
-        private IList<CartItem> _cartItem;
-
-        public CategoryPage(int catId, GRestClient_OfflineBackOffice client)
-        {
-            _client = client;
-            InitializeComponent();
-            LoadItemsByCategory(catId);
-            InitializeHandlers();
-
-            // Handlers are created by InitializeHandlers before this point; subscribing first
-            // would attach null delegates and the receipt would never notify this page.
-            Receipt.ItemAdded += receiptUpdateEventHandler;
-            Receipt.ItemUpdated += receiptUpdateEventHandler;
-            Receipt.ItemDeleted += cartItemDeletedHandler;
-            Receipt.ChangeLineItems += lineItemsChangedHandler;
-            Receipt.ItemsSaved += cartSaveHandler;
-            Receipt.ItemListUpdated += cartUpdatedAction;
-            Receipt.PinEntered += pinEventHandler;
-            Receipt.Client = _client;
-        }
-
         /// <summary>
         /// One template builds every receipt row, so each row's entries share the same page-level
         /// event handlers.

@@ -4,170 +4,18 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BrineRex.Models;
-using BrineRex.ViewModels;
 using BrineRex.Helpers;
 using Newtonsoft.Json;
-using BrineRex.Helpers.Validations;
 using System.Text.RegularExpressions;
 using ImageCircle.Forms.Plugin.Abstractions;
 using DLToolkit.Forms.Controls;
 
 namespace BrineRex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CategoryPage : ContentPage
 	{
-		public CategoryPage ()
-		{
-            InitializeComponent ();
-
-            resetTicket.GestureRecognizers.Add(new TapGestureRecognizer()
-            {
-                Command = new Command((sender) =>
-                {
-                    this.KeyBoardEntryResetUI();
-                    this.TableResetUI();
-                })
-            });
-            tablePicker.Focused += tablePicker_Focused;
-            tableBtn.Clicked += tableBtn_Clicked;
-
-            carSelect.GestureRecognizers.Add(new TapGestureRecognizer()
-            {
-                Command = new Command((sender) =>
-                {
-                    this.SetSaleType();
-                })
-            });
-
-            refreshCategories.GestureRecognizers.Add(new TapGestureRecognizer()
-            {
-                Command = new Command((sender) =>
-                {
-                    this.onRefreshCategories();
-                })
-            });
-
-            shoppingCart.GestureRecognizers.Add(new TapGestureRecognizer()
-            {
-                Command = new Command(async (sender) =>
-                {
-                    // Taps are ignored while the view model reports busy, so the cart cannot be
-                    // opened twice while an earlier request is still running.
-                    if (!this.IsBusy)
-                    {
-                        await (BindingContext as CategoryPageViewModel).OnCartSelected(this);
-                    }
-                })
-            });
-		}
-
-        AudioService audioService = new AudioService();
-        private async void onRefreshCategories()
-        {
-            audioService.Play("refresh_ui.mp3");
-            // The table button stays disabled until Initialize has completed, so a table cannot be
-            // picked from a category list that is still reloading.
-            tableBtn.IsEnabled = false;
-            var categoryViewModel = ((CategoryPageViewModel)this.BindingContext);
-            // The selected category is cleared before the reload, so it never points at an item
-            // from the list being replaced.
-            categoryViewModel.SelectedCategory = null;
-            await categoryViewModel.Initialize();
-            tableBtn.IsEnabled = true;
-        }
-
-        private void DiscountEntry_Focused(object sender, FocusEventArgs e)
-        {
-            // Only these four spellings of zero are cleared on focus, so the user types a fresh
-            // value instead of appending to "0". Any other zero form, such as "0.0000", stays.
-            if (((Entry)sender).Text.Equals("0") || ((Entry)sender).Text.Equals("0.0") || ((Entry)sender).Text.Equals("0.00") || ((Entry)sender).Text.Equals("0.000"))
-                DiscountEntry.Text = "";
-            
-        }
-
-        private void DiscountEntry_Completed(object sender, EventArgs e)
-        {
-            DiscountPercentageApplyAndPost();
-            
-        }
-
-        private void CustomerPhone_Unfocused(object sender, FocusEventArgs e)
-        {
-            var regex = new Regex("^[0-9]{10}$");
-            // Anything other than exactly ten digits is cleared, and null text counts as empty.
-            if (!regex.IsMatch(((Entry)sender).Text ?? string.Empty))
-                CustomerPhoneEntry.Text = "";
-            this.KeyBoardEntryResetUI();
-        }
-
-        private void tableBtn_Clicked(object sender, EventArgs e)
-        {
-            (BindingContext as CategoryPageViewModel).OnTableBtnClicked();
-        }
-
-        private void TicketListView_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            (this.BindingContext as CategoryPageViewModel).OnTicketTapped(sender, e);
-            this.KeyBoardEntryResetUI();
-            this.TableResetUI();
-        }
-
         void tablePicker_Focused(object sender, FocusEventArgs e)
         {
-        }
-        private void DiscountPercentageApplyAndPost()
-        {
-            // The percent sign is stripped before parsing, so "15%" is read as 15.
-            this.DiscountEntry.Text = this.DiscountEntry.Text.Replace("%", "");
-            decimal discountPercent;
-            var discountTxt = DiscountEntry.Text;
-            discountTxt = discountTxt.Trim();
-            // If parsing fails, discountPercent stays 0, so blank or non-numeric input becomes a
-            // 0% discount.
-            decimal.TryParse(discountTxt, out discountPercent);
-            // The value is clamped to 0..100. For example, 150 becomes 100 and -5 becomes 0.
-            if (discountPercent > 100m)
-            {
-                discountPercent = 100m;
-            }
-            else if (discountPercent < 0)
-            {
-                discountPercent = 0;
-            }
-
-            // The clamped value is written back so the entry shows what was actually applied.
-            this.DiscountEntry.Text = discountPercent.ToString();
-            (BindingContext as CategoryPageViewModel).OnDiscountPercentageTxtChanged(sender: this, discountPercentage: discountPercent);
-            this.DiscountEntry.Unfocus();
-            this.KeyBoardEntryResetUI();
-            this.TableResetUI();
-        }
-        private void SetSaleType()
-        {
-            (BindingContext as CategoryPageViewModel).OnSetSaleType();
-            this.KeyBoardEntryResetUI();
-            this.TableResetUI();
-        }
-        private void SearchCustomerKey_Completed(object sender, EventArgs e)
-        {
-            var customerViewModel = (BindingContext as CategoryPageViewModel);
-            customerViewModel.OnGetOrderWithKeyCommand(false);
-        }
-
-        private void KeyBoardEntryResetUI()
-        {
-            SearchCustomerKey.Text = string.Empty;
-            keyfobInput.Source = "keyfob.png";
-            DiscountEntry.Text = string.Empty;
-            OrderNotesEntry.Text = string.Empty;
-
-            CustomerPhoneEntry.Text = string.Empty;
-
-            // The view model is called only when the binding context is a CategoryPageViewModel,
-            // so a reset before the context is set does not throw.
-            if (this.BindingContext != null && this.BindingContext is CategoryPageViewModel)
-                (BindingContext as CategoryPageViewModel).ReInitializeAfterKeyfobOrDiscountBtnClick_();
         }
 
         private CircleImage keyfobInput;
@@ -406,7 +254,7 @@ namespace BrineRex
             listView.SetBinding(FlowListView.FlowItemsSourceProperty, "Categories");
             listView.SetBinding(FlowListView.FlowLastTappedItemProperty, "SelectedCategory");
             listView.SetBinding(ListView.RefreshCommandProperty, "LoadItemsCommand");
-            listView.SetValue(FlowListView.FlowColumnTemplateProperty, new DataTemplate(LoadCategoryTemplate));
+            listView.SetValue(FlowListView.FlowColumnTemplateProperty, CreateCategoryTemplate());
             categoriesScroll.Content = listView;
             categoriesGrid.Children.Add(categoriesScroll);
 
@@ -469,7 +317,7 @@ namespace BrineRex
                 HasUnevenRows = true,
                 IsPullToRefreshEnabled = true,
                 SeparatorVisibility = SeparatorVisibility.None,
-                ItemTemplate = new DataTemplate(LoadTicketItemTemplate)
+                ItemTemplate = CreateCartItemTemplate()
             };
             AbsoluteLayout.SetLayoutBounds(ticketListView, new Rectangle(0, 0, 1, 1));
             AbsoluteLayout.SetLayoutFlags(ticketListView, AbsoluteLayoutFlags.All);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BrineRex.DtoModels;
-using BrineRex.Enum;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
 using Xamarin.Forms;

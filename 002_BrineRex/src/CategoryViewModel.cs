@@ -4,14 +4,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Autofac;
-using ELO.Tunnel;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using BrineRex.DtoModels;
 using BrineRex.Interfaces;
 using BrineRex.Models;
 using BrineRex.Helpers;
-using BrineRex.Extensions;
 using ZXing.Mobile;
 using BrineRex.Payment;
 

@@ -1,10 +1,8 @@
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace BrineRex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Pages\\CategoryCloud.xaml")]
     public partial class CategoryCloud : ContentPage
     {

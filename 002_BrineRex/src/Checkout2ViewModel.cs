@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
-using BrineRex.Common;
 using BrineRex.Models;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
@@ -14,7 +13,6 @@ using Xamarin.Forms;
 using Newtonsoft.Json;
 using BrineRex.Payment;
 using Autofac;
-using BrineRex.Views;
 
 using Plugin.SimpleAudioPlayer;
 

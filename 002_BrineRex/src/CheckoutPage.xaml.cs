@@ -4,7 +4,6 @@ using ZXing.Mobile;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZXing.Net.Mobile.Forms;
-using BrineRex.ViewModels;
 using BrineRex.Interfaces;
 using BrineRex.Models;
 using System.Net.Http;

@@ -5,7 +5,6 @@ using BrineRex.PrinozoGiftCard;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
 using BrineRex.Payment;
-using BrineRex.Views;
 using Xamarin.Forms;
 
 namespace BrineRex

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BrineRex.DataBaseAccess;
 using BrineRex.DtoModels;
 using Xamarin.Forms.Internals;
 

@@ -3,7 +3,6 @@ using BrineRex.DtoModels;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
 using BrineRex.Payment;
-using BrineRex.Wrappers;
 using Plugin.SimpleAudioPlayer;
 using System;
 using System.Linq;

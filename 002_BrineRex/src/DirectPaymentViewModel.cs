@@ -313,7 +313,7 @@ namespace BrineRex
                 IsBusy = true;
                 ShowVFD();
                 IsSubmitButtonEnabled = false;
-                req = new EMVSaleRequest(getDefaultsFromStore: true)
+                req = new EMVSaleRequest(true)
                 {
                     PrintReceiptOnPinPad = "YES",
                     RequestGratuity = false,
@@ -465,10 +465,10 @@ namespace BrineRex
             {
                 transReq = new DisplayTransRequest()
                 {
-                    TransType = (uint)PaymentHostTransType.Sale,
-                    EDCType = (uint)PaymentEDCType.Credit,
-                    CardType = (uint)PaymentCardType.All,
-                    PaymentType = (uint)PaymentType.NeedSignature
+                    TransType = (int)PaymentHostTransType.Sale,
+                    EDCType = (int)PaymentEDCType.Credit,
+                    CardType = (int)PaymentCardType.All,
+                    PaymentType = (int)PaymentType.NeedSignature
                 };
 
             }
@@ -476,10 +476,10 @@ namespace BrineRex
             {
                 transReq = new DisplayTransRequest()
                 {
-                    TransType = (uint)PaymentHostTransType.Sale,
-                    EDCType = (uint)PaymentEDCType.Credit,
-                    CardType = (uint)PaymentCardType.All,
-                    PaymentType = (uint)PaymentType.NeedSignature,
+                    TransType = (int)PaymentHostTransType.Sale,
+                    EDCType = (int)PaymentEDCType.Credit,
+                    CardType = (int)PaymentCardType.All,
+                    PaymentType = (int)PaymentType.NeedSignature,
                     RefNum = transno
                 };
             }

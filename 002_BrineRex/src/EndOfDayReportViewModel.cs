@@ -54,14 +54,14 @@ namespace BrineRex
                 return;
 
             if (App.UsePOSX)
-                PrinozoPrintService.PosxPrintEndOfDayReport(EndOfDayReport, StartDate, EndDate);
+                PrinozoPrintService.PosxPrintEndOfDayReport(EndOfDayReport, StartDate, EndDate, false);
 
             if (App.UseEloPaypoint)
                 eloSrv.PrintEndOfDayReport(App.BusinessName, StartDate, EndDate, EndOfDayReport);
 
             if (!String.IsNullOrEmpty(App.ReceiptPrinterIpAddress))
                 await PrinozoPrintService.PrintEndOfDayReport(App.ReceiptPrinterIpAddress, EndOfDayReport, StartDate,
-                    EndDate);
+                    EndDate, false);
 
             // PAX terminals print through the payment service as well as the outputs above; false
             // restricts the output to the header and footer.

@@ -19,9 +19,9 @@ namespace BrineRex
             InitializeComponent();
             vm = new ListProductViewModel(cat);
 
-            // Wired once per page instance; ??= keeps any handler the view model already set, so
-            // this one runs only if none was assigned.
-            vm.NavigateToNextStep ??= async () => {
+            // Wired once per page instance; the null check keeps any handler the view model already
+            // set, so this one runs only if none was assigned.
+            if (vm.NavigateToNextStep == null) vm.NavigateToNextStep = async () => {
                 var modifiers = vm._cat.Modifiers.ToList();
                 // More than one variant opens the variant list; exactly one goes straight to tech,
                 // modifier or add steps; zero does nothing.

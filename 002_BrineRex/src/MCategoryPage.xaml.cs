@@ -51,8 +51,8 @@ namespace BrineRex
 
         private async Task GotoReloadMenu()
         {
-            // forceLoad makes the categories reload even when they are already loaded.
-            await vm.OnLoadCategoriesAsync(forceLoad: true);
+            // reload makes the categories reload even when they are already loaded.
+            await vm.OnLoadCategoriesAsync(reload: true);
         }
 
         private async Task ClearTerm()
@@ -317,7 +317,7 @@ namespace BrineRex
             if (modifiers.Any())
             {
 
-                var page = new EditMultipleModifiers(modifiers, item, vm._productDto, item.Location, null, null) { Title = vm._productDto.Name ?? "" };
+                var page = new EditMultipleModifiers(modifiers, item, vm._productDto, item.Location, null) { Title = vm._productDto.Name ?? "" };
                 await Navigation.PushAsync(page);
             }
         }

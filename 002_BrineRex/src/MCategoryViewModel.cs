@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using BrineRex.Common.Enums;
+using Autofac;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
@@ -600,7 +600,7 @@ namespace BrineRex
             if (_deviceUsers != null)
             {
                 var _deviceUsersJson = new JsonHelpers<List<DeviceUserDto>>().JsonSerializer(_deviceUsers);
-                var _deviceUserList = SqliteHelpers.sqliteDatabase.GetAllSqliteDeviceUserLists().LastOrDefault();
+                var _deviceUserList = SqliteHelpers.sqliteDatabase.GetAllDeviceUserLists().LastOrDefault();
                 if (_deviceUserList != null)
                 {
                     _deviceUserList.JsonStringProperty = _deviceUsersJson;
@@ -1323,7 +1323,7 @@ namespace BrineRex
                     IsBusy = true;
                     // The order returned from the kitchen print is submitted again, so any change
                     // made while printing is stored in the cloud.
-                    App.SaleOrder = await PrinozoPrintService.PrintKitchenPhoneOrder(App.KitchenPrinterIpAddress, App.SaleOrder, App.KitchenPrinterSmallFont);
+                    App.SaleOrder = await PrinozoPrintService.PrintKitchenOrder(App.KitchenPrinterIpAddress, App.SaleOrder, App.KitchenPrinterSmallFont);
                     App.SaleOrder = await App.prinozoCloudService.SubmitOrderAsync(App.SaleOrder);
                     IsBusy = false;
                 }

@@ -11,7 +11,6 @@ using Microsoft.IdentityModel.Tokens;
 using Xamarin.Essentials;
 using BrineRex.DtoModels;
 using BrineRex.Models;
-using BrineRex.Services;
 using System.Net.Http.Headers;
 using ZXing.Net.Mobile.Forms;
 using ZXing;
@@ -19,11 +18,8 @@ using ZXing.Common;
 
 namespace BrineRex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MTicketPage : ContentPage
     {
-        private MTicketViewModel vm;
-
         async Task SelectSeat()
         {
             string action = await DisplayActionSheet("Please select seat: ", "CANCEL", null, "S1", "S2", "S3", "S4", "S5", "S6", "S7", "S8", "S9", "S10", "S11", "S12", "S13", "S14", "S15", "S16", "S17", "S18", "S19", "S20", "S21", "S22", "S23", "S24", "S25", "S26", "S27", "S28", "S29", "S30");
@@ -33,7 +29,7 @@ namespace BrineRex
             if (!string.IsNullOrEmpty(action) && !action.Equals("CANCEL"))
             {
                 vm.SelectedSaleOrderItem.Location = action;
-                vm.OnRefreshTicket();
+                vm.OnRefreshTicket(null);
             }
         }
 
@@ -177,7 +173,7 @@ namespace BrineRex
 
             // Runs after every choice, including cancel and a denied approval, so the ticket view
             // always redraws.
-            vm.OnRefreshTicket();
+            vm.OnRefreshTicket(null);
         }
 
         private async Task OpenItemModify(SaleOrderItemDto item)

@@ -6,18 +6,16 @@ using ImageCircle.Forms.Plugin.Abstractions;
 
 namespace BrineRex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MTicketPage : ContentPage
     {
-        public MTicketPage()
-        {
-            InitializeComponent();
-        }
-        private void CustomerPhoneEntry_Unfocused(object sender, FocusEventArgs e)
-        {
-            // Leaving the phone field always moves focus to the notes field.
-            OrderNotesEntry.Focus();
-        }
+        private Entry CustomerPhoneEntry;
+        private Entry OrderNotesEntry;
+        private CircleImage carSelect;
+        private CircleImage scrollUpTicket;
+        private CircleImage resetTicket;
+        private ScrollView ticketScrollView;
+        private ListView ticketListView;
+        private Entry DiscountEntry;
 
         /// <summary>
         /// Every binding here reads from the page's BindingContext, so values stay empty until one
@@ -166,18 +164,7 @@ namespace BrineRex
             ticketListView.SetBinding(ListView.ItemsSourceProperty, "SaleOrderItems");
             ticketListView.SetBinding(ListView.SelectedItemProperty, "SelectedSaleOrderItem", BindingMode.TwoWay);
 
-            var itemTemplate = new DataTemplate();
-            var itemTemplateLoader = new pv
-            {
-                parentValues = new object[]
-                {
-                    itemTemplate, ticketListView, ticketStack, ticketScrollView,
-                    ticketGrid, paneGrid, frameGrid, rootGrid, this
-                },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
-            ticketListView.ItemTemplate = itemTemplate;
+            ticketListView.ItemTemplate = CreateTicketItemTemplate();
 
             ticketStack.Children.Add(ticketListView);
             ticketScrollView.Content = ticketStack;
@@ -418,6 +405,72 @@ namespace BrineRex
             rootGrid.Children.Add(busyOverlay);
 
             Content = rootGrid;
+        }
+
+        /// <summary>
+        /// One ticket line: quantity and price entries wired to the page's Quantity_* and Price_*
+        /// handlers, and the kitchen name and notes; StyleId tells the two entries apart.
+        /// </summary>
+        private DataTemplate CreateTicketItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var grid = new Grid { Padding = new Thickness(5) };
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(70) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(80) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+                var quantity = new Entry
+                {
+                    StyleId = "Quantity",
+                    BackgroundColor = Color.Silver,
+                    FontAttributes = FontAttributes.Bold,
+                    FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Entry)),
+                    HorizontalOptions = LayoutOptions.StartAndExpand,
+                    Keyboard = Keyboard.Numeric,
+                    ReturnType = ReturnType.Done,
+                    VerticalOptions = LayoutOptions.CenterAndExpand,
+                    WidthRequest = 70
+                };
+                Grid.SetColumn(quantity, 0);
+                quantity.Completed += Quantity_Completed;
+                quantity.Focused += Quantity_Focused;
+                quantity.Unfocused += Quantity_Unfocused;
+                quantity.SetBinding(Entry.TextProperty, "Quantity", BindingMode.TwoWay, stringFormat: "{0:#.#}");
+                grid.Children.Add(quantity);
+
+                var price = new Entry
+                {
+                    StyleId = "Price",
+                    BackgroundColor = Color.Silver,
+                    FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Entry)),
+                    HorizontalOptions = LayoutOptions.CenterAndExpand,
+                    Keyboard = Keyboard.Default,
+                    ReturnType = ReturnType.Done,
+                    TextColor = Color.DarkRed,
+                    VerticalOptions = LayoutOptions.CenterAndExpand,
+                    WidthRequest = 80
+                };
+                Grid.SetColumn(price, 1);
+                price.Completed += Price_Completed;
+                price.Focused += Price_Focused;
+                price.Unfocused += Price_Unfocused;
+                price.SetBinding(Entry.TextProperty, "UnitPrice", BindingMode.TwoWay, stringFormat: "{0:c}");
+                grid.Children.Add(price);
+
+                var nameNotesLabel = new Label
+                {
+                    FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                    LineBreakMode = LineBreakMode.WordWrap,
+                    TextColor = Color.White,
+                    VerticalOptions = LayoutOptions.CenterAndExpand
+                };
+                Grid.SetColumn(nameNotesLabel, 2);
+                nameNotesLabel.SetBinding(Label.TextProperty, "KitchenNameNotes");
+                grid.Children.Add(nameNotesLabel);
+
+                return new ViewCell { View = grid };
+            });
         }
     }
 

@@ -547,7 +547,7 @@ namespace BrineRex
             // order number of the day.
             if (App.SaleOrder.LocalId > 0)
             {
-                vm.Title = $"Ticket #{App.SaleOrder.OrderNumberOfTheDay} ({App.SaleOrder.LocalId})";
+                vm.Title = $"Ticket #{App.SaleOrder.ShortOrderNumber} ({App.SaleOrder.LocalId})";
             }
             else
                 vm.Title = "New Ticket";

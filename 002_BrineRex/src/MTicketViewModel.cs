@@ -628,7 +628,7 @@ namespace BrineRex
                 // to this terminal. An order loaded from another terminal keeps its local id
                 // untouched. A failed local save is ignored so the cloud submit still runs.
                 if (App.SaleOrder.LocalId == 0 || App.SaleOrder.TerminalId == App.TerminalName) {
-                    App.SaleOrder.LocalId = SqliteHelpers.sqliteDatabase.UpdateSaleOrder(App.SaleOrder);
+                    SqliteHelpers.sqliteDatabase.UpdateSaleOrder(App.SaleOrder, false);
                 }
             } catch {
                 //do nothing
@@ -643,7 +643,7 @@ namespace BrineRex
                     IsBusy = true;
                     // The order is submitted again after printing so the result returned by the
                     // print step reaches the cloud.
-                    App.SaleOrder = await PrinozoPrintService.PrintKitchenPhoneOrder(App.KitchenPrinterIpAddress, App.SaleOrder, App.KitchenPrinterSmallFont);
+                    App.SaleOrder = await PrinozoPrintService.PrintKitchenOrder(App.KitchenPrinterIpAddress, App.SaleOrder, App.KitchenPrinterSmallFont);
                     App.SaleOrder = await App.prinozoCloudService.SubmitOrderAsync(App.SaleOrder);
                     IsBusy = false;
                 }
@@ -692,7 +692,7 @@ namespace BrineRex
             //save even before submit order to Cloud (Established 1:1 Ref. Local Database)
             try {
                 if (App.SaleOrder.LocalId == 0 || App.SaleOrder.TerminalId == App.TerminalName) {
-                    App.SaleOrder.LocalId = SqliteHelpers.sqliteDatabase.UpdateSaleOrder(App.SaleOrder);
+                    SqliteHelpers.sqliteDatabase.UpdateSaleOrder(App.SaleOrder, false);
                 }
             } catch {
                 //do nothing
@@ -707,7 +707,7 @@ namespace BrineRex
                 // address. OnSubmitOrderOnly leaves this choice to its caller.
                 if (App.BusinessType.Contains("DineIn") && !string.IsNullOrEmpty(App.KitchenPrinterIpAddress)) {
                     IsBusy = true;
-                    App.SaleOrder = await PrinozoPrintService.PrintKitchenPhoneOrder(App.KitchenPrinterIpAddress,App.SaleOrder,App.KitchenPrinterSmallFont);
+                    App.SaleOrder = await PrinozoPrintService.PrintKitchenOrder(App.KitchenPrinterIpAddress,App.SaleOrder,App.KitchenPrinterSmallFont);
                     App.SaleOrder = await App.prinozoCloudService.SubmitOrderAsync(App.SaleOrder);
                     IsBusy = false;
                 }

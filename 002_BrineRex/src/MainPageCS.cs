@@ -7,11 +7,11 @@ namespace BrineRex
     public class MainPageCS : MasterDetailPage
     {
 
-        MasterPageCS masterPage;
+        MasterPage masterPage;
 
         public MainPageCS()
         {
-            masterPage = new MasterPageCS();
+            masterPage = new MasterPage();
             Master = masterPage;
 
             Detail = new NavigationPage(new ContactsPageCS());

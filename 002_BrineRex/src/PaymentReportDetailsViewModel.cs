@@ -101,7 +101,7 @@ namespace BrineRex
             // nothing is configured, nothing prints.
             if (App.UsePOSX)
             {
-                PrinozoPrintService.PosxPrintPaymentReport(PaymentMethod, Payments.ToList(), StartDate, EndDate, isReprint: true);
+                PrinozoPrintService.PosxPrintPaymentReport(PaymentMethod, Payments.ToList(), StartDate, EndDate, printFullReport: true);
             }
             if (App.UseEloPaypoint)
             {
@@ -109,7 +109,7 @@ namespace BrineRex
             }
             if (!string.IsNullOrEmpty(App.ReceiptPrinterIpAddress))
             {
-                await PrinozoPrintService.PrintPaymentReport(App.ReceiptPrinterIpAddress, PaymentMethod, Payments.ToList(), StartDate, EndDate, isReprint: true);
+                await PrinozoPrintService.PrintPaymentReport(App.ReceiptPrinterIpAddress, PaymentMethod, Payments.ToList(), StartDate, EndDate, printFullReport: true);
             }
         }
 

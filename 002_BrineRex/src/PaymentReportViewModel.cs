@@ -139,11 +139,11 @@ namespace BrineRex
             DisplayTransRequest request;
             if (string.IsNullOrEmpty(transno))
             {
-                request = new DisplayTransRequest { TransType = TransactionType.Sale, EDCType = EDCType.Credit, CardType = CardType.BLANK_CardType, PaymentType = PaymentType.Card };
+                request = new DisplayTransRequest { TransType = (int)TransactionType.Sale, EDCType = (int)EDCType.Credit, CardType = (int)CardType.BLANK_CardType, PaymentType = (int)PaymentType.Card };
             }
             else
             {
-                request = new DisplayTransRequest { TransType = TransactionType.Sale, EDCType = EDCType.Credit, CardType = CardType.BLANK_CardType, PaymentType = PaymentType.Card, RefNum = transno };
+                request = new DisplayTransRequest { TransType = (int)TransactionType.Sale, EDCType = (int)EDCType.Credit, CardType = (int)CardType.BLANK_CardType, PaymentType = (int)PaymentType.Card, RefNum = transno };
             }
             DisplayTransResponse response = await paymentService.DisplayTransaction(request);
             DisplayTrans(response);
@@ -151,7 +151,7 @@ namespace BrineRex
 
         async Task ViewTransaction(int transNo)
         {
-            var request = new DisplayTransRequest { TransType = TransactionType.Sale, EDCType = EDCType.Credit, CardType = CardType.BLANK_CardType, PaymentType = PaymentType.Card, RefNum = transNo.ToString() };
+            var request = new DisplayTransRequest { TransType = (int)TransactionType.Sale, EDCType = (int)EDCType.Credit, CardType = (int)CardType.BLANK_CardType, PaymentType = (int)PaymentType.Card, RefNum = transNo.ToString() };
             DisplayTransResponse response = await paymentService.DisplayTransaction(request);
             DisplayTrans(response);
         }

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
-using BrineRex.LocalData;
 using BrineRex.Payment;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

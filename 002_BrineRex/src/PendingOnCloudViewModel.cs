@@ -2,7 +2,6 @@ using System.Linq;
 using Autofac;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
-using BrineRex.Helpers.EmailHelpers;
 using BrineRex.Interfaces;
 using BrineRex.Payment;
 using Xamarin.Essentials;
@@ -375,7 +374,7 @@ namespace BrineRex
                 // The local cancel runs whether the server delete succeeded, returned another
                 // response, or threw, so the local database always marks a no-card order
                 // cancelled.
-                SqliteHelpers.sqliteDatabase.CancelSaleOrder(saleOrderDto, isPosted);
+                SqliteHelpers.sqliteDatabase.DeleteSaleOrder((int)orderId);
             }
             else
             {

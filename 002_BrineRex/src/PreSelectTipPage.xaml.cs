@@ -11,7 +11,7 @@ namespace BrineRex
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PreSelectTipPage : ContentPage
 	{
-		private PreSelectTipViewModel vm;
+		private TipAllocationViewModel vm;
 		private SaleOrderDto _saleOrder;
 		IDeviceInfo deviceInfo;
 		private bool _popToRoot;
@@ -23,7 +23,7 @@ namespace BrineRex
 			_saleOrder = saleOrder;
 			_popToRoot = popToRoot;
 
-			vm = new PreSelectTipViewModel(_saleOrder);
+			vm = new TipAllocationViewModel(_saleOrder);
 			if (vm.DisplayUpdateResult == null)
 			{
 				// The view model reports a save result as text; any message containing "Updated"

@@ -6,7 +6,6 @@ using BrineRex.Models;
 using BrineRex.Payment;
 using BrineRex.Peripherals;
 using Newtonsoft.Json;
-using Sockets.Plugin.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using Autofac;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
 using BrineRex.DtoModels;
 using Xamarin.Forms;
 using BrineRex.Peripherals;
-using BrineRex.Enums;
 using BrineRex.Payment;
 
 namespace BrineRex

@@ -371,7 +371,7 @@ namespace BrineRex
                 {
                     if (!string.IsNullOrEmpty(App.ReceiptPrinterIpAddress) && App.PrintPRINOZOMerchantReceipt)
                     {
-                        await PrinozoPrintService.PrintTechOrder(App.ReceiptPrinterIpAddress, paidOrderDto, noSalary: true);
+                        await PrinozoPrintService.PrintTechOrder(App.ReceiptPrinterIpAddress, paidOrderDto, true);
                     }
                     else if (App.TerminalType == PaymentTerminalType.Dejavoo_Vega)
                     {

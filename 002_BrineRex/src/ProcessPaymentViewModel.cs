@@ -1,3 +1,4 @@
+using Autofac;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
@@ -839,7 +840,7 @@ namespace BrineRex
             IsBusy = true;
             ShowVFD();
 
-            req = new EMVSaleRequest(ShouldReferenceRequestedFields:true);
+            req = new EMVSaleRequest(true);
             req.PrintReceiptOnPinPad = "YES";
             req.RequestGratuity = false;
             // The terminal asks for gratuity only when tips are enabled, none was entered here,

@@ -1,6 +1,5 @@
 using System;
 using Autofac;
-using BrineRex.Container;
 using BrineRex.DtoModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -508,7 +508,7 @@ namespace BrineRex
                 smsMessage.MessageBody = $"{App.BusinessName}\n" + $"* {App.PromoMessage}";
 
                 PrinozoApi<SmsMessageDto> api = new PrinozoApi<SmsMessageDto>();
-                string info = await api.PostAsync($"{nameof(SmsService)}?orderNumber={saleOrder.OrderNumber}", smsMessage);
+                string info = await api.PostAsync($"SmsService?orderNumber={saleOrder.OrderNumber}", smsMessage);
                 deviceInfo.LongToast(info);
             }
         }

@@ -2,9 +2,7 @@ using System;
 using Autofac;
 using BrineRex.DtoModels;
 using BrineRex.Interfaces;
-using BrineRex.LCT;
 using BrineRex.Payment;
-using BrineRex.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -369,7 +369,7 @@ namespace BrineRex
                     {
                         if (!string.IsNullOrEmpty(App.ReceiptPrinterIpAddress) && App.PrintPRINOZOMerchantReceipt)
                         {
-                            await PrinozoPrintService.PrintTechOrder(App.ReceiptPrinterIpAddress, paidOrderDto, printMerchantReceipt: true);
+                            await PrinozoPrintService.PrintTechOrder(App.ReceiptPrinterIpAddress, paidOrderDto, true);
                         } else
                         {
                             if (App.TerminalType == Payment.PaymentTerminalType.Dejavoo_Vega)

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BrineRex.DtoModels;
-using BrineRex.Authentication;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
 

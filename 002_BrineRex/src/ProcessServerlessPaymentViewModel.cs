@@ -1,12 +1,9 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZXing;
-using BrineRex.Data;
 using BrineRex.Payment;
-using BrineRex.Model;
 using System;
 using BrineRex.Interfaces;
-using BrineRex.Resources;
 using System.Text;
 using Autofac;
 using BrineRex.Helpers;

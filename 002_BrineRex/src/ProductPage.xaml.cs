@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using BrineRex.ClientData;
 using BrineRex.DtoModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

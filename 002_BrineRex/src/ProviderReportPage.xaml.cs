@@ -1,5 +1,4 @@
 using BrineRex.DtoModels;
-using BrineRex.ViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,5 @@
 using System;
 
-using BrineRex.ViewModels;
 using BrineRex.DtoModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,3 +1,4 @@
+using Autofac;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;

@@ -1,4 +1,3 @@
-using BrineRex.Common;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using BrineRex.Models;
-using BrineRex.ViewModels;
 using BrineRex.DtoModels;
 using BrineRex.Interfaces;
 

@@ -1,6 +1,4 @@
 using Autofac;
-using BrineRex.Constants;
-using BrineRex.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,14 +1,9 @@
 using Autofac;
 using BrineRex.Admin;
-using BrineRex.Dal;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
-using BrineRex.Login;
 using BrineRex.Peripherals;
-using BrineRex.RequestModels;
-using BrineRex.SyncScheduler;
-using BrineRex.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.Threading.Tasks;

@@ -503,7 +503,7 @@ namespace BrineRex
             // gives staff no message.
             try
             {
-                var response = await paymentService.PrintText(request);
+                await paymentService.PrintText(request);
             }
             catch
             {
@@ -574,7 +574,7 @@ namespace BrineRex
 
             try
             {
-                var response = await paymentService.PrintText(request);
+                await paymentService.PrintText(request);
             }
             catch
             {

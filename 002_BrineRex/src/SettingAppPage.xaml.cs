@@ -7,6 +7,61 @@ namespace BrineRex {
 
     public partial class SettingAppPage : global::Xamarin.Forms.ContentPage {
 
+        SettingAppViewModel vm;
+
+        private Entry providerNameEntry;
+        private Entry tableNameEntry;
+        private Switch NetworkPrinterSwitch;
+        private Switch LabelPrinterSwitch;
+        private Switch InternalPrinterSwitch;
+        private Entry receiptPrinterIpEntry;
+        private Entry beginningCashEntry;
+        private Switch WebOrderSwitch;
+        private Switch UseCentralizedGiftCardSystemSwitch;
+        private Entry CentralizedGiftCardSystemUserNameEntry;
+        private Entry CentralizedGiftCardSystemPasswordEntry;
+        private Switch StayOnCategoryWhenDoneSwitch;
+        private Entry kitchenPrinterIpEntry;
+        private Entry labelPrinterIpEntry;
+        private Label messageLabel;
+
+        public SettingAppPage() {
+            vm = new SettingAppViewModel();
+            // The handlers are set only when the view model has none, so a handler it already
+            // supplies is kept.
+            if (vm.DoneLogin == null) {
+                vm.DoneLogin = async () => {
+                    await DisplayAlert("Setting updated", "Click OK to go back to setting menu", "OK");
+                    await Navigation.PopAsync();
+                };
+            }
+            if (vm.DisplayMessage == null) {
+                vm.DisplayMessage = (message) => {
+                    DisplayAlert("Settings", message, "Continue");
+                };
+            }
+            BindingContext = vm;
+            InitializeComponent();
+        }
+
+        // Leaving the preset provider or table entry looks the name up on the server (the
+        // beginning-cash entry shares the handler; its value goes through the binding).
+        private async void Preset_Provider_Completed(object sender, FocusEventArgs e) {
+            if (sender == providerNameEntry) {
+                await vm.VerifyProviderAsync();
+            } else if (sender == tableNameEntry) {
+                await vm.VerifyTableAsync();
+            }
+        }
+
+        private async void NetworkPrinterSwitch_Focused(object sender, FocusEventArgs e) {
+            await vm.SearchPrinter();
+        }
+
+        private void __InitComponentRuntime() {
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(SettingAppPage));
+        }
+
         /// <summary>
         /// Builds the page in code only when no runtime XAML resource or file provider supplies it;
         /// controls with a name are registered so the page can find them by that name.

@@ -55,8 +55,8 @@ namespace BrineRex
 
         internal async Task ReadCloudAppSettings()
         {
-            var settings = new List<NorterenSetting>();
-            var api = new PrinozoApi<List<NorterenSetting>>();
+            var settings = new List<GabsSetting>();
+            var api = new PrinozoApi<List<GabsSetting>>();
             var settingApp = (await api.GetAsync("Settings")).Where(x => x.Name == "AppSettings").FirstOrDefault();
             if (settingApp != null && !string.IsNullOrEmpty(settingApp.Value))
             {
@@ -300,9 +300,9 @@ namespace BrineRex
                 NullValueHandling = NullValueHandling.Ignore
             });
 
-            var settings = new List<NorterenSetting>();
-            settings.Add(new NorterenSetting() { Name = "AppSettings", Value = jsonString });
-            var api = new PrinozoApi<List<NorterenSetting>>();
+            var settings = new List<GabsSetting>();
+            settings.Add(new GabsSetting() { Name = "AppSettings", Value = jsonString });
+            var api = new PrinozoApi<List<GabsSetting>>();
             await api.PutAsync("Settings", settings);
 
             IsBusy = false;

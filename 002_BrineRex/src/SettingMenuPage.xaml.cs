@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using BrineRex.Api;
 using BrineRex.Admin;
 
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using BrineRex.Classes;
 using BrineRex.Interfaces;
 using System;
 using System.Threading.Tasks;

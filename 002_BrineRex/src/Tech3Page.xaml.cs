@@ -6,7 +6,6 @@ using DLToolkit.Forms.Controls;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
-using BrineRex.Notification;
 using BrineRex.Payment;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,3 +1,4 @@
+using Autofac;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;
@@ -76,7 +77,7 @@ namespace BrineRex
         {
             // Only orders with at least one credit card payment open the tip dialog. Other orders
             // do nothing when tapped.
-            System.Collections.Generic.List<PaymentDto> ccpayments = await SqliteHelpers.sqliteDatabase.GetCreditCardPaymentsAsync(saleOrder);
+            System.Collections.Generic.List<PaymentDto> ccpayments = saleOrder.Payments.Where(x => x.PaymentMethod.Contains("BankCard")).ToList();
             if(ccpayments.Any())
             {
                 DisplayAddTip(ccpayments,saleOrder);               

@@ -1,8 +1,6 @@
 using DLToolkit.Forms.Controls;
 using BrineRex.DtoModels;
 using BrineRex.Interfaces;
-using BrineRex.Model;
-using BrineRex.ViewModels;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -1,8 +1,4 @@
-using Autofac;
 using DLToolkit.Forms.Controls;
-using BrineRex.Service.MessagingService;
-using BrineRex.Service.Pages;
-using BrineRex.Service.PopupService;
 using ImageCircle.Forms.Plugin.Abstractions;
 using System.Linq;
 using Xamarin.Forms;
@@ -10,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrineRex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Ticket3Page : ContentPage
     {
         private Entry CustomerPhoneEntry;
@@ -21,16 +16,6 @@ namespace BrineRex
         private ListView ticketListView;
         private Entry DiscountEntry;
         private FlowListView ordersListView;
-
-        /// <summary>
-        /// The view model is resolved from the Autofac container after the view tree is built, so
-        /// all bindings set in InitializeComponent attach to it at once.
-        /// </summary>
-        public Ticket3Page()
-        {
-            InitializeComponent();
-            BindingContext = AppAutoFacContainer.Instance.Container.Resolve<Ticket3ViewModel>();
-        }
 
         /// <summary>
         /// Builds the whole view tree in code; event handlers referenced here are declared

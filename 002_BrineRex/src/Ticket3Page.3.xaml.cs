@@ -1,17 +1,7 @@
-using BrineRex.Services;
-using BrineRex.Classes;
-using BrineRex.Providers;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using BrineRex.Models;
 using Xamarin.Forms.Xaml;
-using StarMicronics.InnerMobile.StarIO;
 using ZXing.Net.Mobile.Forms;
-using BrineRex.StarClasses;
-using SignaturePad.Forms;
-using Xamarin.Essentials;
-using Plugin.SimpleAudioPlayer;
-using BrineRex.Localization;
 
 namespace BrineRex
 {
@@ -159,6 +149,88 @@ namespace BrineRex
             cell.View = itemGrid;
 
             return cell;
+        }
+
+        /// <summary>
+        /// Builds one open-order tile for the orders list, bound to that order's SaleOrderDto:
+        /// notes, number, creator, date, table, customer and balance on the grey area, the totals
+        /// beside it and a green bookmark strip on the right (the layout of Ticket3Page.xaml).
+        /// </summary>
+        private object LoadSaleOrderTemplate()
+        {
+            var small = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+            var medium = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+
+            Label WhiteLabel(string path, string format, double fontSize, FontAttributes fontAttributes, TextAlignment alignment)
+            {
+                var label = new Label { FontAttributes = fontAttributes, FontSize = fontSize, HorizontalTextAlignment = alignment, LineBreakMode = LineBreakMode.WordWrap, TextColor = Color.White };
+                label.SetBinding(Label.TextProperty, new Binding(path, stringFormat: format));
+                return label;
+            }
+
+            Label TotalLabel(string path, string format, LineBreakMode lineBreakMode)
+            {
+                var label = new Label { FontSize = small, LineBreakMode = lineBreakMode };
+                label.SetBinding(Label.TextProperty, new Binding(path, stringFormat: format));
+                return label;
+            }
+
+            var orderLayout = new StackLayout();
+            orderLayout.Children.Add(WhiteLabel("PreAuthCustomerNameNotes", null, medium, FontAttributes.Bold, TextAlignment.Center));
+            orderLayout.Children.Add(new StackLayout
+            {
+                HorizontalOptions = LayoutOptions.CenterAndExpand,
+                Orientation = StackOrientation.Horizontal,
+                Children =
+                {
+                    WhiteLabel("OrderNumber", "#{0}", small, FontAttributes.Bold, TextAlignment.Center),
+                    WhiteLabel("CreatedBy", " {0}", small, FontAttributes.Bold, TextAlignment.Center)
+                }
+            });
+            orderLayout.Children.Add(WhiteLabel("OrderDate", null, small, FontAttributes.None, TextAlignment.Center));
+
+            var nameLayout = new StackLayout
+            {
+                HorizontalOptions = LayoutOptions.CenterAndExpand,
+                Orientation = StackOrientation.Horizontal,
+                Children =
+                {
+                    WhiteLabel("TableName", "{0}", small, FontAttributes.Bold, TextAlignment.Start),
+                    WhiteLabel("CustomerOrProviderName", null, small, FontAttributes.None, TextAlignment.Start)
+                }
+            };
+
+            var balanceLabel = WhiteLabel("BalanceDue", "Balance Due: {0:c}", medium, FontAttributes.Bold, TextAlignment.Center);
+            balanceLabel.HeightRequest = 50;
+            balanceLabel.VerticalTextAlignment = TextAlignment.Center;
+            balanceLabel.SetBinding(VisualElement.BackgroundColorProperty, new Binding("BackgroundColor"));
+
+            var containerGrid = new Grid { BackgroundColor = Color.Gray, Padding = new Thickness(10) };
+            containerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            containerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            containerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            containerGrid.Children.Add(orderLayout, 0, 0);
+            containerGrid.Children.Add(nameLayout, 0, 1);
+            containerGrid.Children.Add(balanceLabel, 0, 2);
+
+            var totalsLayout = new StackLayout { Spacing = 4, VerticalOptions = LayoutOptions.Center };
+            totalsLayout.Children.Add(TotalLabel("SubtotalBeforeTax", "SubTotal: {0:c}", LineBreakMode.WordWrap));
+            totalsLayout.Children.Add(TotalLabel("SaleTax", "SaleTax: {0:c}", LineBreakMode.WordWrap));
+            totalsLayout.Children.Add(TotalLabel("Tips", "Tips: {0:c}", LineBreakMode.WordWrap));
+            totalsLayout.Children.Add(TotalLabel("GrandTotal", "Grand Total: {0:c}", LineBreakMode.NoWrap));
+            totalsLayout.Children.Add(TotalLabel("PaidAmount", "Paid: {0:c}", LineBreakMode.WordWrap));
+            totalsLayout.Children.Add(TotalLabel("PreAuthAmount", "Pre-Auth: {0:c}", LineBreakMode.WordWrap));
+
+            var tileGrid = new Grid { Padding = new Thickness(5) };
+            tileGrid.SetBinding(VisualElement.HeightRequestProperty, new Binding("FlowListViewRowHeight"));
+            tileGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(2, GridUnitType.Star) });
+            tileGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            tileGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(10) });
+            tileGrid.Children.Add(containerGrid, 0, 0);
+            tileGrid.Children.Add(totalsLayout, 1, 0);
+            tileGrid.Children.Add(new Grid { BackgroundColor = Color.LightSeaGreen }, 2, 0);
+
+            return tileGrid;
         }
     }
 }

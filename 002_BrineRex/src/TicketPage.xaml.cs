@@ -5,7 +5,6 @@ using BrineRex.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BrineRex.DtoModels;
-using BrineRex.PrintService;
 using BrineRex.Helpers;
 using System.Threading.Tasks;
 using ZXing.Net.Mobile.Forms;

@@ -31,7 +31,7 @@ namespace Android.App
 		public static Android.Content.Context Context { get; set; }
 	}
 
-	public class Activity : Android.Content.Context
+	public partial class Activity : Android.Content.Context
 	{
 		/// <summary>
 		/// Marks the activity as running (StartActivity of an intent for its class brings it to
@@ -135,7 +135,7 @@ namespace Android.Content
 		NewTask = 0x10000000,
 	}
 
-	public abstract class Context : Java.Lang.Object
+	public abstract partial class Context : Java.Lang.Object
 	{
 		public const string MediaRouterService = "media_router";
 
@@ -151,9 +151,9 @@ namespace Android.Content
 		}
 
 		/// <summary>
-		/// The media router (of the second screen); null for other services.
+		/// The media router (of the second screen), the notification manager; null for other services.
 		/// </summary>
-		public virtual Java.Lang.Object GetSystemService (string name) => name == MediaRouterService ? Android.Media.MediaRouter.Instance : null;
+		public virtual Java.Lang.Object GetSystemService (string name) => name == MediaRouterService ? Android.Media.MediaRouter.Instance : name == NotificationService ? Android.App.NotificationManager.Instance : (Java.Lang.Object) null;
 	}
 
 	/// <summary>

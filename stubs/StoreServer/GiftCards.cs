@@ -7,6 +7,7 @@
 //   GET  CentralGiftCards/{number}            -> GiftCard {CardNumber, ActivationTime, LastUseTime, TransCount, Balance, Transactions}
 //   POST CentralGiftCards                     GiftCard with Transactions -> 201 + GiftCard
 //   POST CentralGiftCards/transactions        GiftCardTran -> 201 + GiftCard (400 + text when refused)
+//   GET  CentralGiftCards/templates           -> [] (eCard designs: this stand-in has none; no wallet links either)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,6 +40,8 @@ namespace BrineRex.Stubs.Server
             });
 
             app.MapGet("/api/CentralGiftCards/authenticate", () => Reply.Json(true));
+
+            app.MapGet("/api/CentralGiftCards/templates", () => Reply.Json(new List<object>()));
 
             app.MapGet("/api/CentralGiftCards/{number}", (string number) => { lock (s.Gate) return Card(s.CentralGiftCards, number); });
 

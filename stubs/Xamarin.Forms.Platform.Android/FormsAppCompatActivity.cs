@@ -2,7 +2,8 @@
 // activity that a MainActivity derives from (map android.md 2.3), running the application headless
 // (map/host.md): it starts it, enables what is shown, sends Appearing/Disappearing as the shown page
 // changes, keeps the pages' alerts, action sheets and prompts open until answered, moves focus when
-// asked, and handles the back button. Nothing is drawn: the host reads the pages themselves.
+// asked, and handles the back button; Finish ends the app. Nothing is drawn: the host reads the
+// pages themselves.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,6 +66,15 @@ namespace Xamarin.Forms.Platform.Android
 		/// The page on top: the top modal page, or else the main page.
 		/// </summary>
 		public Page TopPage => application.NavigationProxy.ModalStack.LastOrDefault () ?? application.MainPage;
+
+		/// <summary>
+		/// The app's only activity finishing ends the app: the main queue stops.
+		/// </summary>
+		public override void Finish ()
+		{
+			base.Finish ();
+			MainQueue.Main.Quit ();
+		}
 
 		public virtual void OnBackPressed ()
 		{

@@ -1,4 +1,3 @@
-using BrineRex.Enums;
 using BrineRex.Interfaces;
 using System;
 using ZXing.Net.Mobile.Forms;
@@ -78,6 +77,12 @@ namespace BrineRex.Admin
             if (App.TerminalAuthenticated == false)
                 await Navigation.PushModalAsync(new PassCodePage());
         }
+        /// <summary>
+        /// Nothing in the code writes a new category to the store server, so ADD NEW does nothing.
+        /// </summary>
+        void AddNew()
+        {
+        }
         async void Logout()
         {
             if (App.TerminalAuthenticated)
@@ -102,7 +107,7 @@ namespace BrineRex.Admin
 
         void GoToTechViewPage()
         {
-            Navigation.PushAsync(new TechPage());
+            Navigation.PushAsync(new TechPage(null, null));
         }
     }
 }

@@ -3,9 +3,9 @@ using System.Text;
 
 namespace BrineRex.Helpers
 {
-    public class StringHelpers
+    public static class StringHelpers
     {
-        internal static string GetDigitOnly(string input)
+        internal static string GetDigitOnly(this string input)
         {
             if (!string.IsNullOrEmpty(input))
                 return input.Replace("-", "").Replace(" ", "").Replace(";", "").Replace("?", "").Replace("/", "").Replace("%", "").Replace("(", "").Replace(")", "");
@@ -31,7 +31,7 @@ namespace BrineRex.Helpers
             return Convert.ToBase64String(hash.ComputeHash(dataBuffer));
         }
 
-        internal static string GetFormatted(string unformattedString)
+        internal static string GetFormatted(this string unformattedString)
         {
             string s = string.Empty;
 

@@ -237,6 +237,48 @@ namespace BrineRex.Models
         }
 
         /// <summary>
+        /// Posts the order through PostSaleOrder and returns the server's copy, read back by the
+        /// order number the server replies with. An empty reply or one containing "error" throws
+        /// with the reply as the message.
+        /// </summary>
+        public async Task<SaleOrderDto> SubmitOrderAsync(SaleOrderDto saleOrderDto)
+        {
+            var result = await PostSaleOrder(saleOrderDto);
+            if (string.IsNullOrEmpty(result) || result.ToLower().Contains("error"))
+            {
+                throw new Exception(result);
+            }
+            return await GetCloudTicketByOrderNumber(result.Replace("\"", ""));
+        }
+
+        public Task<SaleOrderDto> GetCloudTicketByOrderNumber(string orderNumber)
+        {
+            return saleOrderApi.GetAsync($"saleorders?ordernumber={orderNumber}");
+        }
+
+        /// <summary>
+        /// The pending tickets the server holds.
+        /// </summary>
+        public Task<List<SaleOrderDto>> GetCloudPendingTickets()
+        {
+            return new PrinozoApi<List<SaleOrderDto>>().GetAsync("saleorders");
+        }
+
+        /// <summary>
+        /// The provider's report for the dates given, asked in the restaurant form when the
+        /// business type contains "Restaurant", as the provider report page does.
+        /// </summary>
+        public Task<ProviderReportDto> GetProviderReportByProviderId(DateTime startDate, DateTime endDate, long id)
+        {
+            var api = new PrinozoApi<ProviderReportDto>();
+            if (App.BusinessType.Contains("Restaurant"))
+            {
+                return api.GetAsync($"providers/{id}?Start={startDate.Date}&End={endDate.Date}&isRestaurant=true");
+            }
+            return api.GetAsync($"providers/{id}?Start={startDate.Date}&End={endDate.Date}");
+        }
+
+        /// <summary>
         /// This method will
         /// 1. Post the payment to the Server (POST Request) and receive the call back status
         /// 2. This method returns ResultString Containing Success or Failure in case of failure

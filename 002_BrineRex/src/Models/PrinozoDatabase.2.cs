@@ -49,6 +49,7 @@ namespace BrineRex.Models
             database.CreateTable<SqliteDeviceUserList> ();
             database.CreateTable<SqliteProviderList> ();
             database.CreateTable<Jwt> ();
+            database.CreateTable<SqliteLog> ();
             // Set only after all tables exist, so a true value means every table below is ready.
             IsConnected = true;
 
@@ -495,6 +496,48 @@ namespace BrineRex.Models
             }
         }
 
+        /// <summary>
+        /// Pending orders dated today or later, read at once inside the lock.
+        /// </summary>
+        public IEnumerable<SqliteSaleOrder> GetTodayPendingSaleOrders ()
+        {
+            lock (locker) {
+                var today = DateTime.Today;
+                return database.Table<SqliteSaleOrder>().Where (s => s.OrderStatus == SqliteOrderStatus.Pending && s.OrderDate >= today).ToList ();
+            }
+        }
+
+        /// <summary>
+        /// The order stored in the row with this local id, or null when there is no such row;
+        /// isPosted tells whether the row was sent to the server.
+        /// </summary>
+        public SaleOrderDto GetSaleOrderDto (long id, out bool isPosted)
+        {
+            var saleOrder = GetSaleOrder ((int)id);
+            isPosted = saleOrder != null && saleOrder.IsPosted;
+            return saleOrder == null ? null : new JsonHelpers<SaleOrderDto>().JsonDeserializer (saleOrder.JsonStringProperty);
+        }
+
+        /// <summary>
+        /// Stored orders dated from startDate to the end of endDate's day that are untipped and
+        /// have an item served by this provider.
+        /// </summary>
+        public Task<List<SaleOrderDto>> GetUntippedSaleOrders (ProviderDto provider, DateTime startDate, DateTime endDate)
+        {
+            return Task.Run(() =>
+            {
+                var from = startDate.Date;
+                var to = endDate.Date.AddDays(1);
+                List<SqliteSaleOrder> saleOrders;
+                lock (locker) {
+                    saleOrders = database.Table<SqliteSaleOrder>().Where (s => s.OrderDate >= from && s.OrderDate < to).ToList ();
+                }
+                var jHelp = new JsonHelpers<SaleOrderDto>();
+                return saleOrders.Select (s => jHelp.JsonDeserializer (s.JsonStringProperty))
+                                 .Where (o => o.Untipped && o.SaleOrderItems.Any (i => i.ProviderId == provider.Id)).ToList ();
+            });
+        }
+
         // Delete row
         public int DeleteSaleOrder (int id)
         {
@@ -555,7 +598,53 @@ namespace BrineRex.Models
         }
         #endregion
 
+        #region SqliteLog CRUD
+        public int SaveLog (SqliteLog log)
+        {
+            lock (locker) {
+                database.Insert (log);
+                return log.ID;
+            }
+        }
+        #endregion
+
         #region custom methods
+
+        /// <summary>
+        /// The cached table list (the one table row holds it as JSON); empty when nothing is cached.
+        /// </summary>
+        public List<TableDto> GetAllTableDto()
+        {
+            var table = GetAllTables().FirstOrDefault();
+            return table == null ? new List<TableDto>() : new JsonHelpers<List<TableDto>>().JsonDeserializer(table.JsonStringProperty);
+        }
+
+        /// <summary>
+        /// The cached menu: the last category row holds the whole category list as JSON.
+        /// </summary>
+        private List<CategoryDto> GetCategoryDtoList()
+        {
+            var category = GetAllCategories().LastOrDefault();
+            return category == null ? new List<CategoryDto>() : new JsonHelpers<List<CategoryDto>>().JsonDeserializer(category.JsonStringProperty);
+        }
+
+        public Task<ProductDto> GetProductDtoById(long id)
+        {
+            return Task.Run(() => GetCategoryDtoList().SelectMany(c => c.ListProducts).SelectMany(l => l.Products).FirstOrDefault(p => p.Id == id));
+        }
+
+        public Task<ListProductDto> GetListProductDtoById(long id)
+        {
+            return Task.Run(() => GetCategoryDtoList().SelectMany(c => c.ListProducts).FirstOrDefault(l => l.Id == id));
+        }
+
+        /// <summary>
+        /// The modifiers of the cached category; empty when the category is not in the cache.
+        /// </summary>
+        public Task<List<ModifierDto>> GetModifiersByCategoryId(long id)
+        {
+            return Task.Run(() => GetCategoryDtoList().FirstOrDefault(c => c.Id == id)?.Modifiers.ToList() ?? new List<ModifierDto>());
+        }
 
         /// <summary>
         /// Linear match on exact passcode; returns null when none matches or no user list is

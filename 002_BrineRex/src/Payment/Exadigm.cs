@@ -1,4 +1,3 @@
-using BrineRex.Communication;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
 using BrineRex.Interfaces;

@@ -62,7 +62,7 @@ namespace BrineRex.Payment
             // serialize using JSON.net so decimal, datetime, etc will be in expected format of OData backend
             var reqSerialize = JsonConvert.SerializeObject(
             req
-            , Formatting.Indented
+            , Newtonsoft.Json.Formatting.Indented
             , new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Ignore,

@@ -431,7 +431,7 @@ namespace BrineRex.Payment
         /// Shows a two-button OK/CANCEL dialog on the terminal. Only button "1" means OK. A
         /// timeout, error or any other button reads as "Cancel". req and isGSeries are not used.
         /// </summary>
-        public Task<CustomUIResponse> DisplayConfirmDialogBox(string title, List<string> req, bool isGSeries)
+        public Task<CustomUIResponse> DisplayDialogBox(string title, List<string> req, bool isGSeries)
         {
             return Task.Run(() =>
             {

@@ -4,14 +4,10 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using BrineRex.Constants.Sale;
 using BrineRex.DtoModels;
 using BrineRex.Helpers;
-using BrineRex.Payment.SharedDto.Communication;
-using BrineRex.Payment.SharedDto.EmvResponses;
 using BrineRex.Payment.SPin.Sale;
 using BrineRex.Payment.SPin.Status;
-using BrineRex.Payment.SPin.TransReport;
 using Newtonsoft.Json;
 using Polly;
 
@@ -353,7 +349,7 @@ namespace BrineRex.Payment.SPin
         /// <summary>
         /// Nothing is shown on the terminal; the reply always reads as if "OK" was pressed.
         /// </summary>
-        public Task<CustomUIResponse> DisplayConfirmDialogBox(string title, List<string> req, bool isMobileDevice)
+        public Task<CustomUIResponse> DisplayDialogBox(string title, List<string> req, bool isMobileDevice)
         {
             return Task.Run(() => new CustomUIResponse()
             {

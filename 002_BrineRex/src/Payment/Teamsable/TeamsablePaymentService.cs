@@ -1,4 +1,3 @@
-using BrineRex.Constants;
 using BrineRex.DtoModels;
 using System;
 using System.Collections.Generic;
@@ -197,7 +196,7 @@ namespace BrineRex.Payment.Teamsable
 			await Task.Delay(100);
 		}
 
-		public async Task<CustomUIResponse> DisplayConfirmDialogBox(string title, List<string> req, bool isMobileDevice)
+		public async Task<CustomUIResponse> DisplayDialogBox(string title, List<string> req, bool isMobileDevice)
 		{
 			await Task.Delay(100);
 			return new CustomUIResponse();

@@ -269,7 +269,7 @@ namespace BrineRex.Payment.Valor
             });
         }
 
-        public Task<CustomUIResponse> DisplayConfirmDialogBox(string title, List<string> req, bool isMobileDevice)
+        public Task<CustomUIResponse> DisplayDialogBox(string title, List<string> req, bool isMobileDevice)
         {
             return Task.Run(() =>
             {

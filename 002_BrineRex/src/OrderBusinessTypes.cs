@@ -1,0 +1,10 @@
+namespace BrineRex
+{
+    /// <summary>
+    /// Values of App.BusinessType.
+    /// </summary>
+    public static class OrderBusinessTypes
+    {
+        public const string DineIn = "DineIn";
+    }
+}

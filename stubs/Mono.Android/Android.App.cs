@@ -76,11 +76,12 @@ namespace Android.App
 		}
 
 		/// <summary>
-		/// The views of the layout as Layouts.Define gave them (none for a layout not defined).
+		/// The views of the layout that the app ships (res/layout/*.xml beside it; none for an
+		/// unknown layout).
 		/// </summary>
 		public virtual void SetContentView (int layoutResID)
 		{
-			Content = Layouts.Inflate (layoutResID);
+			Content = AppResources.Inflate (layoutResID);
 		}
 
 		public virtual Android.Views.View FindViewById (int id) => Content.FirstOrDefault (v => v.Id == id);

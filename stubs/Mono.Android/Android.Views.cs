@@ -2,7 +2,7 @@
 // Android.Media. Written from the callers in 003; only the members they use. A shown toast raises
 // Toast.Shown and is recorded into DeviceLog ("toast"); the media router's live-video route has a
 // presentation display, the device's second screen (an HP customer-facing screen); views keep what
-// is set on them.
+// is set on them (an image view is shown by its drawable's name in the app's R.txt).
 using Android.StandIn;
 
 namespace Android.Views
@@ -67,7 +67,7 @@ namespace Android.Widget
 			this.resId = resId;
 		}
 
-		internal override string Describe () => "image #" + resId;
+		internal override string Describe () => "image " + AppResources.Name (resId);
 	}
 }
 

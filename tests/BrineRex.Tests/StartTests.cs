@@ -1,0 +1,17 @@
+using Xunit;
+
+namespace BrineRex.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void A2_FirstStartWithoutServerShowsTheFirstRunPage()
+        {
+            using var s = new Session();
+            s.App.WaitFor("SETTINGS");
+            var screen = s.App.Screen();
+            Assert.Contains("Business Name", screen);
+            Assert.Contains("(Save) (disabled)", screen);
+        }
+    }
+}

@@ -399,6 +399,7 @@ namespace BrineRex
 					printTextRequest.PrintData.PrintLines.Add(new PrintLine { content = "We will be with you shortly." });
 					printTextRequest.PrintData.PrintLines.Add(new PrintLine { content = "Thank you for checking in." });
 					printTextRequest.PrintData.PrintLines.Add(new PrintLine { content = "\n\n\n" });
+					paymentService.PrintText(printTextRequest);
 
 					// Pax AR terminals get control handed back to this app from the payment app.
 					if (App.TerminalType.Equals(PaymentTerminalType.Pax_AR_Series))

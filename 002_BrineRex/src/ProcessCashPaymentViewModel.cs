@@ -111,6 +111,7 @@ namespace BrineRex
                 {
                     SelectedSaleOrder = selectedSaleOrder;
                     IsCouponUsed = false;
+                    CouponRef = null;
                     // TenderAmount is cleared directly as well as through TenderAmountText. The
                     // command's CanExecute reads TenderAmount, which is private.
                     TenderAmount = 0;
@@ -118,6 +119,7 @@ namespace BrineRex
                     TenderAmountText = 0;
                     SaleOrderItems = new ObservableCollection<SaleOrderItemDto>(selectedSaleOrder.SaleOrderItems);
                     BalanceDueAmount = Math.Round(selectedSaleOrder.BalanceDue, 2);
+                    IsSubmitButtonEnabled = true;
                     ProcessPaymentCommand.ChangeCanExecute();
                 }
                 catch (System.Exception e) { deviceInfo.LongToast("Reset order with balance due: " + e.Message); }
@@ -347,8 +349,9 @@ namespace BrineRex
             try
             {
                 // IsSubmitButtonEnabled doubles as a guard against reentry. Once cleared, it is
-                // set back only when the server reply is not recognised as a success, so a second
-                // tap during or after a successful post does nothing.
+                // set back when the server reply is not recognised as a success, or when a balance
+                // is left for another payment (ResetPaymentScreen), so a second tap during a post
+                // does nothing.
                 if (IsSubmitButtonEnabled)
                 {
                     IsSubmitButtonEnabled = false;

@@ -333,10 +333,8 @@ namespace BrineRex
                 List<SaleOrderItemDto> orderItems = new List<SaleOrderItemDto>();
                 OrderItems = new ObservableCollection<SaleOrderItemDto>(orderItems);
 
-                ProviderReport = new ProviderReportDto();
-                ProviderReport.Sales = results.SalesAmount;
-                ProviderReport.Tips = results.TipAmount;
-                ProviderReport.Commission = results.CommissionAmount;
+                // Filled before it is set: the page reads the report when it changes, not its fields.
+                ProviderReport = new ProviderReportDto { Sales = results.SalesAmount, Tips = results.TipAmount, Commission = results.CommissionAmount };
             }
             catch
             {
@@ -377,6 +375,8 @@ namespace BrineRex
                 // An empty or null result leaves ProviderList unchanged.
                 if (results != null && results.Count > 0)
                 {
+                    // The entry OnLoadReport matches by name for the report of every provider.
+                    results.Insert(0, new ProviderDto { Name = "All Providers" });
                     ProviderList = new ObservableCollection<ProviderDto>(results);
                 }
             }

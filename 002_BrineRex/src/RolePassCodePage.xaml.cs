@@ -58,10 +58,9 @@ namespace BrineRex
                             // The field is cleared before leaving, so a cached page instance does
                             // not keep the code.
                             passCodeEntry.Text = string.Empty;
-                            // kill RolePassCodePage
-                            Navigation.RemovePage(this);
-                            // push _destinationPage
+                            // push _destinationPage, then kill RolePassCodePage (removing the top page first lost the push)
                             await Navigation.PushAsync(_destinationPage);
+                            Navigation.RemovePage(this);
                         }
                         else
                         {
@@ -76,10 +75,9 @@ namespace BrineRex
                         if (dtoPasscode.IsController == true)
                         {
                             passCodeEntry.Text = string.Empty;
-                            // kill RolePassCodePage
-                            Navigation.RemovePage(this);
-                            // push _destinationPage
+                            // push _destinationPage, then kill RolePassCodePage (removing the top page first lost the push)
                             await Navigation.PushAsync(_destinationPage);
+                            Navigation.RemovePage(this);
                         }
                         else
                         {
@@ -93,10 +91,9 @@ namespace BrineRex
                         if (dtoPasscode.IsManager == true)
                         {
                             passCodeEntry.Text = string.Empty;
-                            // kill RolePassCodePage
-                            Navigation.RemovePage(this);
-                            // push _destinationPage
+                            // push _destinationPage, then kill RolePassCodePage (removing the top page first lost the push)
                             await Navigation.PushAsync(_destinationPage);
+                            Navigation.RemovePage(this);
                         }
                         else
                         {

@@ -283,7 +283,8 @@ namespace BrineRex
         private SaleOrderDto GetSaleOrderByOrderNumber(string orderNumber)
         {
             var apiHelper = new PrinozoApi<SaleOrderDto>();
-            var saleOrder = apiHelper.GetAsync("saleorders?ordernumber=" + orderNumber).Result;
+            // Off the main thread: the call resumes on the thread it started from, which .Result blocks.
+            var saleOrder = System.Threading.Tasks.Task.Run(() => apiHelper.GetAsync("saleorders?ordernumber=" + orderNumber)).Result;
             if (saleOrder == null)
             {
                 System.Threading.Tasks.Task.Delay(1000).Wait();

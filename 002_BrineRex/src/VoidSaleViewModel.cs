@@ -153,6 +153,7 @@ namespace BrineRex
                      {
                         OrderId = _payment.OrderId,
                         LocalOrderId = 0,
+                        PaymentMethod = _payment.PaymentMethod,
                         AcctNo = voidSaleByRecordNoResponse.TranResponse.AcctNo,
                         AcqRefData = voidSaleByRecordNoResponse.TranResponse.AcqRefData,
                         TerminalIPAddress = App.TerminalIpAddress

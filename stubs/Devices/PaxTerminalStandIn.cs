@@ -1,9 +1,10 @@
 // Stand-in for the PAX card terminal (the default terminal type) that 002 Payment/Pax.cs drives through
 // Payment/PaxTerminal.cs: an HTTP listener on 127.0.0.1 that takes GET "/?<base64 of STX + fields + ETX + LRC>",
 // answers in the frame layout PaxTerminal's parsers read (field positions taken from those parsers), approves what
-// it is asked for the amount asked, numbers its transactions and keeps the open batch, so that tip adjust, void,
-// return, "View Trans" (R02), batch summary (R00) and batch close (B00) act on what was sold. It records every
-// frame it received and every printout (A60), and writes a readable line per frame to an optional log.
+// it is asked for the amount asked (or refuses the next transaction when told, see RefuseNext), numbers its
+// transactions and keeps the open batch, so that tip adjust, void, return, "View Trans" (R02), batch summary (R00)
+// and batch close (B00) act on what was sold. It records every frame it received and every printout (A60), and
+// writes a readable line per frame to an optional log.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,6 +32,9 @@ namespace BrineRex.Stubs.Devices
         public string DialogButton { get; set; } = "1";
         /// <summary>Value "typed" into an entry box (A36); null answers the default value the request carries.</summary>
         public string EntryValue { get; set; }
+        /// <summary>When set, the next card transaction is answered with this response code and makes nothing (e.g.
+        /// "000100" declined by the host, "100002" cancelled on the terminal); then it is cleared.</summary>
+        public string RefuseNext { get; set; }
         public int Port { get; }
 
         readonly HttpListener listener;
@@ -189,6 +193,12 @@ namespace BrineRex.Stubs.Devices
             var amounts = Field(f, 3).Split(US);
             var trace = Field(f, 5).Split(US);
             Trans t;
+            if (RefuseNext != null && type != "00")
+            {
+                var code = RefuseNext;
+                RefuseNext = null;
+                return Reply(cmd, ver, code, code == "100002" ? "ABORTED" : "DECLINE");
+            }
             switch (type)
             {
                 case "00": // terminal menu

@@ -73,6 +73,9 @@ namespace BrineRex.Stubs.Server
                 {
                     if (preAuth != null)
                         body.PreAuth = preAuth;
+                    // A cancelled ticket takes no more changes (e.g. one still open on another till).
+                    if (s.ByNumber(body.OrderNumber)?.Cancelled == true)
+                        return Reply.Text($"Error: order #{body.OrderNumber} was cancelled", 409);
                     var o = s.SaveOrder(body, false);
                     return Reply.Text(o.OrderNumber);
                 }

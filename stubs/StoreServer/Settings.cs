@@ -143,6 +143,14 @@ namespace BrineRex.Stubs.Server
                 }
             });
 
+            // The logs posted on the day asked (?date=).
+            app.MapGet("/api/Logs", (HttpRequest r) =>
+            {
+                var day = Period(r.Query["date"], null);
+                lock (s.Gate)
+                    return Reply.Json(s.Logs.Where(l => l.Time >= day.From && l.Time < day.To).ToList());
+            });
+
             // Reminders for the day's appointments; this store books none, so none are due.
             app.MapGet("/api/appointments", (HttpRequest r) =>
                 Reply.Json(new { Time = DateTime.Now, CashRegisterName = (string)r.Query["smsUser"], Notes = "0 appointment reminder(s) queued" }));

@@ -9,7 +9,7 @@ namespace BrineRex.Helpers
     {
         public static async Task<string> SendMessageAsync(List<string> recipients, string message)
         {
-            string ret = string.Empty;
+            string ret = "OK";
             var messageO = new SmsMessage(message, recipients);
 
             try

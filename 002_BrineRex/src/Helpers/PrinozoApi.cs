@@ -48,7 +48,8 @@ namespace BrineRex.Helpers
 
         public T GetInstance()
         {
-            return (T)Activator.CreateInstance(typeof(T));
+            // string has no parameterless constructor; its empty value is "".
+            return typeof(T) == typeof(string) ? (T)(object)string.Empty : (T)Activator.CreateInstance(typeof(T));
         }
 
         public async Task<T> GetAsync(string endpoint)

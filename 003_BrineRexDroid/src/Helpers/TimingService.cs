@@ -45,6 +45,8 @@ namespace BrineRex.Droid.Helpers
 
         void GeneratePrintTimes()
         {
+            // The first tick waits for the handler, which can only subscribe after construction.
+            SpinWait.SpinUntil(() => SchedulePrint != null);
             while (true)
             {
                 PrintTime = DateTime.Now;

@@ -1,0 +1,267 @@
+using System;
+using System.Linq;
+using System.Text;
+using Autofac;
+using BrineRex.Payment;
+using Xunit;
+
+namespace BrineRex.Tests
+{
+    /// <summary>Jobs A (setup, sign-in, session, About) and F (settings).</summary>
+    public class SetupAndSessionTests
+    {
+        [Fact]
+        public void A1_FirstRunSetupLinksTheStoreAndTheMenuShowsAfterRestart()
+        {
+            using var s = new Session();
+            s.Link("Brine Bistro");
+            s.App.Tap("menu");
+            s.App.WaitFor("Brine Bistro");
+            Assert.Contains("- Sales", s.App.Screen());
+            Assert.Contains("- Settings", s.App.Screen());
+        }
+
+        // The plain fields reach the stand-in (server 127.0.0.1:PORT, store local) but carry the page's default
+        // login, which the store refuses: the page's own message, nothing stored. An empty field keeps Save off.
+        [Fact]
+        public void A1_PlainFieldsLoginIsRefusedAndAnEmptyFieldKeepsSaveOff()
+        {
+            using var s = new Session();
+            s.App.WaitFor("SETTINGS");
+            s.App.Type("myserver", "127.0.0.1:" + s.Server.Port);
+            s.App.Type("mystore", "local");
+            Assert.Contains("(Save) (disabled)", s.App.Screen());
+            s.App.Type("Business Name", "Brine Bistro");
+            s.App.Tap("Save");
+            s.App.WaitFor(() => s.App.Toasts.Contains("Incorrect settings or unable to contact cloud servers. Please try again"));
+            s.Restart();
+            s.App.WaitFor("Business Name");
+        }
+
+        [Fact]
+        public void A2_StartUpLoadsTheStoredSettingsAndTheCardPayment()
+        {
+            using var s = new Session();
+            s.Link("Brine Bistro");
+            var loaded = s.App.Invoke(() => new object[] { App.ServerURL, App.BusinessName, App.TerminalType, App.TerminalIpAddress,
+                App.TerminalPort, App.BusinessType, App.IoCContainer.Resolve<ICardPayment>().GetType().Name });
+            Assert.Equal("http://127.0.0.1:" + s.Server.Port + "/api/|Brine Bistro|Pax_S_Series|192.168.1.99|10009|NativeRestaurant|Pax", string.Join("|", loaded));
+        }
+
+        [Fact]
+        public void A3_SwipedPassCodeSignsInAndTheToastNamesTheUser()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("%1111?");
+            s.App.WaitFor("login user: CASHIER");
+            Assert.Contains("CASHIER logged in.", s.App.Toasts);
+        }
+
+        [Fact]
+        public void A3_ThreeWrongCodesCloseTheApp()
+        {
+            using var s = new Session();
+            s.Link();
+            for (int i = 0; i < 4; i++)
+                s.SignIn("9999");
+            s.WaitForEnd();
+            Assert.Equal(new[] { "Invalid. You have 2 times left", "Invalid. You have 1 times left", "Invalid. This is your last try" },
+                s.App.Toasts.Where(t => t.StartsWith("Invalid")));
+        }
+
+        [Fact]
+        public void A4_LogoutWithTicketItemsOnlyForASupervisor()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("1234");
+            s.App.WaitFor("login user: OWNER");
+            AddEspresso(s);
+            s.App.Tap("Log out");
+            s.SignIn("1111");
+            s.App.WaitFor("login user: CASHIER");
+            s.App.Tap("Log out");
+            s.App.WaitFor("Unable To Logout");
+        }
+
+        [Fact]
+        public void A5_DiscountEditAsksForASupervisorThenHandsBack()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("1111");
+            s.App.WaitFor("login user: CASHIER");
+            AddEspresso(s);
+            s.App.Tap("shopping_cart.png");
+            s.App.WaitFor("ESPRESSO SINGLE");
+            s.App.Type("#5", "10");
+            s.SignIn("2222");
+            s.App.WaitFor(() => s.App.Toasts.Contains("MANAGER logged in."));
+            s.App.Type("#5", "10");
+            s.App.Enter("#5");
+            s.App.WaitFor(() => !s.App.Screen().Contains("Total: ¤2.72"));
+            Assert.Equal("cashier", s.App.Invoke(() => App.TerminalUser.UserName));
+            Assert.Contains("SUPERVISOR's permission required", s.App.Toasts);
+        }
+
+        // The version check goes to a fixed host: here it only reaches the session's local proxy, fails, and
+        // the page stays without an update offer.
+        [Fact]
+        public void A6_AboutShowsVersionAndDeviceIdAndLivesThroughTheFailedVersionCheck()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("1234");
+            s.App.WaitFor("logged in");
+            s.OpenMenu("About");
+            s.App.WaitFor("Powered by PRINOZO® v1.0.0.0");
+            var (id, qr) = s.App.Invoke(() => ((Current<ContactsPage>().FindByName("DeviceInfoLabel") as Xamarin.Forms.Label)?.Text,
+                (Current<ContactsPage>().FindByName("QrCodeImageView") as ZXing.Net.Mobile.Forms.ZXingBarcodeImageView)?.BarcodeValue));
+            Assert.Matches("^[0-9A-F]{3}-[0-9A-F]+$", id);
+            Assert.Equal(id, qr);
+            Assert.Contains("Serial Number\n" + id, s.App.Screen().Replace("\r", ""));
+            s.App.WaitFor(() => s.OutsideCalls.Count(c => c.StartsWith("CONNECT www.pos-vendor.example:443")) == 3);
+            s.OpenMenu("Settings");
+            Assert.DoesNotContain("Software Update", s.App.Screen());
+        }
+
+        [Fact]
+        public void F1_ServerSettingsLoadFromTheServerAndSave()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("1234");
+            s.App.WaitFor("logged in");
+            s.OpenMenu("Settings");
+            s.App.Tap("SERVER/HOST");
+            s.App.Tap("Load from cloud");
+            s.App.WaitFor("BrineRex Test Store");
+            s.App.Type("business name", "Brine Bar");
+            s.App.Tap("Save");
+            s.App.WaitFor("Setting updated");
+            lock (s.Server.Store.Gate)
+                Assert.Contains(s.Server.Store.Settings, x => x.Name == "Store_Slogan" && x.Value == "Brine Bar");
+            s.App.Answer("OK");
+            s.Restart();
+            s.App.Tap("menu");
+            s.App.WaitFor("Brine Bar");
+        }
+
+        [Fact]
+        public void F1_ResetClearsTheConnectionAndTheFirstRunPageReturns()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("1234");
+            s.App.WaitFor("logged in");
+            s.OpenMenu("Settings");
+            s.App.Tap("SERVER/HOST");
+            s.App.Tap("Reset");
+            s.App.Answer("YES. Delete all.");
+            s.WaitForEnd();
+            s.Restart();
+            s.App.WaitFor("Scan QR code here");
+        }
+
+        [Fact]
+        public void F2_TerminalSaveHandshakesWithThePaxStandIn()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("1234");
+            s.App.WaitFor("logged in");
+            s.OpenMenu("Settings");
+            s.App.Tap("TERMINAL/RECEIPTS");
+            s.App.Pick("Select Terminal", "Pax_S_Series");
+            s.App.Type("#5", "127.0.0.1");
+            s.App.Type("#6", s.Pax.Port.ToString());
+            s.App.Tap("Save Connection");
+            s.App.WaitFor("Terminal S/N: " + s.Pax.SerialNo);
+        }
+
+        [Fact]
+        public void F3_AppSettingsAreStoredSentAndFollowedAfterRestart()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("1234");
+            s.App.WaitFor("logged in");
+            s.OpenMenu("Settings");
+            s.App.Tap("APP SETTINGS");
+            s.App.WaitFor("Report Menu  <switch 11: on>");
+            s.App.Tap("switch 11");
+            s.App.Type("#3", s.PrinterIp);
+            s.App.Type("cash amount before sales", "150");
+            s.App.Tap("Save");
+            s.App.WaitFor("Setting updated");
+            lock (s.Server.Store.Gate)
+                Assert.Contains(s.Server.Store.Settings, x => x.Name == "AppSettings" && x.Value.Contains(s.PrinterIp) && x.Value.Contains("150"));
+            s.Restart();
+            s.App.Tap("menu");
+            s.App.WaitFor("- Settings");
+            Assert.DoesNotContain("- Reports", s.App.Screen());
+            Assert.Equal((s.PrinterIp, 150m), s.App.Invoke(() => (App.ReceiptPrinterIpAddress, App.BeginningCash)));
+        }
+
+        // F4 and F5 open outside web pages: only the URL the code builds is checked.
+        [Fact]
+        public void F4_TableSetupOpensThePortalEditorForThisStore()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("1234");
+            s.App.WaitFor("logged in");
+            s.OpenMenu("Settings");
+            s.App.Tap("TABLES/STATIONS");
+            s.App.WaitFor("[web: ");
+            var url = WebUrl(s);
+            Assert.StartsWith($"https://127.0.0.1:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
+            var inner = Encoding.UTF8.GetString(Convert.FromBase64String(url.Substring(url.IndexOf('=') + 1)));
+            Assert.Contains($"apiUrl={s.Server.ApiUrl}&storeid=local", inner);
+            Assert.EndsWith("enableedit=true", inner);
+        }
+
+        [Fact]
+        public void F5_SmsCreditShowsTheBalanceAndOpensThePaymentPage()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("1234");
+            s.App.WaitFor("logged in");
+            s.OpenMenu("Settings");
+            s.App.Tap("Order SMS credit");
+            s.App.Answer("YES");
+            s.App.WaitFor("Your current SMS credit: 500");
+            s.App.Answer("order 500 sms $25.00");
+            s.App.WaitFor("[web: ");
+            Assert.StartsWith("https://mxmerchant.com/mxcustomer/d/MERCHANT_ID_PLACEHOLDER/v3?Amt=25.00&Memo=500%20text%20msg%20credit", WebUrl(s));
+        }
+
+        static void AddEspresso(Session s)
+        {
+            s.App.WaitFor("- Coffee");
+            s.App.Tap("Coffee");
+            s.App.WaitFor("Latte");
+            s.App.Tap("Espresso");
+            s.App.WaitFor("ESPRESSO SINGLE");
+            s.App.Tap("ESPRESSO SINGLE");
+            s.App.WaitFor("Latte");
+            s.App.Back();
+            s.App.WaitFor("[shopping_cart.png]  1");
+        }
+
+        static string WebUrl(Session s)
+        {
+            var screen = s.App.Screen();
+            var start = screen.IndexOf("[web: ") + 6;
+            return screen.Substring(start, screen.IndexOf(']', start) - start);
+        }
+
+        static T Current<T>() where T : Xamarin.Forms.Page
+        {
+            var detail = (Xamarin.Forms.NavigationPage)((Xamarin.Forms.MasterDetailPage)Xamarin.Forms.Application.Current.MainPage).Detail;
+            return (T)detail.CurrentPage;
+        }
+    }
+}

@@ -69,6 +69,8 @@ namespace AndroidHost
 		{
 			var driver = new AppDriver ();
 			var created = new ManualResetEventSlim ();
+			// The device's locale, a US store's: money, dates and numbers read and show as there.
+			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo ("en-US");
 			Android.Widget.Toast.Shown += driver.OnToast;
 			driver.main = new Thread (() => {
 				try {

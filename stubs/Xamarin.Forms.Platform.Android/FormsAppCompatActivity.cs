@@ -131,7 +131,7 @@ namespace Xamarin.Forms.Platform.Android
 					refreshAgain = false;
 					foreach (var root in new [] { application.MainPage }.Concat (application.NavigationProxy.ModalStack))
 						if (root != null)
-							foreach (var e in WithCells (root).ToList ())
+							foreach (var e in new Element [] { root }.Concat (root.Descendants ()).ToList ())
 								if (e is VisualElement v && !enabled.TryGetValue (v, out _)) {
 									enabled.Add (v, null);
 									v.FocusChangeRequested += OnFocusChangeRequested;
@@ -161,18 +161,6 @@ namespace Xamarin.Forms.Platform.Android
 				AddShown (flyout.Detail, list);
 			} else if (page is IPageContainer<Page> container) {
 				AddShown (container.CurrentPage, list);
-			}
-		}
-
-		// An element and its descendants, with the views of the list views' cells (not logical children).
-		static IEnumerable<Element> WithCells (Element root)
-		{
-			foreach (var e in new [] { root }.Concat (root.Descendants ())) {
-				yield return e;
-				if (e is ListView list)
-					foreach (var cell in list.TemplatedItems.OfType<ViewCell> ().Where (c => c.View != null))
-						foreach (var inner in WithCells (cell.View))
-							yield return inner;
 			}
 		}
 

@@ -26,7 +26,7 @@ namespace BrineRex.Tests
             Assert.Contains("Total due: ", Printed(s));
             s.App.Tap("Split Payment");
             s.App.Answer("Split 2");
-            s.App.WaitFor("Each payment will be : ¤4.22");
+            s.App.WaitFor("Each payment will be : $4.22");
             s.App.Answer("OK");
             s.App.Tap("Edit");
             s.App.WaitFor("[shopping_cart.png]  2");
@@ -48,10 +48,10 @@ namespace BrineRex.Tests
             s.App.Tap("CREDIT/DEBIT");
             s.App.WaitFor("MAKE PAYMENT");
             s.App.Type("#1", "2.00");
-            s.App.Tap("15.00 %");
-            s.App.WaitFor("¤0.30");
+            s.App.Tap("15.00%");
+            s.App.WaitFor("$0.30");
             s.App.Tap("MAKE PAYMENT");
-            s.App.WaitFor("BALANCE DUE: ¤2.90");
+            s.App.WaitFor("BALANCE DUE: $2.90");
             s.App.Answer("Done");
             var order = s.Server.Store.Orders.Single();
             Assert.Equal(2.90m, order.BalanceDue);
@@ -123,16 +123,16 @@ namespace BrineRex.Tests
             s.App.Answer("OK");
             s.App.Type("#3", "BRX;HALF;pct;50");
             s.App.Enter("#3");
-            s.App.WaitFor("BALANCE :   ¤2.45");
+            s.App.WaitFor("BALANCE :   $2.45");
             s.App.Type("#1", "1000");
             s.App.Tap("CASH");
-            s.App.WaitFor("CHANGE AMOUNT: ¤7.55");
+            s.App.WaitFor("CHANGE AMOUNT: $7.55");
             s.App.Answer("YES");
             s.App.WaitFor("- Coffee");
             var pays = s.Server.Store.Orders.Single().Payments;
             Assert.Equal(new[] { ("Coupon", 2.45m, "HALF"), ("Cash", 2.45m, null) }, pays.Select(p => (p.PaymentMethod, p.Amount, p.Ref)));
             Assert.Equal((10m, 7.55m), (pays[1].Tender, pays[1].Change));
-            s.App.WaitFor(() => Printed(s).Contains("Change: ¤7.55"));
+            s.App.WaitFor(() => Printed(s).Contains("Change: $7.55"));
             Assert.Contains("[DRAWER]", Printed(s));
         }
 
@@ -145,11 +145,11 @@ namespace BrineRex.Tests
             s.App.Tap("GIFT CARD");
             s.App.Type("#2", "6000000000000009");               // no such card: balance 0
             s.App.Enter("#2");
-            s.App.WaitFor("Insufficent fund. Only ¤0.00 is available on card");
+            s.App.WaitFor("Insufficent fund. Only $0.00 is available on card");
             s.App.Answer("OK");
             s.App.Type("#2", "6000000000000001");
             s.App.Enter("#2");
-            s.App.WaitFor("Your current amount on card is ¤50.00");
+            s.App.WaitFor("Your current amount on card is $50.00");
             s.App.Answer("Agree");
             s.App.WaitFor("Customer copy");
             var p = s.Server.Store.Orders.Single().Payments.Single();
@@ -184,7 +184,7 @@ namespace BrineRex.Tests
             s.App.Type("#1", "John");
             s.App.Type("#3", "5000");
             s.App.Tap("PROCESS NOW");
-            s.App.WaitFor("PreAuth ¤50.00 for ticket");
+            s.App.WaitFor("PreAuth $50.00 for ticket");
             s.App.Answer("Done");
             s.App.Tap("Pending Tickets");
             s.App.WaitFor("#1001");
@@ -243,7 +243,7 @@ namespace BrineRex.Tests
             s.App.Type("#2", "1");
             s.App.Type("#3", ticket);
             s.App.Tap("MAKE ADJUST");
-            s.App.WaitFor("Approved: ¤12.00");
+            s.App.WaitFor("Approved: $12.00");
             Assert.Empty(s.Server.Store.Orders);
         }
 

@@ -45,7 +45,7 @@ namespace BrineRex.Tests
             Open(s, "PAYMENTS");
             s.App.Tap("GO");
             s.App.WaitFor("- Cash | ");
-            s.App.WaitFor("- BankCard | ¤10.89");
+            s.App.WaitFor("- BankCard | $10.89");
             s.App.Tap("BankCard");
             s.App.WaitFor("(" + card.Payments[0].PaymentId + ")");
             s.App.Tap("Print");
@@ -107,7 +107,7 @@ namespace BrineRex.Tests
             s.App.Pick("Sort by", "First name");
             s.App.WaitFor("3 customers in page 0 of 1");
             s.App.Tap("Maria Lopez");
-            s.App.WaitFor("| Croissant | ¤3.00");
+            s.App.WaitFor("| Croissant | $3.00");
             s.App.Back();
             s.App.Tap("Send SMS");
             s.App.Type("#1", "Happy hour at five");
@@ -129,10 +129,10 @@ namespace BrineRex.Tests
             s.App.WaitFor("SERVER/TECH REPORTS ==");
             s.App.Pick("Select Server/Tech", "All Providers");
             s.App.Tap("GO");
-            s.App.WaitFor("Sales:  ¤20.00");
+            s.App.WaitFor("Sales:  $20.00");
             s.App.Pick("Select Server/Tech", "Anna");
             s.App.Tap("GO");
-            s.App.WaitFor("| Croissant | ¤20.00");
+            s.App.WaitFor("| Croissant | $20.00");
             s.App.Tap("Print Full");
             WaitPrinted(s, "ANNA'S REPORT");
             var shift = start.ToString("MM/dd/yyyy hh:mm tt");
@@ -176,7 +176,7 @@ namespace BrineRex.Tests
             s.App.Type("#1", "boss");
             s.App.Type("#2", "brine.example");
             s.App.Tap("SEND");
-            s.App.WaitFor(() => Kept(s, s.Server.Store.Emails, m => m.EmailAddress == "boss@brine.example" && m.Body.Contains("¤8.00")));
+            s.App.WaitFor(() => Kept(s, s.Server.Store.Emails, m => m.EmailAddress == "boss@brine.example" && m.Body.Contains("$8.00")));
         }
 
         [Fact]
@@ -186,8 +186,8 @@ namespace BrineRex.Tests
             Open(s, "GIFT CARDS");
             s.App.WaitFor("- 6000000000000001 | ");
             s.App.Type("#1", "6000000000000001");
-            s.App.WaitFor("GIFT CARD: #6000000000000001 | ¤50.00");
-            s.App.WaitFor("| Reload | ¤50.00");
+            s.App.WaitFor("GIFT CARD: #6000000000000001 | $50.00");
+            s.App.WaitFor("| Reload | $50.00");
         }
 
         [Fact]
@@ -215,7 +215,7 @@ namespace BrineRex.Tests
             Open(s, "CASH DRAWER");
             s.App.WaitFor("Cash balance:");
             WaitPrinted(s, "[DRAWER]");
-            Assert.Contains("Beginning Cash: ¤100.00 \nCash received: ¤10.89\nCash back: ¤20.00\nCash balance: ¤90.89", s.App.Screen());
+            Assert.Contains("Beginning Cash: $100.00 \nCash received: $10.89\nCash back: $20.00\nCash balance: $90.89", s.App.Screen());
         }
 
         [Theory]

@@ -17,9 +17,6 @@ namespace BrineRex.Tests
         /// <summary>A1 then A3: linked to the store, signed in as the owner on the sales page.</summary>
         public static void LinkAndSignIn(Session s, Action<PrinozoDatabase> stored = null)
         {
-            // App's statics outlive a start in this process (a device starts a new one): a user an earlier
-            // test signed in would still be signed in.
-            typeof(App).GetProperty(nameof(App.TerminalAuthenticated)).SetValue(null, false);
             s.Link();
             if (stored != null)
             {

@@ -40,10 +40,10 @@ namespace BrineRex.Tests
             s.App.WaitFor("TICKET");
 
             var screen = s.App.Screen();
-            Assert.Contains("LATTE LARGE   * Oat milk  + ¤0.60", screen);
+            Assert.Contains("LATTE LARGE   * Oat milk  + $0.60", screen);
             Assert.Contains("Croissant", screen);
-            Assert.Contains("SubTotal:   ¤8.10", screen);
-            Assert.Contains("Total: ¤8.82", screen);
+            Assert.Contains("SubTotal:   $8.10", screen);
+            Assert.Contains("Total: $8.82", screen);
         }
 
         [Fact]
@@ -94,7 +94,7 @@ namespace BrineRex.Tests
             s.App.Tap("SUBMIT");
             s.App.WaitFor("Unable to submit to database server::\"Error: order #1001 was cancelled\"");
             s.App.Answer("DONE");
-            s.App.WaitFor("Quantity:   0");
+            s.App.WaitFor("[shopping_cart.png]  0");           // the ticket is dropped
         }
 
         [Fact]
@@ -113,9 +113,9 @@ namespace BrineRex.Tests
             s.App.Tap("switch 3");
             s.App.Tap("DONE");
             OpenTicket(s);
-            s.App.WaitFor("Club Sandwich   . Seat: S2   * Extra cheese  + ¤1.00");
+            s.App.WaitFor("Club Sandwich   . Seat: S2   * Extra cheese  + $1.00");
             Line(s, "Club Sandwich", "ON HOLD");
-            s.App.WaitFor("¤1.00🕒");
+            s.App.WaitFor("$1.00🕒");
             Line(s, "Club Sandwich", "RELEASE HOLD");
             s.App.WaitFor(() => !s.App.Screen().Contains("🕒"));
             Line(s, "ESPRESSO DOUBLE", "CLONE");
@@ -124,11 +124,11 @@ namespace BrineRex.Tests
             s.App.WaitFor("Quantity:   2");
             s.App.Type("#3", "2");                              // the sandwich: quantity 2
             s.App.Enter("#3");
-            s.App.WaitFor("SubTotal:   ¤21.15");                // 2 x 8.95 + 3.25
+            s.App.WaitFor("SubTotal:   $21.15");                // 2 x 8.95 + 3.25
             s.App.Type("#7", "10");                             // ticket discount 10 %
             s.App.Enter("#7");
-            s.App.WaitFor("SubTotal:   ¤19.05");
-            s.App.WaitFor(() => s.Server.Store.Logs.Any(l => l.Notes.Contains("Club Sandwich change price from ¤8.95 to ¤8.06")));
+            s.App.WaitFor("SubTotal:   $19.05");
+            s.App.WaitFor(() => s.Server.Store.Logs.Any(l => l.Notes.Contains("Club Sandwich change price from $8.95 to $8.06")));
         }
 
         [Fact]
@@ -144,7 +144,7 @@ namespace BrineRex.Tests
             s.SignIn("2222");                                   // a manager approves
             s.App.WaitFor("( CHECK-OUT )");
             s.App.Enter("#5");
-            s.App.WaitFor("SubTotal:   ¤3.38");
+            s.App.WaitFor("SubTotal:   $3.38");
             s.App.Back();
             s.App.WaitFor("login user: CASHIER");
         }
@@ -298,12 +298,12 @@ namespace BrineRex.Tests
                 s.App.WaitFor("MAKE PAYMENT");
                 s.App.Type("#1", amount);
                 s.App.Tap("MAKE PAYMENT");
-                s.App.WaitFor("[#1 : ¤0.00]");                  // approved on the terminal
+                s.App.WaitFor("[#1 : $0.00]");                  // approved on the terminal
             }
             s.App.Tap("View Trans");
-            s.App.WaitFor("Approved Amount: ¤7.00");
+            s.App.WaitFor("Approved Amount: $7.00");
             s.App.Answer("Previous");
-            s.App.WaitFor("Approved Amount: ¤5.00");
+            s.App.WaitFor("Approved Amount: $5.00");
         }
 
         [Fact]
@@ -362,10 +362,10 @@ namespace BrineRex.Tests
             s.App.Tap("CHECK-OUT");
             s.App.WaitFor("* Select Payment Method");
             s.App.Tap("CASH/COUPON");
-            s.App.WaitFor("BALANCE :   ¤4.08");
+            s.App.WaitFor("BALANCE :   $4.08");
             s.App.Type("#1", "100");                            // $1.00 typed in cents
             s.App.Tap("CASH");
-            s.App.WaitFor("BALANCE :   ¤3.08");
+            s.App.WaitFor("BALANCE :   $3.08");
             Assert.Empty(s.Server.Store.Orders);                // kept on the device until paid
             s.App.Type("#1", "308");
             s.App.Tap("CASH");

@@ -100,7 +100,7 @@ namespace BrineRex.Tests
             s.App.WaitFor(() => s.App.Toasts.Contains("MANAGER logged in."));
             s.App.Type("#5", "10");
             s.App.Enter("#5");
-            s.App.WaitFor(() => !s.App.Screen().Contains("Total: ¤2.72"));
+            s.App.WaitFor(() => !s.App.Screen().Contains("Total: $2.72"));
             Assert.Equal("cashier", s.App.Invoke(() => App.TerminalUser.UserName));
             Assert.Contains("SUPERVISOR's permission required", s.App.Toasts);
         }

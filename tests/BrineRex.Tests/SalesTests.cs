@@ -342,6 +342,30 @@ namespace BrineRex.Tests
         }
 
         [Fact]
+        public void B11_SchedulerPageUrlAndAuthCallback()
+        {
+            using var s = new Session();
+            Ready(s, null);
+            s.OpenMenu("Settings");
+            s.App.Tap("APP SETTINGS");
+            s.App.WaitFor("Business Type");
+            s.App.Pick("#2", "NativeSalon");
+            s.App.Tap("Save");
+            s.App.WaitFor("Setting updated");
+            s.App.Answer("OK");
+            // A tablet: the sales page offers Scheduler on screens wider than 720.
+            s.App.Invoke(() => App.ScreenWidth = 1280);
+            s.OpenMenu("Sales");
+            s.App.Tap("Scheduler");
+            s.App.WaitFor("[web: ");
+            var url = s.App.Screen().Split("[web: ")[1].Split(']')[0];
+            Assert.StartsWith($"https://127.0.0.1:{s.Server.Port}/api/portal/embeddedview.htm?originalUrl=", url);
+            var route = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(url.Split("originalUrl=")[1]));
+            Assert.StartsWith($"/boltOn/prinozoCalendar/calendar?apiUrl={s.Server.ApiUrl}&storeid=local&deviceId=", route);
+            Assert.Contains("setAuth", Portal(s, "prinozo://getauth/calendar"));
+        }
+
+        [Fact]
         public void B12_StandAloneQuickServiceSaleIsPostedWhenPaid()
         {
             using var s = new Session();
@@ -472,7 +496,7 @@ namespace BrineRex.Tests
 
         /// <summary>The embedded portal page navigates to url (its way of calling back into the app), or has
         /// navigated there; returns the JavaScript the app sent back to the page.</summary>
-        static string Portal(Session s, string url, bool navigated = false) => s.App.Invoke(() =>
+        internal static string Portal(Session s, string url, bool navigated = false) => s.App.Invoke(() =>
         {
             Page page = Application.Current.MainPage;
             while (page is MasterDetailPage || page is NavigationPage)

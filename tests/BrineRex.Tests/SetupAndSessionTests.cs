@@ -204,7 +204,7 @@ namespace BrineRex.Tests
             Assert.Equal((s.PrinterIp, 150m), s.App.Invoke(() => (App.ReceiptPrinterIpAddress, App.BeginningCash)));
         }
 
-        // F4 and F5 open outside web pages: only the URL the code builds is checked.
+        // F4 and F5 open outside web pages: the URL the code builds and the page's callbacks are checked.
         [Fact]
         public void F4_TableSetupOpensThePortalEditorForThisStore()
         {
@@ -220,6 +220,11 @@ namespace BrineRex.Tests
             var inner = Encoding.UTF8.GetString(Convert.FromBase64String(url.Substring(url.IndexOf('=') + 1)));
             Assert.Contains($"apiUrl={s.Server.ApiUrl}&storeid=local", inner);
             Assert.EndsWith("enableedit=true", inner);
+            // The page calls back by navigating: the token goes only to the portal's own host; a table set closes it.
+            Assert.Contains("setAuth", SalesTests.Portal(s, url, navigated: true) + SalesTests.Portal(s, "app://getauth"));
+            SalesTests.Portal(s, "app://settable/3/T3");
+            s.App.WaitFor("TABLES/STATIONS");
+            Assert.Equal((3L, "T3"), s.App.Invoke(() => (App.TableId, App.TableName)));
         }
 
         [Fact]

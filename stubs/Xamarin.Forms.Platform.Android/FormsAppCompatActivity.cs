@@ -131,11 +131,13 @@ namespace Xamarin.Forms.Platform.Android
 					refreshAgain = false;
 					foreach (var root in new [] { application.MainPage }.Concat (application.NavigationProxy.ModalStack))
 						if (root != null)
-							foreach (var e in new Element [] { root }.Concat (root.Descendants ()).ToList ())
+							foreach (var e in WithCells (root).ToList ())
 								if (e is VisualElement v && !enabled.TryGetValue (v, out _)) {
 									enabled.Add (v, null);
 									v.FocusChangeRequested += OnFocusChangeRequested;
 									v.IsPlatformEnabled = true;
+									if (v is ListView list)
+										list.TemplatedItems.CollectionChanged += (s, a) => PostRefresh ();
 								}
 					var now = new List<Page> ();
 					AddShown (TopPage, now);
@@ -161,6 +163,19 @@ namespace Xamarin.Forms.Platform.Android
 				AddShown (flyout.Detail, list);
 			} else if (page is IPageContainer<Page> container) {
 				AddShown (container.CurrentPage, list);
+			}
+		}
+
+		// An element and its descendants, with the views of the cells a list view keeps (a recycling
+		// list makes new cells each time they are asked for, so they are left out).
+		static IEnumerable<Element> WithCells (Element root)
+		{
+			foreach (var e in new [] { root }.Concat (root.Descendants ())) {
+				yield return e;
+				if (e is ListView list && list.CachingStrategy == ListViewCachingStrategy.RetainElement)
+					foreach (var cell in list.TemplatedItems.OfType<ViewCell> ().Where (c => c.View != null))
+						foreach (var inner in WithCells (cell.View))
+							yield return inner;
 			}
 		}
 

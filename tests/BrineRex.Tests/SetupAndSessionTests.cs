@@ -105,6 +105,28 @@ namespace BrineRex.Tests
             Assert.Contains("SUPERVISOR's permission required", s.App.Toasts);
         }
 
+        // The line's price entry: a cashier is sent to sign in a supervisor, whose "10%" takes 10 % off the
+        // line price; then the cashier is back.
+        [Fact]
+        public void A5_PriceEditAsksForASupervisor()
+        {
+            using var s = new Session();
+            s.Link();
+            s.SignIn("1111");
+            s.App.WaitFor("login user: CASHIER");
+            AddEspresso(s);
+            s.App.Tap("shopping_cart.png");
+            s.App.WaitFor("[#4 : $2.50] | ESPRESSO SINGLE");
+            s.App.Type("#4", "10%");
+            s.SignIn("2222");
+            s.App.WaitFor(() => s.App.Toasts.Contains("MANAGER logged in."));
+            s.App.Type("#4", "10%");
+            s.App.Enter("#4");
+            s.App.WaitFor("SubTotal:   $2.25");
+            Assert.Equal("cashier", s.App.Invoke(() => App.TerminalUser.UserName));
+            Assert.Contains("SUPERVISOR's permission required", s.App.Toasts);
+        }
+
         // The version check goes to a fixed host: here it only reaches the session's local proxy, fails, and
         // the page stays without an update offer.
         [Fact]

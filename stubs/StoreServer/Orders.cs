@@ -23,8 +23,9 @@ namespace BrineRex.Stubs.Server
                         var o = s.ByNumber(number);
                         return o == null ? Reply.Text($"Order #{number} not found", 404) : Reply.Json(o);
                     }
-                    // Pending tickets: everything not paid and not cancelled, or only the ones this user opened.
-                    return Reply.Json(s.Orders.Where(o => !o.Paid && !o.Cancelled && (user == null || Reply.Is(o.CreatedBy, user))).ToList());
+                    // Pending tickets: everything not paid (or a paid web order not yet delivered) and not cancelled, or only the
+                    // ones this user opened.
+                    return Reply.Json(s.Orders.Where(o => (!o.Paid || o.IsMobile && o.Status != "DELIVERED") && !o.Cancelled && (user == null || Reply.Is(o.CreatedBy, user))).ToList());
                 }
             });
 

@@ -242,7 +242,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B6_PrintPickupAndSwitchWaiter()
+        public void B6_PrintPickupDeliveredAndSwitchWaiter()
         {
             using var s = new Session();
             Ready(s, null);
@@ -263,6 +263,16 @@ namespace BrineRex.Tests
             s.App.WaitFor(() => Printed(s).Contains("Club Sandwich") && s.Printer.JobCount == 2);
             Ticket(s, "#1001", "READY FOR PICKUP");
             s.App.WaitFor(() => web.Status == "RFP");
+            lock (s.Server.Store.Gate)
+            {
+                // Paid online: only print, pickup and delivered are offered.
+                s.Server.Store.AddPayment(web, new BrineRex.Stubs.Server.Payment { PaymentMethod = "BankCard", Amount = web.GrandTotal });
+                s.Server.Store.Recalc(web);
+            }
+            s.App.Back();
+            s.App.Tap("Pending Tickets");
+            Ticket(s, "#1001", "DELIVERED");
+            s.App.WaitFor(() => web.Status == "DELIVERED");
             Ticket(s, "#1002", "SWITCH WAITER");
             s.App.WaitFor("SWITCH WAITER");
             s.App.Answer("manager");

@@ -88,13 +88,7 @@ namespace BrineRex.Tests
         [Fact]
         public void A5_DiscountEditAsksForASupervisorThenHandsBack()
         {
-            using var s = new Session();
-            s.Link();
-            s.SignIn("1111");
-            s.App.WaitFor("login user: CASHIER");
-            AddEspresso(s);
-            s.App.Tap("shopping_cart.png");
-            s.App.WaitFor("ESPRESSO SINGLE");
+            using var s = CashierTicket();
             s.App.Type("#5", "10");
             s.SignIn("2222");
             s.App.WaitFor(() => s.App.Toasts.Contains("MANAGER logged in."));
@@ -110,12 +104,7 @@ namespace BrineRex.Tests
         [Fact]
         public void A5_PriceEditAsksForASupervisor()
         {
-            using var s = new Session();
-            s.Link();
-            s.SignIn("1111");
-            s.App.WaitFor("login user: CASHIER");
-            AddEspresso(s);
-            s.App.Tap("shopping_cart.png");
+            using var s = CashierTicket();
             s.App.WaitFor("[#4 : $2.50] | ESPRESSO SINGLE");
             s.App.Type("#4", "10%");
             s.SignIn("2222");
@@ -276,6 +265,27 @@ namespace BrineRex.Tests
             s.App.WaitFor("Latte");
             s.App.Back();
             s.App.WaitFor("[shopping_cart.png]  1");
+        }
+
+        /// <summary>A cashier signed in with an espresso on the ticket, the ticket shown.</summary>
+        static Session CashierTicket()
+        {
+            var s = new Session();
+            try
+            {
+                s.Link();
+                s.SignIn("1111");
+                s.App.WaitFor("login user: CASHIER");
+                AddEspresso(s);
+                s.App.Tap("shopping_cart.png");
+                s.App.WaitFor("ESPRESSO SINGLE");
+                return s;
+            }
+            catch
+            {
+                s.Dispose();
+                throw;
+            }
         }
 
         static string WebUrl(Session s)

@@ -4,6 +4,7 @@
 // drawing: sizes are Android's sp sizes and a rough text measure.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -145,14 +146,27 @@ namespace Xamarin.Forms
 			}
 		}
 
-		// A phone screen: 1080 x 1920 px at 2.625 px per unit.
+		// A phone screen by default: 1080 x 1920 px at 2.625 px per unit. DEVICE_SCREEN=WIDTHxHEIGHT@DENSITY
+		// (e.g. 1920x1200@1.5, a POS tablet 1280 units wide) starts the device with another screen.
 		class ScreenInfo : DeviceInfo
 		{
-			public override Size PixelScreenSize => new Size (1080, 1920);
+			readonly Size pixels = new Size (1080, 1920);
+			readonly double density = 2.625;
+
+			public ScreenInfo ()
+			{
+				var screen = Environment.GetEnvironmentVariable ("DEVICE_SCREEN")?.Split ('x', '@');
+				if (screen?.Length == 3) {
+					pixels = new Size (double.Parse (screen [0], CultureInfo.InvariantCulture), double.Parse (screen [1], CultureInfo.InvariantCulture));
+					density = double.Parse (screen [2], CultureInfo.InvariantCulture);
+				}
+			}
+
+			public override Size PixelScreenSize => pixels;
 
 			public override Size ScaledScreenSize => new Size (PixelScreenSize.Width / ScalingFactor, PixelScreenSize.Height / ScalingFactor);
 
-			public override double ScalingFactor => 2.625;
+			public override double ScalingFactor => density;
 		}
 
 		// The keys of Device.Styles, with Android's text sizes.

@@ -354,7 +354,8 @@ namespace BrineRex.Tests
         [Fact]
         public void B11_SchedulerPageUrlAndAuthCallback()
         {
-            using var s = new Session();
+            // A tablet: the sales page offers Scheduler on screens wider than 720.
+            using var s = new Session(Session.Tablet);
             Ready(s, null);
             s.OpenMenu("Settings");
             s.App.Tap("APP SETTINGS");
@@ -363,8 +364,6 @@ namespace BrineRex.Tests
             s.App.Tap("Save");
             s.App.WaitFor("Setting updated");
             s.App.Answer("OK");
-            // A tablet: the sales page offers Scheduler on screens wider than 720.
-            s.App.Invoke(() => App.ScreenWidth = 1280);
             s.OpenMenu("Sales");
             s.App.Tap("Scheduler");
             s.App.WaitFor("[web: ");

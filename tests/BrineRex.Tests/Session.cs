@@ -73,9 +73,13 @@ namespace BrineRex.Tests
         /// <summary>The https requests this session's app tried to send out (CONNECT host:port lines).</summary>
         public string[] OutsideCalls { get { lock (Outside) return Outside.Skip(outsideMark).ToArray(); } }
 
-        public Session()
+        /// <summary>A POS tablet's screen (1280 units wide), for DEVICE_SCREEN; the device is a phone by default.</summary>
+        public const string Tablet = "1920x1200@1.5";
+
+        public Session(string screen = null)
         {
             outsideMark = Outside.Count;
+            Environment.SetEnvironmentVariable("DEVICE_SCREEN", screen);
             Home = Directory.CreateTempSubdirectory("brinerex-").FullName;
             // SqliteService and FileOperation keep the app's files under SpecialFolder.ApplicationData.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Home);

@@ -55,10 +55,9 @@ namespace BrineRex.Tests
         [Fact]
         public void G4_ViewTechShowsWhoIsWorking()
         {
-            using var s = Start("POS", "NativeSalon");
-            Working(s, 2);
             // A tablet: the sales page shows View-Tech on screens wider than 720.
-            s.App.Invoke(() => App.ScreenWidth = 1280);
+            using var s = Start("POS", "NativeSalon", screen: Session.Tablet);
+            Working(s, 2);
             Go(s, "menu", "Sales", "View-Tech");
             s.App.WaitFor("Ben");
             Assert.DoesNotContain("Anna", s.App.Screen());
@@ -137,7 +136,7 @@ namespace BrineRex.Tests
         [Fact]
         public void H4_MarketingSmsGoesToCouponCustomersAndToThePhoneApp()
         {
-            using var s = Start("POS", null, null, "switch 15", "switch 16");   // cloud SMS, phone SMS
+            using var s = Start("POS", null, null, null, "switch 15", "switch 16");   // cloud SMS, phone SMS
             int composed = Xamarin.Essentials.Sms.Composed.Count;
             s.OpenMenu("Reports");
             Go(s, "CUSTOMERS");
@@ -159,7 +158,7 @@ namespace BrineRex.Tests
         [Fact]
         public void H5_CashPaymentSendsSmsReceipt()
         {
-            using var s = Start("POS", null, null, "switch 15");   // cloud SMS
+            using var s = Start("POS", null, null, null, "switch 15");   // cloud SMS
             PayCash(s, "2175550123", "500", "Food", "Croissant");
             s.App.WaitFor(() => { lock (s.Server.Store.Gate) return s.Server.Store.SmsSent.Any(x => x.ToPhone == "2175550123" && x.OrderNumber == "1001"); });
         }
@@ -240,9 +239,9 @@ namespace BrineRex.Tests
 
         /// <summary>Links and signs in, points the terminal at the PAX stand-in with tickets on the receipt printer
         /// (plus the given terminal switches), sets the app function (F3), restarts and signs in again.</summary>
-        static Session Start(string appFunction = "POS", string businessType = null, Action<AppDriver> appPage = null, params string[] terminalSwitches)
+        static Session Start(string appFunction = "POS", string businessType = null, Action<AppDriver> appPage = null, string screen = null, params string[] terminalSwitches)
         {
-            var s = new Session();
+            var s = new Session(screen);
             s.Link();
             s.SignIn();
             Go(s, "menu", "Settings", "TERMINAL/RECEIPTS");

@@ -14,12 +14,21 @@ namespace BrineRex.Tests
         public void A1_FirstRunSetupLinksTheStoreAndTheMenuShowsAfterRestart()
         {
             using var s = new Session();
+            // A server address where nothing listens first: the page's message; the right text then links.
+            s.App.WaitFor("SETTINGS");
+            s.App.Type("Business Name", "Brine Bistro");
+            s.App.Type("Scan QR code here", DeadSetupCode);
+            s.App.Enter("Scan QR code here");
+            s.App.WaitFor(() => s.App.Toasts.Contains(Refused));
             s.Link("Brine Bistro");
             s.App.Tap("menu");
             s.App.WaitFor("Brine Bistro");
             Assert.Contains("- Sales", s.App.Screen());
             Assert.Contains("- Settings", s.App.Screen());
         }
+
+        const string Refused = "Incorrect settings or unable to contact cloud servers. Please try again";
+        const string DeadSetupCode = "127.0.0.1:1;local;storeuser;storepass";
 
         // The plain fields reach the stand-in (server 127.0.0.1:PORT, store local) but carry the page's default
         // login, which the store refuses: the page's own message, nothing stored. An empty field keeps Save off.
@@ -33,7 +42,11 @@ namespace BrineRex.Tests
             Assert.Contains("(Save) (disabled)", s.App.Screen());
             s.App.Type("Business Name", "Brine Bistro");
             s.App.Tap("Save");
-            s.App.WaitFor(() => s.App.Toasts.Contains("Incorrect settings or unable to contact cloud servers. Please try again"));
+            s.App.WaitFor(() => s.App.Toasts.Contains(Refused));
+            // The store's login at an address where nothing listens is refused too, and stores nothing.
+            s.App.Type("Scan QR code here", DeadSetupCode);
+            s.App.Enter("Scan QR code here");
+            s.App.WaitFor(() => s.App.Toasts.Count(t => t == Refused) == 2);
             s.Restart();
             s.App.WaitFor("Business Name");
         }

@@ -25,7 +25,8 @@ namespace BrineRex.Helpers
 
             try
             {
-                if (App.httpClient == null)
+                // A client's BaseAddress can't change after its first request: a changed ServerURL gets a new client.
+                if (App.httpClient == null || (App.httpClient.BaseAddress != null && App.httpClient.BaseAddress.OriginalString != App.ServerURL))
                 {
                     App.httpClient = new HttpClient();
                 }

@@ -43,7 +43,7 @@ namespace BrineRex.Tests
         public void C1_CardPaymentTipPartialThenFullOnPax()
         {
             using var s = new Session();
-            Start(s, "Pax_A_Series_EX", t => { t.Tap("switch 3"); t.Tap("switch 4"); t.Type("#1", "15"); t.Tap("switch 12"); t.Tap("switch 15"); });
+            Start(s, "Pax_A_Series_EX", t => { t.Tap("switch 3"); t.Tap("switch 4"); t.Type("#1", "15"); t.Tap("switch 5"); t.Tap("switch 12"); t.Tap("switch 15"); });
             Checkout(s, "2175550456", "LATTE LARGE");
             s.App.Tap("CREDIT/DEBIT");
             s.App.WaitFor("MAKE PAYMENT");
@@ -57,12 +57,14 @@ namespace BrineRex.Tests
             Assert.Equal(2.90m, order.BalanceDue);
             var first = order.Payments.Single();
             Assert.Equal(("BankCard", 2.30m, 0.30m, "1111"), (first.PaymentMethod, first.Amount, first.Gratuity, first.AcctNo));
+            s.App.Type("#3", "2000");                           // $20.00 cash back on the debit sale of the rest
             s.App.Tap("MAKE PAYMENT");
             s.App.WaitFor("Customer copy");
             s.App.Answer("YES");
             s.App.WaitFor("ADJUST TIPS");
             Assert.True(order.Paid);
-            Assert.Equal(2, s.Pax.Requests.Count(f => f[0] == "T00"));
+            Assert.Equal((20m, 0m), (order.Payments.Last().Cashback, order.BalanceDue));
+            Assert.Equal(new[] { "T00", "T02" }, s.Pax.Requests.Select(f => f[0]).Where(c => c == "T00" || c == "T02"));
             Assert.NotEmpty(s.Pax.Printouts);
             Assert.Single(s.Server.Store.SmsSent);
             Assert.Empty(s.OutsideCalls);

@@ -199,6 +199,7 @@ namespace BrineRex.Payment
                     };
                     responseObject.AmountInfo.ApproveAmount = transactionResponse2.AmountInfo.ApproveAmount;
                     responseObject.AmountInfo.TipAmount = transactionResponse2.AmountInfo.TipAmount;
+                    responseObject.AmountInfo.CashbackAmount = transactionResponse2.AmountInfo.CashbackAmount;
                     responseObject.HostInfo.AuthCode = transactionResponse2.HostInfo.AuthCode;
                     responseObject.HostInfo.HostRefNo = transactionResponse2.HostInfo.HostRefNo;
                     responseObject.AccountInfo.AccountNo = transactionResponse2.AccountInfo.AccountNo;

@@ -198,6 +198,8 @@ namespace BrineRex.Tests
             var store = s.Server.Store;
             lock (store.Gate)
                 Assert.Equal(25m, (centralized ? store.CentralGiftCards : store.GiftCards)["600000000000777"].CurrentBalance);
+            if (!centralized)
+                WaitForPrint(s, "Amount: $25.00");   // the gift-card receipt
         }
 
         /// <summary>Sells what the taps pick (for the customer with that phone, if any) and pays it in cash.</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BrineRex.DtoModels
 {
@@ -17,7 +18,9 @@ namespace BrineRex.DtoModels
         public string CardNumber { get; set; }
         public DateTime? ActivationTime { get; set; }
         public DateTime? LastUseTime { get; set; }
-        public decimal CurrentBalance { get; set; }
+        // The server's balance when it sends one; else the sum of the transactions (a card built here with one Reload: the amount loaded).
+        public decimal CurrentBalance { get => currentBalance ?? Transactions?.Sum(t => t.Amount) ?? 0; set => currentBalance = value; }
+        decimal? currentBalance;
 
         public virtual ICollection<GiftCardTranDto> Transactions { get; set; }
     }

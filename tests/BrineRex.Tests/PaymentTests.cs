@@ -57,6 +57,7 @@ namespace BrineRex.Tests
             Assert.Equal(2.90m, order.BalanceDue);
             var first = order.Payments.Single();
             Assert.Equal(("BankCard", 2.30m, 0.30m, "1111"), (first.PaymentMethod, first.Amount, first.Gratuity, first.AcctNo));
+            s.App.WaitFor(() => Printed(s).Contains("Balance Due: $2.90"));     // the tip is not paid on the order
             s.App.Type("#3", "2000");                           // $20.00 cash back on the debit sale of the rest
             s.App.Tap("MAKE PAYMENT");
             s.App.WaitFor("Customer copy");

@@ -1311,11 +1311,12 @@ namespace BrineRex.Helpers
 						strList.Add($"Tax: {saleOrderDto.SaleTax:c}");
 					strList.Add($@"{PrinozoPrintCode.leftAlign}" + "\n");
 				}
-				// Remaining balance is the order's BalanceDue minus this authorization. For
-				// example, 100.00 due with 60.00 authorized shows "Balance Due: $40.00". The
+				// Remaining balance is the order's BalanceDue minus what this authorization pays on it
+				// (less its tip, cash back and surcharge). For example, 100.00 due with 60.00
+				// authorized and no tip shows "Balance Due: $40.00". The
 				// banner needs more than 0.01. A difference of exactly one cent, zero, or a
 				// negative value, as when the amount is overpaid, prints no banner.
-				var balanceDue = (saleOrderDto?.BalanceDue ?? 0) - response.TranResponse.Amount.Authorize;
+				var balanceDue = (saleOrderDto?.BalanceDue ?? 0) - (response.TranResponse.Amount.Authorize - response.TranResponse.Amount.Gratuity - response.TranResponse.Amount.CashBack - response.TranResponse.Amount.Surcharge);
 				if (balanceDue > 0.01M)
 				{
 					strList.Add($@"{PrinozoPrintCode.centerAlign}{PrinozoPrintCode.reverseModeOn}{PrinozoPrintCode.setCharSize4}Balance Due: {balanceDue:c}");
@@ -1435,7 +1436,7 @@ namespace BrineRex.Helpers
 					}
 					strList.Add($@"{PrinozoPrintCode.leftAlign}" + "\n");
 				}
-				var balanceDue = (saleOrderDto?.BalanceDue ?? 0) - response.TranResponse.Amount.Authorize;
+				var balanceDue = (saleOrderDto?.BalanceDue ?? 0) - (response.TranResponse.Amount.Authorize - response.TranResponse.Amount.Gratuity - response.TranResponse.Amount.CashBack - response.TranResponse.Amount.Surcharge);
 				if (balanceDue > 0.01M)
 				{
 					strList.Add($@"{PrinozoPrintCode.centerAlign}{PrinozoPrintCode.setCharSize4}* Balance Due: {balanceDue:c} *");

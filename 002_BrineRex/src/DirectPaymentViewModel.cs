@@ -306,8 +306,9 @@ namespace BrineRex
 
         private async Task ProcessTerminalPaymentAsync(bool usePaxSigPad, bool onScreenSig)
         {
-            // The submit flag is cleared before the terminal call and is not set back on failure
-            // in this class, so a second tap cannot start a second sale on the same screen.
+            // The submit flag is cleared before the terminal call, so a second tap cannot start a
+            // second sale while one runs; a finished payment sets it back (ProcessPaymentCompletion),
+            // a failure does not.
             if (IsSubmitButtonEnabled == true)
             {
                 IsBusy = true;
@@ -397,6 +398,7 @@ namespace BrineRex
             IsBusy = true;
             await PrintPaymentReceipt(req, response, signed);
             PaymentAmount = 0;
+            IsSubmitButtonEnabled = true;
             IsBusy = false;
         }
 

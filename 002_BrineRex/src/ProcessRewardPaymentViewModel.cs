@@ -100,6 +100,7 @@ namespace BrineRex
                     RedeemPointsText = string.Empty;
                     SaleOrderItems = new ObservableCollection<SaleOrderItemDto>(saleOrder.SaleOrderItems);
                     BalanceDueAmount = Math.Round(saleOrder.BalanceDue, 2);
+                    IsSubmitButtonEnabled = true;
                     ProcessPaymentCommand.ChangeCanExecute();
 
                     #region Rear Facing
@@ -303,8 +304,8 @@ namespace BrineRex
 
         /// <summary>
         /// Guarded by IsSubmitButtonEnabled so a second tap while a post is in flight does nothing.
-        /// The flag comes back on only when the reply does not echo the order number, so a
-        /// completed payment leaves the button disabled.
+        /// The flag comes back on when the reply does not echo the order number, and in
+        /// ResetPaymentScreen when a balance is left for another payment.
         /// </summary>
         internal async Task ProcessPayment(string paymentMethod)
         {

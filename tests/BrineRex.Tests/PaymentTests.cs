@@ -170,11 +170,14 @@ namespace BrineRex.Tests
             s.App.Type("#1", "100");
             s.App.Tap("REDEEM NOW");
             s.App.WaitFor(() => s.App.Toasts.Contains("Insufficient!. The customer currently has 80 points."));
-            s.App.Type("#1", "80");
+            s.App.Type("#1", "50");
+            s.App.Tap("REDEEM NOW");
+            s.App.WaitFor("BALANCE DUE: $  4.40");
+            s.App.Type("#1", "30");                             // a second redemption on the same page
             s.App.Tap("REDEEM NOW");
             s.App.WaitFor("BALANCE DUE: $  4.10");
-            var p = s.Server.Store.Orders.Single().Payments.Single();
-            Assert.Equal(("Reward", 0.80m), (p.PaymentMethod, p.Amount));
+            var p = s.Server.Store.Orders.Single().Payments;
+            Assert.Equal(new[] { ("Reward", 0.50m), ("Reward", 0.30m) }, p.Select(x => (x.PaymentMethod, x.Amount)));
         }
 
         [Fact]
@@ -237,7 +240,11 @@ namespace BrineRex.Tests
             s.App.Type("#1", "1000");
             s.App.Tap("MAKE PAYMENT");
             s.App.WaitFor(() => s.Pax.Printouts.Any(p => p.Contains("CREDIT SALE")));
-            var ticket = s.Pax.Requests.Single(f => f[0] == "T00")[5];
+            s.App.WaitFor("[#1 : $0.00]");
+            s.App.Type("#1", "1000");                           // a second sale on the same page
+            s.App.Tap("MAKE PAYMENT");
+            s.App.WaitFor(() => s.Pax.Printouts.Count(p => p.Contains("CREDIT SALE")) == 2);
+            var ticket = s.Pax.Requests.Last(f => f[0] == "T00")[5];
             s.App.Tap("Adjust Tip");
             s.App.Tap("View Trans");
             s.App.WaitFor("Ticket No: " + ticket);

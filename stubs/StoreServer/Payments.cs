@@ -57,7 +57,8 @@ namespace BrineRex.Stubs.Server
                 }
             });
 
-            // Void of a non-card payment: "text;count", the count saved after ';'.
+            // Void of a non-card payment: plain text (not a JSON string) "orderNumber;count", the count saved after ';':
+            // the caller splits the raw reply and tests the count for "0".
             app.MapPut("/api/payments", async (HttpRequest r) =>
             {
                 var body = await Reply.Body<Payment>(r);
@@ -65,7 +66,7 @@ namespace BrineRex.Stubs.Server
                 {
                     var (o, p) = s.FindPayment(body.PaymentId);
                     if (p == null)
-                        return Reply.Text($"Payment {body.PaymentId} not found;0");
+                        return Results.Text($"{body.InvoiceNo};0");
                     o.Payments.Remove(p);
                     p.CancelledBy = r.Query["cancelledBy"];
                     o.Voided.Add(p);
@@ -74,7 +75,7 @@ namespace BrineRex.Stubs.Server
                             c.RewardPoints += p.Amount * 100;
                     s.SpreadTips(o);
                     s.Recalc(o);
-                    return Reply.Text($"Payment #{p.PaymentId} voided by {p.CancelledBy};1");
+                    return Results.Text($"{o.OrderNumber};1");
                 }
             });
 

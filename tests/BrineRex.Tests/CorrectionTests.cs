@@ -121,6 +121,10 @@ namespace BrineRex.Tests
             s.App.Answer("Void Payment");
             s.App.WaitFor(() => s.App.Toasts.Contains("Payment cancelled"));
             Assert.Empty(s.Server.Store.ByNumber(paid.InvoiceNo).Payments);
+            s.App.Tap(paid.PaymentId.ToString());              // still listed: a second void is refused
+            s.App.Answer("Void Payment");
+            s.App.WaitFor(() => s.App.Toasts.Contains("Unable to void this payment"));
+            Assert.Single(s.App.Toasts, "Payment cancelled");
         }
 
         [Fact]

@@ -6,7 +6,7 @@ STORE=${STORE_PORT:-5080} PAX=${PAX_PORT:-10009} PRINTER=${PRINTER_IP:-127.0.0.1
 DATA=${XDG_CONFIG_HOME:-$HOME/.config}
 mkdir -p "$DATA"
 dotnet build BrineRex.sln -v q -nologo
-dotnet run --no-build --project stubs/StoreServer -- --port "$STORE" > "$DATA/storeserver.log" & S=$!
+dotnet run --no-build --project stubs/StoreServer -- --port "$STORE" --data "$DATA/store.json" > "$DATA/storeserver.log" & S=$!
 dotnet run --no-build --project stubs/Devices -- pax "$PAX" > "$DATA/pax.log" & P=$!
 dotnet run --no-build --project stubs/Devices -- printer 9100 "$DATA" "$PRINTER" > "$DATA/printer.log" & R=$!
 trap 'kill $S $P $R' EXIT INT TERM

@@ -39,6 +39,11 @@ namespace AndroidHost
 		public bool Running => !stopped;
 
 		/// <summary>
+		/// What crashed the app, if it crashed (null while it runs, and when it ended itself or was quit).
+		/// </summary>
+		public Exception Crash => crash;
+
+		/// <summary>
 		/// Raised on the main thread with the screen's text each time it changes.
 		/// </summary>
 		public event Action<string> ScreenChanged;
@@ -72,6 +77,7 @@ namespace AndroidHost
 			// The device's locale, a US store's: money, dates and numbers read and show as there.
 			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo ("en-US");
 			Android.Widget.Toast.Shown += driver.OnToast;
+			Xamarin.Essentials.Sms.ComposeRequested += driver.OnSms;
 			driver.main = new Thread (() => {
 				try {
 					driver.queue = MainQueue.Prepare ();
@@ -205,7 +211,7 @@ namespace AndroidHost
 		public void Pick (string picker, string item) => Act (screen => {
 			switch (Select (screen.Pickers, picker, "picker")) {
 			case Picker p:
-				int index = p.Items.ToList ().FindIndex (i => string.Equals (i, item, StringComparison.OrdinalIgnoreCase));
+				int index = p.Items.ToList ().FindIndex (i => string.Equals (i?.Trim (), item.Trim (), StringComparison.OrdinalIgnoreCase));
 				if (index < 0)
 					throw new ArgumentException ($"no \"{item}\" in picker {p.Title}: {string.Join (", ", p.Items)}");
 				p.SelectedIndex = index;
@@ -225,6 +231,22 @@ namespace AndroidHost
 		public void Answer (string button) => Act (screen => Answer (screen, button));
 
 		public void Back () => Act (screen => Activity.OnBackPressed ());
+
+		/// <summary>
+		/// The navigation bar's back arrow: pops the shown page off its navigation stack, as on a device also where
+		/// the page keeps the back button to itself (OnBackButtonPressed).
+		/// </summary>
+		public void Up () => Act (screen => {
+			Page page = Activity.TopPage;
+			NavigationPage bar = null;
+			while (page is FlyoutPage || page is NavigationPage) {
+				bar = page as NavigationPage ?? bar;
+				page = page is FlyoutPage flyout ? flyout.Detail : bar.CurrentPage;
+			}
+			if (bar == null || bar.StackDepth < 2 || !NavigationPage.GetHasBackButton (page))
+				throw new InvalidOperationException ("no back arrow on this page");
+			bar.PopAsync ();
+		});
 
 		/// <summary>
 		/// Runs one typed command (see Program.cs); returns what to print, if anything.
@@ -248,6 +270,7 @@ namespace AndroidHost
 			case "tap": Tap (rest); return null;
 			case "answer": Answer (rest); return null;
 			case "back": Back (); return null;
+			case "up": Up (); return null;
 			case "show": return Screen ();
 			case "wait": WaitFor (rest); return null;
 			case "enter": Enter (rest); return null;
@@ -267,13 +290,14 @@ namespace AndroidHost
 			case "":
 				return null;
 			default:
-				throw new ArgumentException ("commands: tap <text> | type <entry> <text> | enter <entry> | pick <picker> <item> | answer <button> | back | show | wait <text> | quit");
+				throw new ArgumentException ("commands: tap <text> | type <entry> <text> | enter <entry> | pick <picker> <item> | answer <button> | back | up | show | wait <text> | quit");
 			}
 		}
 
 		public void Dispose ()
 		{
 			Android.Widget.Toast.Shown -= OnToast;
+			Xamarin.Essentials.Sms.ComposeRequested -= OnSms;
 			if (!stopped)
 				queue.Quit ();
 			main.Join ();
@@ -315,10 +339,18 @@ namespace AndroidHost
 
 		void OnToast (string text)
 		{
-			lock (gate) {
+			lock (gate)
 				toasts.Add (text);
-				notes.Add ("toast: " + text);
-			}
+			Note ("toast: " + text);
+		}
+
+		// The device's SMS app opened with the message, shown as a toast is.
+		void OnSms (Xamarin.Essentials.SmsMessage message) => Note ($"sms to {string.Join (", ", message.Recipients)}: {message.Body}");
+
+		void Note (string note)
+		{
+			lock (gate)
+				notes.Add (note);
 			if (!stopped)
 				queue.Post (() => { });
 		}
@@ -335,7 +367,7 @@ namespace AndroidHost
 		{
 			if (screen.Dialog == null)
 				throw new InvalidOperationException ("no dialog is open");
-			var match = screen.Dialog.Buttons.FirstOrDefault (b => string.Equals (b, button, StringComparison.OrdinalIgnoreCase))
+			var match = screen.Dialog.Buttons.FirstOrDefault (b => string.Equals (b?.Trim (), button.Trim (), StringComparison.OrdinalIgnoreCase))
 				?? throw new ArgumentException ($"no button \"{button}\"; the dialog has: {string.Join (", ", screen.Dialog.Buttons)}");
 			screen.Dialog.Answer (match);
 		}

@@ -6,6 +6,7 @@
 //   pick <picker> <item>       a picker's item (by title or #n); a date or time for date/time pickers
 //   answer <button>            the newest open alert, action sheet or prompt
 //   back | show | wait <text> | quit
+//   up                         the navigation bar's back arrow: pops the page, also one that keeps the back button
 // Usage: AndroidHost [app.dll | assembly name]   (default: the Android head, BrineRex.Droid)
 using System;
 using System.IO;
@@ -31,19 +32,26 @@ namespace AndroidHost
 			driver.ScreenChanged += text => Console.WriteLine ("\n" + text);
 			Console.WriteLine ("\n" + driver.Screen ());
 			string line;
-			while ((line = Console.ReadLine ()) != null && line.Trim () != "quit") {
+			while (driver.Running && (line = Console.ReadLine ()) != null && line.Trim () != "quit") {
 				try {
 					var output = driver.Do (line);
 					if (output != null)
 						Console.WriteLine ("\n" + output);
-				} catch (Exception e) when (!driver.Running) {
-					Console.Error.WriteLine (e.InnerException ?? e);
-					return e.InnerException != null ? 1 : 0;
-				} catch (Exception e) {
+				} catch (Exception e) when (driver.Running) {
 					Console.WriteLine ("error: " + e.Message);
+				} catch (Exception) {
+					// The app has ended: told below.
 				}
 			}
+			// The app ending itself (its activity finished, e.g. after first-run setup) is no error; a crash is.
+			bool ended = !driver.Running;
 			driver.Dispose ();
+			if (driver.Crash != null) {
+				Console.Error.WriteLine (driver.Crash);
+				return 1;
+			}
+			if (ended)
+				Console.WriteLine ("\nthe app has ended");
 			return 0;
 		}
 

@@ -2,6 +2,7 @@
 // e.g. first-run setup with store "local" and server "127.0.0.1:PORT" gives http://127.0.0.1:PORT/api/).
 // Listens on 127.0.0.1 only. Standalone:
 //   dotnet run --project stubs/StoreServer -- --port 5080 [--seed path/to/seed.json]     (or just: -- 5080)
+//   [--data path/to/store.json]: the store is kept in that file after each change and starts from it when it exists.
 // Tests: using var server = StoreServer.Start(0); then server.ApiUrl, server.Store (kept SMS, e-mails, logs ...).
 using System;
 using System.IO;
@@ -34,9 +35,9 @@ namespace BrineRex.Stubs.Server
 
         /// <summary>Starts on 127.0.0.1:port (0 = a free port) with the seed file (default: seed.json beside the
         /// assembly). Requests, and the SMS / e-mails it keeps, are written to log when one is given.</summary>
-        public static StoreServer Start(int port, string seedPath = null, TextWriter log = null)
+        public static StoreServer Start(int port, string seedPath = null, TextWriter log = null, string dataPath = null)
         {
-            var store = new Store(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"), log);
+            var store = new Store(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"), log, dataPath);
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
@@ -54,6 +55,8 @@ namespace BrineRex.Stubs.Server
                 }
                 else
                     await next();
+                if (!HttpMethods.IsGet(request.Method))
+                    store.Save();
                 store.Say($"{request.Method} {path}{request.QueryString} -> {context.Response.StatusCode}");
             });
 
@@ -82,20 +85,21 @@ namespace BrineRex.Stubs.Server
         public static int Main(string[] args)
         {
             int port = -1;
-            string seed = null;
+            string seed = null, data = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--port" && i + 1 < args.Length) int.TryParse(args[++i], out port);
                 else if (args[i] == "--seed" && i + 1 < args.Length) seed = args[++i];
+                else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
                 else if (port < 0) int.TryParse(args[i], out port);
             }
             if (port < 0)
             {
-                Console.Error.WriteLine("usage: StoreServer --port <port> [--seed <seed.json>]");
+                Console.Error.WriteLine("usage: StoreServer --port <port> [--seed <seed.json>] [--data <store.json>]");
                 return 2;
             }
 
-            using var server = StoreServer.Start(port, seed, Console.Out);
+            using var server = StoreServer.Start(port, seed, Console.Out, data);
             Console.WriteLine($"Store server stand-in on {server.ApiUrl} (user \"{server.Store.Seed.UserName}\"); Ctrl+C stops it");
             server.App.WaitForShutdown();
             return 0;

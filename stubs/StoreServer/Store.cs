@@ -1,4 +1,4 @@
-// Stand-in for the store's REST server: its state (in memory, started from seed.json), the records it keeps and the
+// Stand-in for the store's REST server: its state (in memory, from seed.json or --data), the records it keeps and the
 // JSON rules of the app's client (002 Helpers/PrinozoApi.cs: Newtonsoft, PascalCase names as the DTOs declare them,
 // nulls left out, dates without a zone). Records keep every field the app sent (JsonExtensionData) and hand it back.
 using System;
@@ -6,10 +6,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
+using System.Text.Json.Serialization.Metadata;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 
@@ -258,12 +260,20 @@ namespace BrineRex.Stubs.Server
         public readonly List<LogEntry> Logs = new List<LogEntry>();
         public int SmsCredit;
         readonly TextWriter log;
+        readonly string dataPath;
         readonly Dictionary<string, long> lastIds = new Dictionary<string, long>();
         long nextOrderNumber;
 
-        public Store(string seedPath, TextWriter log)
+        /// <summary>Starts from the data file when one is given and exists (see Save), else from the seed.</summary>
+        public Store(string seedPath, TextWriter log, string dataPath = null)
         {
             this.log = log;
+            this.dataPath = dataPath;
+            if (dataPath != null && File.Exists(dataPath))
+            {
+                Seed = Load();
+                return;
+            }
             Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath), Reply.Options);
             nextOrderNumber = Seed.FirstOrderNumber;
             SmsCredit = Seed.SmsCredit;
@@ -271,6 +281,76 @@ namespace BrineRex.Stubs.Server
             foreach (var t in Seed.GiftCardTransactions)
                 ApplyGiftCard(GiftCards, t);
             PrepareCatalog();
+        }
+
+        /// <summary>What the store keeps in its data file: all of its state, the fields replies leave out included.</summary>
+        sealed class Kept
+        {
+            public Seed Seed { get; set; }
+            public List<Order> Orders { get; set; }
+            public List<WorkRecord> WorkRecords { get; set; }
+            public List<SignIn> SignIns { get; set; }
+            public Dictionary<string, GiftCard> GiftCards { get; set; }
+            public Dictionary<string, GiftCard> CentralGiftCards { get; set; }
+            public List<SmsMessage> SmsSent { get; set; }
+            public List<Email> Emails { get; set; }
+            public List<LogEntry> Logs { get; set; }
+            public int SmsCredit { get; set; }
+            public Dictionary<string, long> LastIds { get; set; }
+            public long NextOrderNumber { get; set; }
+
+            public static readonly JsonSerializerOptions Options = new JsonSerializerOptions(Reply.Options)
+            {
+                TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { KeepIgnored } },
+            };
+
+            // The [JsonIgnore] properties that are set (Payment.At, Order.Settled ...) go into the file too.
+            static void KeepIgnored(JsonTypeInfo info)
+            {
+                if (info.Kind != JsonTypeInfoKind.Object)
+                    return;
+                for (int i = 0; i < info.Properties.Count; i++)
+                    if (info.Properties[i].AttributeProvider is PropertyInfo p && p.CanWrite && p.IsDefined(typeof(JsonIgnoreAttribute), true))
+                    {
+                        var kept = info.CreateJsonPropertyInfo(p.PropertyType, p.Name);
+                        kept.Get = p.GetValue;
+                        kept.Set = p.SetValue;
+                        info.Properties[i] = kept;
+                    }
+            }
+        }
+
+        /// <summary>Writes the store's state to the data file, if it has one (after each change the app asks for).</summary>
+        public void Save()
+        {
+            if (dataPath == null)
+                return;
+            lock (Gate)
+                File.WriteAllText(dataPath, JsonSerializer.Serialize(new Kept
+                {
+                    Seed = Seed, Orders = Orders, WorkRecords = WorkRecords, SignIns = SignIns, GiftCards = GiftCards,
+                    CentralGiftCards = CentralGiftCards, SmsSent = SmsSent, Emails = Emails, Logs = Logs,
+                    SmsCredit = SmsCredit, LastIds = lastIds, NextOrderNumber = nextOrderNumber,
+                }, Kept.Options));
+        }
+
+        Seed Load()
+        {
+            var kept = JsonSerializer.Deserialize<Kept>(File.ReadAllText(dataPath), Kept.Options);
+            Orders.AddRange(kept.Orders);
+            WorkRecords.AddRange(kept.WorkRecords);
+            SignIns.AddRange(kept.SignIns);
+            SmsSent.AddRange(kept.SmsSent);
+            Emails.AddRange(kept.Emails);
+            Logs.AddRange(kept.Logs);
+            foreach (var (dictionary, saved) in new[] { (GiftCards, kept.GiftCards), (CentralGiftCards, kept.CentralGiftCards) })
+                foreach (var card in saved)
+                    dictionary[card.Key] = card.Value;
+            foreach (var id in kept.LastIds)
+                lastIds[id.Key] = id.Value;
+            SmsCredit = kept.SmsCredit;
+            nextOrderNumber = kept.NextOrderNumber;
+            return kept.Seed;
         }
 
         public List<Setting> Settings => Seed.Settings;

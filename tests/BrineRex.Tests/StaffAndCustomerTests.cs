@@ -104,11 +104,11 @@ namespace BrineRex.Tests
             var zed = CheckedIn(s, "2175559999", "Zed");
             Go(s, "Waiting List", "Zed");
             s.App.WaitFor("Proceed Zed Quinn?");
-            s.App.Answer(" SERVING");
+            s.App.Answer("SERVING");
             Go(s, "Anna");
             s.App.WaitFor(() => { lock (s.Server.Store.Gate) return zed.Status == "Serving" && zed.ProviderName == "Anna"; });
             Go(s, "Waiting List", "Zed");
-            s.App.Answer(" CHECKOUT");
+            s.App.Answer("CHECKOUT");
             s.App.WaitFor(() => { lock (s.Server.Store.Gate) return zed.Status == "Complete"; });
             Go(s, "shopping_cart.png");
             s.App.WaitFor("Zed Quinn");
@@ -122,7 +122,7 @@ namespace BrineRex.Tests
             var amy = CheckedIn(s, "2175558888", "Amy");
             s.OpenMenu("Check-in");
             Go(s, "Amy");
-            s.App.Answer(" DELETE");
+            s.App.Answer("DELETE");
             s.App.WaitFor(() => { lock (s.Server.Store.Gate) return amy.Status == "Cancelled"; });
             s.OpenMenu("Check-in");
             s.App.WaitFor("Zed");

@@ -1,5 +1,6 @@
 #!/bin/sh
 # Starts BrineRex with its stand-ins on this machine: store server, PAX terminal, printer, then the app.
+# The environment passes on to the app: DEVICE_SCREEN=1920x1200@1.5 ./start.sh starts the device as a POS tablet.
 set -e
 cd "$(dirname "$0")"
 STORE=${STORE_PORT:-5080} PAX=${PAX_PORT:-10009} PRINTER=${PRINTER_IP:-127.0.0.1}

@@ -72,6 +72,7 @@ namespace AndroidHost
 			// The device's locale, a US store's: money, dates and numbers read and show as there.
 			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo ("en-US");
 			Android.Widget.Toast.Shown += driver.OnToast;
+			WebPage.Ran += driver.OnScript;
 			driver.main = new Thread (() => {
 				try {
 					driver.queue = MainQueue.Prepare ();
@@ -274,6 +275,7 @@ namespace AndroidHost
 		public void Dispose ()
 		{
 			Android.Widget.Toast.Shown -= OnToast;
+			WebPage.Ran -= OnScript;
 			if (!stopped)
 				queue.Quit ();
 			main.Join ();
@@ -319,6 +321,15 @@ namespace AndroidHost
 				toasts.Add (text);
 				notes.Add ("toast: " + text);
 			}
+			if (!stopped)
+				queue.Post (() => { });
+		}
+
+		// Script the app runs in a web page: noted as toasts are.
+		void OnScript (string script)
+		{
+			lock (gate)
+				notes.Add ("script: " + script);
 			if (!stopped)
 				queue.Post (() => { });
 		}

@@ -169,7 +169,12 @@ namespace AndroidHost
 				Add (tapPicture != null ? "[" + file + "]" : null, file, picture, tapPicture);
 				break;
 			case WebView web:
-				Add ("[web: " + ((web.Source as UrlWebViewSource)?.Url ?? "html") + "]", null, web, null);
+				var site = WebPage.Of (web);
+				Add ("[web: " + ((web.Source as UrlWebViewSource)?.Url ?? "html") + "]" + (site?.Loaded == false ? " (not loaded)" : ""), null, web, null);
+				foreach (var (link, url) in site?.Links ?? new List<(string, string)> ()) {
+					NewLine ();
+					Add ("[link: " + link + "]", link, web, () => site.Follow (url));
+				}
 				break;
 			case ListView list:
 				Rows (list);

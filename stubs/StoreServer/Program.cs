@@ -1,7 +1,7 @@
 // Stand-in for the store's REST server that the app reaches through its own settings (ServerConnection.ApiServerUrl,
 // e.g. first-run setup with store "local" and server "127.0.0.1:PORT" gives http://127.0.0.1:PORT/api/).
-// Listens on 127.0.0.1 only. Standalone:
-//   dotnet run --project stubs/StoreServer -- --port 5080 [--seed path/to/seed.json]     (or just: -- 5080)
+// Listens on a loopback address, 127.0.0.1 unless another is given. Standalone:
+//   dotnet run --project stubs/StoreServer -- --port 5080 [--address 127.0.10.1] [--seed path/to/seed.json]     (or just: -- 5080)
 // Tests: using var server = StoreServer.Start(0); then server.ApiUrl, server.Store (kept SMS, e-mails, logs ...).
 using System;
 using System.IO;
@@ -22,31 +22,33 @@ namespace BrineRex.Stubs.Server
         public WebApplication App { get; }
         public Store Store { get; }
         public int Port { get; }
+        public string Address { get; }
         /// <summary>What the app's ServerURL must be to reach this server.</summary>
-        public string ApiUrl => $"http://127.0.0.1:{Port}/api/";
+        public string ApiUrl => $"http://{Address}:{Port}/api/";
 
-        StoreServer(WebApplication app, Store store, int port)
+        StoreServer(WebApplication app, Store store, int port, string address)
         {
+            Address = address;
             App = app;
             Store = store;
             Port = port;
         }
 
-        /// <summary>Starts on 127.0.0.1:port (0 = a free port) with the seed file (default: seed.json beside the
+        /// <summary>Starts on address:port (0 = a free port) with the seed file (default: seed.json beside the
         /// assembly). Requests, and the SMS / e-mails it keeps, are written to log when one is given.</summary>
-        public static StoreServer Start(int port, string seedPath = null, TextWriter log = null)
+        public static StoreServer Start(int port, string seedPath = null, TextWriter log = null, string address = "127.0.0.1")
         {
             var store = new Store(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"), log);
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.ClearProviders();
-            builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
+            builder.WebHost.UseUrls($"http://{address}:{port}");
             var app = builder.Build();
 
             app.Use(async (context, next) =>
             {
                 var request = context.Request;
                 var path = request.Path.Value ?? "";
-                if (path.StartsWith("/api/", StringComparison.OrdinalIgnoreCase)
+                if (path.StartsWith("/api/", StringComparison.OrdinalIgnoreCase) && !path.StartsWith("/api/portal/", StringComparison.OrdinalIgnoreCase)
                     && !store.Authorized(request.Headers.Authorization, path.StartsWith("/api/CentralGiftCards", StringComparison.OrdinalIgnoreCase)))
                 {
                     context.Response.StatusCode = StatusCodes.Status401Unauthorized;
@@ -64,10 +66,11 @@ namespace BrineRex.Stubs.Server
             Store.MapCustomers(app, store);
             Store.MapGiftCards(app, store);
             Store.MapSettings(app, store);
+            Store.MapPortal(app, store);
 
             app.StartAsync().GetAwaiter().GetResult();
-            var address = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
-            return new StoreServer(app, store, new Uri(address).Port);
+            var bound = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
+            return new StoreServer(app, store, new Uri(bound).Port, address);
         }
 
         public void Dispose()
@@ -82,20 +85,21 @@ namespace BrineRex.Stubs.Server
         public static int Main(string[] args)
         {
             int port = -1;
-            string seed = null;
+            string seed = null, address = "127.0.0.1";
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--port" && i + 1 < args.Length) int.TryParse(args[++i], out port);
                 else if (args[i] == "--seed" && i + 1 < args.Length) seed = args[++i];
+                else if (args[i] == "--address" && i + 1 < args.Length) address = args[++i];
                 else if (port < 0) int.TryParse(args[i], out port);
             }
             if (port < 0)
             {
-                Console.Error.WriteLine("usage: StoreServer --port <port> [--seed <seed.json>]");
+                Console.Error.WriteLine("usage: StoreServer --port <port> [--address <127.x.x.x>] [--seed <seed.json>]");
                 return 2;
             }
 
-            using var server = StoreServer.Start(port, seed, Console.Out);
+            using var server = StoreServer.Start(port, seed, Console.Out, address);
             Console.WriteLine($"Store server stand-in on {server.ApiUrl} (user \"{server.Store.Seed.UserName}\"); Ctrl+C stops it");
             server.App.WaitForShutdown();
             return 0;

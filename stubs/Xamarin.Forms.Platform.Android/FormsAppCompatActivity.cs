@@ -138,6 +138,8 @@ namespace Xamarin.Forms.Platform.Android
 									v.IsPlatformEnabled = true;
 									if (v is ListView list)
 										list.TemplatedItems.CollectionChanged += (s, a) => PostRefresh ();
+									if (v is WebView web)
+										WebPage.Attach (web);
 								}
 					var now = new List<Page> ();
 					AddShown (TopPage, now);

@@ -83,7 +83,8 @@ namespace BrineRex.Tests
             Home = Directory.CreateTempSubdirectory("brinerex-").FullName;
             // SqliteService and FileOperation keep the app's files under SpecialFolder.ApplicationData.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Home);
-            Server = StoreServer.Start(0);
+            // A 10.1.x.x LAN address to the app: it loads the store's web portal over http.
+            Server = StoreServer.Start(0, address: "127.0.10.1");
             Pax = PaxTerminalStandIn.Start(0);
             // The app prints to port 9100 of the printer addresses set on its settings page: 127.0.0.1, or the
             // next free loopback address while another run holds it (see PrinterIp).
@@ -94,7 +95,7 @@ namespace BrineRex.Tests
         }
 
         /// <summary>The QR text the first-run page takes: server;store;user;password.</summary>
-        public string SetupCode => $"127.0.0.1:{Server.Port};local;storeuser;storepass";
+        public string SetupCode => $"{Server.Address}:{Server.Port};local;storeuser;storepass";
 
         /// <summary>Starts the app again, as a user does after it closed itself.</summary>
         public void Restart()

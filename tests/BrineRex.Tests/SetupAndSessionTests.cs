@@ -21,14 +21,14 @@ namespace BrineRex.Tests
             Assert.Contains("- Settings", s.App.Screen());
         }
 
-        // The plain fields reach the stand-in (server 127.0.0.1:PORT, store local) but carry the page's default
+        // The plain fields reach the stand-in (server 127.0.10.1:PORT, store local) but carry the page's default
         // login, which the store refuses: the page's own message, nothing stored. An empty field keeps Save off.
         [Fact]
         public void A1_PlainFieldsLoginIsRefusedAndAnEmptyFieldKeepsSaveOff()
         {
             using var s = new Session();
             s.App.WaitFor("SETTINGS");
-            s.App.Type("myserver", "127.0.0.1:" + s.Server.Port);
+            s.App.Type("myserver", s.Server.Address + ":" + s.Server.Port);
             s.App.Type("mystore", "local");
             Assert.Contains("(Save) (disabled)", s.App.Screen());
             s.App.Type("Business Name", "Brine Bistro");
@@ -45,7 +45,7 @@ namespace BrineRex.Tests
             s.Link("Brine Bistro");
             var loaded = s.App.Invoke(() => new object[] { App.ServerURL, App.BusinessName, App.TerminalType, App.TerminalIpAddress,
                 App.TerminalPort, App.BusinessType, App.IoCContainer.Resolve<ICardPayment>().GetType().Name });
-            Assert.Equal("http://127.0.0.1:" + s.Server.Port + "/api/|Brine Bistro|Pax_S_Series|192.168.1.99|10009|NativeRestaurant|Pax", string.Join("|", loaded));
+            Assert.Equal(s.Server.ApiUrl + "|Brine Bistro|Pax_S_Series|192.168.1.99|10009|NativeRestaurant|Pax", string.Join("|", loaded));
         }
 
         [Fact]
@@ -215,7 +215,7 @@ namespace BrineRex.Tests
             Assert.Equal((s.PrinterIp, 150m), s.App.Invoke(() => (App.ReceiptPrinterIpAddress, App.BeginningCash)));
         }
 
-        // F4 and F5 open outside web pages: the URL the code builds and the page's callbacks are checked.
+        // F4 and F5 open web pages: the URL the code builds is checked; F4's portal page calls back through its links.
         [Fact]
         public void F4_TableSetupOpensThePortalEditorForThisStore()
         {
@@ -225,15 +225,16 @@ namespace BrineRex.Tests
             s.App.WaitFor("logged in");
             s.OpenMenu("Settings");
             s.App.Tap("TABLES/STATIONS");
-            s.App.WaitFor("[web: ");
+            s.App.WaitFor("[link: T3]");
             var url = WebUrl(s);
-            Assert.StartsWith($"https://127.0.0.1:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
+            Assert.StartsWith($"http://{s.Server.Address}:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
             var inner = Encoding.UTF8.GetString(Convert.FromBase64String(url.Substring(url.IndexOf('=') + 1)));
             Assert.Contains($"apiUrl={s.Server.ApiUrl}&storeid=local", inner);
             Assert.EndsWith("enableedit=true", inner);
-            // The page calls back by navigating: the token goes only to the portal's own host; a table set closes it.
-            Assert.Contains("setAuth", SalesTests.Portal(s, url, navigated: true) + SalesTests.Portal(s, "app://getauth"));
-            SalesTests.Portal(s, "app://settable/3/T3");
+            // The token goes only to the portal's own host, which the page was loaded from; a table set closes it.
+            s.App.Tap("Sign in");
+            s.App.WaitFor("script: callfunc('setAuth'");
+            s.App.Tap("T3");
             s.App.WaitFor("TABLES/STATIONS");
             Assert.Equal((3L, "T3"), s.App.Invoke(() => (App.TableId, App.TableName)));
         }

@@ -181,8 +181,8 @@ namespace BrineRex.Tests
 
             Settings(s, null, "Use table mapping");            // now with the table map
             s.App.Tap("SELECT TABLE");
-            s.App.WaitFor("TABLE MAP");
-            Portal(s, "prinozo://settable/3/T3");
+            s.App.WaitFor("[link: T3]");
+            s.App.Tap("T3");
             s.App.WaitFor("login user:");
             AddItem(s, "Coffee", "Latte", "LATTE SMALL", 1);
             OpenTicket(s);
@@ -194,16 +194,13 @@ namespace BrineRex.Tests
         [Fact]
         public void B7_TableMapReopensOrder()
         {
-            using var s = new Session();
+            using var s = new Session(Session.Tablet);
             Ready(s, null, "Use table mapping");
             var order = Order(s, ("Club Sandwich", 7.95m, "S1"));
-            s.App.Tap("SELECT TABLE");
-            s.App.WaitFor("TABLE MAP");
-            Portal(s, "prinozo://openorder/" + order.Id);
-            // Loaded into the ticket panel, which this narrow screen hides (the cart badge is not updated).
-            s.App.WaitFor(() => BrineRex.App.SaleOrder.OrderNumber == order.OrderNumber);
-            OpenTicket(s);
-            s.App.WaitFor("Club Sandwich");
+            s.App.Tap("View-Tables");
+            s.App.WaitFor("[link: Order ");
+            s.App.Tap("Order " + order.OrderNumber);
+            s.App.WaitFor("Club Sandwich");                     // in the ticket panel beside the menu
         }
 
         [Fact]
@@ -319,7 +316,7 @@ namespace BrineRex.Tests
         [Fact]
         public void B10_SalonWebPosCallbacks()
         {
-            using var s = new Session();
+            using var s = new Session(Session.Tablet);
             Ready(s, null);
             s.OpenMenu("Settings");
             s.App.Tap("APP SETTINGS");
@@ -330,24 +327,23 @@ namespace BrineRex.Tests
             s.App.WaitFor("Setting updated");
             s.App.Answer("OK");
             var order = Order(s, ("Haircut", 25.00m, null));
+            SignInProvider(s, 1, "5001");
+            s.Restart();                                        // the menu of a salon on a wide screen: the web POS
+            s.SignIn();
             s.OpenMenu("Sales");
-            s.App.Tap("Pending Tickets");
-            Ticket(s, "#1001", "EDIT");                         // salons edit in the web POS
-            s.App.WaitFor("[web: ");
+            s.App.WaitFor("[link: Sign in]");
             var url = s.App.Screen().Split("[web: ")[1].Split(']')[0];
-            Assert.StartsWith($"https://127.0.0.1:{s.Server.Port}/api/portal/embeddedview.htm?originalUrl=", url);
+            Assert.StartsWith($"http://{s.Server.Address}:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
             var route = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(url.Split("originalUrl=")[1]));
-            Assert.StartsWith($"/boltOn/prinozoProviderTurns/register?apiUrl={s.Server.ApiUrl}&storeid=local&user=owner&orderNumber=1001&orderId={order.Id}&deviceId=", route);
+            Assert.StartsWith($"/boltOn/prinozoProviderTurns/register?apiUrl={s.Server.ApiUrl}&storeid=local&user=owner&deviceId=", route);
 
-            var js = Portal(s, url, navigated: true);           // the portal page has loaded
-            js = Portal(s, "prinozo://getauth");
-            Assert.Contains("callfunc('setAuth','" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("storeuser:storepass")) + "')", js);
-            Portal(s, "prinozo://printorder/1001");
+            s.App.Tap("Sign in");
+            s.App.WaitFor("script: callfunc('setAuth','" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("storeuser:storepass")) + "')");
+            s.App.Tap("Print " + order.OrderNumber);
             s.App.WaitFor(() => Printed(s).Contains("Haircut"));
-            var job = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("{\"ip\":\"" + s.PrinterIp + "\",\"lines\":[{\"align\":\"center\",\"text\":\"TURN 7 ANNA\"}]}"));
-            Portal(s, "prinozo://customprint/" + job);
-            s.App.WaitFor(() => Printed(s).Contains("TURN 7 ANNA"));
-            Portal(s, "prinozo://checkoutorder/1001");
+            s.App.Tap("Turn ticket 1 Anna");                    // to the receipt printer saved with the settings
+            s.App.WaitFor(() => Printed(s).Contains("TURN 1 ANNA"));
+            s.App.Tap("Check out " + order.OrderNumber);
             s.App.WaitFor("(STAND-ALONE TERMINAL)");            // SelectPaymentMethodPage
         }
 
@@ -366,12 +362,13 @@ namespace BrineRex.Tests
             s.App.Answer("OK");
             s.OpenMenu("Sales");
             s.App.Tap("Scheduler");
-            s.App.WaitFor("[web: ");
+            s.App.WaitFor("[link: Sign in]");
             var url = s.App.Screen().Split("[web: ")[1].Split(']')[0];
-            Assert.StartsWith($"https://127.0.0.1:{s.Server.Port}/api/portal/embeddedview.htm?originalUrl=", url);
+            Assert.StartsWith($"http://{s.Server.Address}:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
             var route = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(url.Split("originalUrl=")[1]));
             Assert.StartsWith($"/boltOn/prinozoCalendar/calendar?apiUrl={s.Server.ApiUrl}&storeid=local&deviceId=", route);
-            Assert.Contains("setAuth", Portal(s, "prinozo://getauth/calendar"));
+            s.App.Tap("Sign in");
+            s.App.WaitFor("script: callfunc('setAuth'");
         }
 
         [Fact]
@@ -502,25 +499,6 @@ namespace BrineRex.Tests
                     SaleOrderItems = items.Select(i => new Item { Name = i.Name, Quantity = 1, UnitPrice = i.Price, SaleTaxRate = 8.875m, Location = i.Seat }).ToList()
                 }, true);
         }
-
-        /// <summary>The embedded portal page navigates to url (its way of calling back into the app), or has
-        /// navigated there; returns the JavaScript the app sent back to the page.</summary>
-        internal static string Portal(Session s, string url, bool navigated = false) => s.App.Invoke(() =>
-        {
-            Page page = Application.Current.MainPage;
-            while (page is MasterDetailPage || page is NavigationPage)
-                page = page is MasterDetailPage md ? md.Detail : ((NavigationPage)page).CurrentPage;
-            var web = (WebView)((ContentPage)page).Content.LogicalChildren.Prepend(((ContentPage)page).Content).First(x => x is WebView);
-            var js = "";
-            EventHandler<Xamarin.Forms.Internals.EvalRequested> eval = (o, e) => js += e.Script;
-            web.EvalRequested += eval;
-            if (navigated)
-                web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url, WebNavigationResult.Success));
-            else
-                web.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, url));
-            web.EvalRequested -= eval;
-            return js;
-        });
 
         /// <summary>Another network printer, on the next loopback address that is free.</summary>
         static PrinterStandIn SecondPrinter(Session s, out string ip)

@@ -170,7 +170,7 @@ namespace AndroidHost
 				break;
 			case WebView web:
 				var site = WebPage.Of (web);
-				Add ("[web: " + ((web.Source as UrlWebViewSource)?.Url ?? "html") + "]" + (site?.Loaded == false ? " (not loaded)" : ""), null, web, null);
+				Add ("[web: " + ((web.Source as UrlWebViewSource)?.Url ?? "html") + "]" + (site?.Loading == true ? " (loading)" : site?.Loaded == false ? " (not loaded)" : ""), null, web, null);
 				foreach (var (link, url) in site?.Links ?? new List<(string, string)> ()) {
 					NewLine ();
 					Add ("[link: " + link + "]", link, web, () => site.Follow (url));

@@ -32,8 +32,10 @@ namespace Xamarin.Forms.Platform.Android
 		/// </summary>
 		public static event Action<string> Ran;
 
+		public bool Loading { get; private set; }
+
 		/// <summary>
-		/// False while the page loads and after a load failed.
+		/// False after a load failed (and while the first one runs).
 		/// </summary>
 		public bool Loaded { get; private set; }
 
@@ -77,7 +79,7 @@ namespace Xamarin.Forms.Platform.Android
 		async void IWebViewDelegate.LoadUrl (string url)
 		{
 			int load = ++loads;
-			Loaded = false;
+			Loading = true;
 			string html = null;
 			try {
 				html = await http.GetStringAsync (url);
@@ -85,6 +87,7 @@ namespace Xamarin.Forms.Platform.Android
 			}
 			if (load != loads)
 				return;
+			Loading = false;
 			navigating = true;
 			((IElementController)view).SetValueFromRenderer (WebView.SourceProperty, new UrlWebViewSource { Url = url });
 			navigating = false;

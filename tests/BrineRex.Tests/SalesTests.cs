@@ -328,14 +328,14 @@ namespace BrineRex.Tests
             s.App.Answer("OK");
             var order = Order(s, ("Haircut", 25.00m, null));
             SignInProvider(s, 1, "5001");
-            s.Restart();                                        // the menu of a salon on a wide screen: the web POS
-            s.SignIn();
             s.OpenMenu("Sales");
+            s.App.Tap("Pending Tickets");
+            Ticket(s, "#1001", "EDIT");                         // salons edit in the web POS
             s.App.WaitFor("[link: Sign in]");
             var url = s.App.Screen().Split("[web: ")[1].Split(']')[0];
             Assert.StartsWith($"http://{s.Server.Address}:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
             var route = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(url.Split("originalUrl=")[1]));
-            Assert.StartsWith($"/boltOn/prinozoProviderTurns/register?apiUrl={s.Server.ApiUrl}&storeid=local&user=owner&deviceId=", route);
+            Assert.StartsWith($"/boltOn/prinozoProviderTurns/register?apiUrl={s.Server.ApiUrl}&storeid=local&user=owner&orderNumber=1001&orderId={order.Id}&deviceId=", route);
 
             s.App.Tap("Sign in");
             s.App.WaitFor("script: callfunc('setAuth','" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("storeuser:storepass")) + "')");

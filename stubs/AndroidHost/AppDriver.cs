@@ -78,6 +78,7 @@ namespace AndroidHost
 			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo ("en-US");
 			Android.Widget.Toast.Shown += driver.OnToast;
 			Xamarin.Essentials.Sms.ComposeRequested += driver.OnSms;
+			WebPage.Ran += driver.OnScript;
 			driver.main = new Thread (() => {
 				try {
 					driver.queue = MainQueue.Prepare ();
@@ -298,6 +299,7 @@ namespace AndroidHost
 		{
 			Android.Widget.Toast.Shown -= OnToast;
 			Xamarin.Essentials.Sms.ComposeRequested -= OnSms;
+			WebPage.Ran -= OnScript;
 			if (!stopped)
 				queue.Quit ();
 			main.Join ();
@@ -351,6 +353,15 @@ namespace AndroidHost
 		{
 			lock (gate)
 				notes.Add (note);
+			if (!stopped)
+				queue.Post (() => { });
+		}
+
+		// Script the app runs in a web page: noted as toasts are.
+		void OnScript (string script)
+		{
+			lock (gate)
+				notes.Add ("script: " + script);
 			if (!stopped)
 				queue.Post (() => { });
 		}

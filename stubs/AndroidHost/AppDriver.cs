@@ -207,7 +207,7 @@ namespace AndroidHost
 			case Picker p:
 				int index = p.Items.ToList ().FindIndex (i => string.Equals (i, item, StringComparison.OrdinalIgnoreCase));
 				if (index < 0)
-					throw new ArgumentException ($"no \"{item}\" in picker {p.Title}: {string.Join (", ", p.Items)}");
+					throw new Missing ($"no \"{item}\" in picker {p.Title}: {string.Join (", ", p.Items)}");
 				p.SelectedIndex = index;
 				break;
 			case DatePicker d:
@@ -279,14 +279,31 @@ namespace AndroidHost
 			main.Join ();
 		}
 
+		// What a command names and the screen does not show (or enable) yet is waited for, as WaitFor waits; then it fails as before.
 		void Act (Action<Screen> action)
 		{
-			Invoke (() => {
-				var screen = Read ();
-				lock (gate)
-					notesMark = notes.Count;
-				action (screen);
-			});
+			Missing missing = null;
+			try {
+				WaitFor (() => {
+					var screen = Read ();
+					lock (gate)
+						notesMark = notes.Count;
+					try {
+						action (screen);
+						return true;
+					} catch (Missing e) {
+						missing = e;
+						return false;
+					}
+				});
+			} catch (TimeoutException) when (missing != null) {
+				throw missing;
+			}
+		}
+
+		internal sealed class Missing : ArgumentException
+		{
+			public Missing (string message) : base (message) { }
 		}
 
 		Screen Read ()
@@ -334,9 +351,9 @@ namespace AndroidHost
 		static void Answer (Screen screen, string button)
 		{
 			if (screen.Dialog == null)
-				throw new InvalidOperationException ("no dialog is open");
+				throw new Missing ("no dialog is open");
 			var match = screen.Dialog.Buttons.FirstOrDefault (b => string.Equals (b, button, StringComparison.OrdinalIgnoreCase))
-				?? throw new ArgumentException ($"no button \"{button}\"; the dialog has: {string.Join (", ", screen.Dialog.Buttons)}");
+				?? throw new Missing ($"no button \"{button}\"; the dialog has: {string.Join (", ", screen.Dialog.Buttons)}");
 			screen.Dialog.Answer (match);
 		}
 
@@ -347,14 +364,14 @@ namespace AndroidHost
 			return list.FirstOrDefault (i => string.Equals (i.Key, text, StringComparison.OrdinalIgnoreCase))
 				?? list.FirstOrDefault (i => string.Equals (i.Text, text, StringComparison.OrdinalIgnoreCase))
 				?? list.FirstOrDefault (i => (i.Key ?? i.Text).IndexOf (text, StringComparison.OrdinalIgnoreCase) >= 0)
-				?? throw new ArgumentException ($"{none} named \"{text}\"; the screen:\n" + string.Join ("\n", list.Where (i => !i.Hidden).Select (i => i.Text)));
+				?? throw new Missing ($"{none} named \"{text}\"; the screen:\n" + string.Join ("\n", list.Where (i => !i.Hidden).Select (i => i.Text)));
 		}
 
 		// An entry or picker by number (#n or n), placeholder or title, or AutomationId.
 		static T Select<T> (List<T> views, string name, string kind) where T : VisualElement
 		{
 			return views.Where ((v, i) => Names (v, i).Any (n => string.Equals (n, name?.Trim (), StringComparison.OrdinalIgnoreCase))).FirstOrDefault ()
-				?? throw new ArgumentException ($"no {kind} \"{name}\" on the screen ({views.Count} there)");
+				?? throw new Missing ($"no {kind} \"{name}\" on the screen ({views.Count} there)");
 		}
 
 		static IEnumerable<string> Names (VisualElement view, int index)

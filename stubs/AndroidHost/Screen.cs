@@ -105,7 +105,7 @@ namespace AndroidHost
 
 		static Action Enabled (bool enabled, string name, Action tap)
 		{
-			return enabled ? tap : () => throw new InvalidOperationException ($"\"{name}\" is disabled");
+			return enabled ? tap : () => throw new AppDriver.Missing ($"\"{name}\" is disabled");
 		}
 
 		// What a tap on the view does: the nearest tap gesture on it or around it (within its page or row).

@@ -61,13 +61,15 @@ namespace BrineRex.Helpers
             {
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet && App.httpClient.BaseAddress != null)
                 {                    
+                    // The retries go on the client checked here: one made meanwhile (the activity started anew) has no BaseAddress yet, and a request would keep it from taking one.
+                    var client = App.httpClient;
                     var policy = Policy
                                  .Handle<HttpRequestException>()
                                  .WaitAndRetryAsync(2, retryCount => TimeSpan.FromSeconds(2));
 
                     var response = await policy.ExecuteAsync(async () =>
                     {
-                        return await App.httpClient.GetAsync(endpoint);
+                        return await client.GetAsync(endpoint);
                     });
 
                     response.EnsureSuccessStatusCode();

@@ -375,13 +375,7 @@ namespace AndroidHost
 		}
 
 		// Script the app runs in a web page: noted as toasts are.
-		void OnScript (string script)
-		{
-			lock (gate)
-				notes.Add ("script: " + script);
-			if (!stopped)
-				queue.Post (() => { });
-		}
+		void OnScript (string script) => Note ("script: " + script);
 
 		void ThrowIfStopped ()
 		{

@@ -332,7 +332,7 @@ namespace BrineRex.Tests
             s.App.Tap("Pending Tickets");
             Ticket(s, "#1001", "EDIT");                         // salons edit in the web POS
             s.App.WaitFor("[link: Sign in]");
-            var url = s.App.Screen().Split("[web: ")[1].Split(']')[0];
+            var url = s.WebUrl();
             Assert.StartsWith($"http://{s.Server.Address}:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
             var route = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(url.Split("originalUrl=")[1]));
             Assert.StartsWith($"/boltOn/prinozoProviderTurns/register?apiUrl={s.Server.ApiUrl}&storeid=local&user=owner&orderNumber=1001&orderId={order.Id}&deviceId=", route);
@@ -363,7 +363,7 @@ namespace BrineRex.Tests
             s.OpenMenu("Sales");
             s.App.Tap("Scheduler");
             s.App.WaitFor("[link: Sign in]");
-            var url = s.App.Screen().Split("[web: ")[1].Split(']')[0];
+            var url = s.WebUrl();
             Assert.StartsWith($"http://{s.Server.Address}:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
             var route = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(url.Split("originalUrl=")[1]));
             Assert.StartsWith($"/boltOn/prinozoCalendar/calendar?apiUrl={s.Server.ApiUrl}&storeid=local&deviceId=", route);

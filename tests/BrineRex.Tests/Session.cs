@@ -97,6 +97,14 @@ namespace BrineRex.Tests
         /// <summary>The QR text the first-run page takes: server;store;user;password.</summary>
         public string SetupCode => $"{Server.Address}:{Server.Port};local;storeuser;storepass";
 
+        /// <summary>The address of the page the screen's web view shows.</summary>
+        public string WebUrl()
+        {
+            var screen = App.Screen();
+            var start = screen.IndexOf("[web: ") + 6;
+            return screen.Substring(start, screen.IndexOf(']', start) - start);
+        }
+
         /// <summary>Starts the app again, as a user does after it closed itself.</summary>
         public void Restart()
         {

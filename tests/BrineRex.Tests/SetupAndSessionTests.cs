@@ -239,7 +239,7 @@ namespace BrineRex.Tests
             s.OpenMenu("Settings");
             s.App.Tap("TABLES/STATIONS");
             s.App.WaitFor("[link: T3]");
-            var url = WebUrl(s);
+            var url = s.WebUrl();
             Assert.StartsWith($"http://{s.Server.Address}:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
             var inner = Encoding.UTF8.GetString(Convert.FromBase64String(url.Substring(url.IndexOf('=') + 1)));
             Assert.Contains($"apiUrl={s.Server.ApiUrl}&storeid=local", inner);
@@ -265,7 +265,7 @@ namespace BrineRex.Tests
             s.App.WaitFor("Your current SMS credit: 500");
             s.App.Answer("order 500 sms $25.00");
             s.App.WaitFor("[web: ");
-            Assert.StartsWith("https://mxmerchant.com/mxcustomer/d/MERCHANT_ID_PLACEHOLDER/v3?Amt=25.00&Memo=500%20text%20msg%20credit", WebUrl(s));
+            Assert.StartsWith("https://mxmerchant.com/mxcustomer/d/MERCHANT_ID_PLACEHOLDER/v3?Amt=25.00&Memo=500%20text%20msg%20credit", s.WebUrl());
         }
 
         static void AddEspresso(Session s)
@@ -300,13 +300,6 @@ namespace BrineRex.Tests
                 s.Dispose();
                 throw;
             }
-        }
-
-        static string WebUrl(Session s)
-        {
-            var screen = s.App.Screen();
-            var start = screen.IndexOf("[web: ") + 6;
-            return screen.Substring(start, screen.IndexOf(']', start) - start);
         }
 
         static T Current<T>() where T : Xamarin.Forms.Page

@@ -134,11 +134,7 @@ namespace BrineRex.Tests
         [Fact]
         public void A6_AboutShowsVersionAndDeviceIdAndLivesThroughTheFailedVersionCheck()
         {
-            using var s = new Session();
-            s.Link();
-            s.SignIn("1234");
-            s.App.WaitFor("logged in");
-            s.OpenMenu("About");
+            using var s = Owner("About");
             s.App.WaitFor("Powered by PRINOZO® v1.0.0.0");
             var (id, qr) = s.App.Invoke(() => ((Current<ContactsPage>().FindByName("DeviceInfoLabel") as Xamarin.Forms.Label)?.Text,
                 (Current<ContactsPage>().FindByName("QrCodeImageView") as ZXing.Net.Mobile.Forms.ZXingBarcodeImageView)?.BarcodeValue));
@@ -153,11 +149,7 @@ namespace BrineRex.Tests
         [Fact]
         public void F1_ServerSettingsLoadFromTheServerAndSave()
         {
-            using var s = new Session();
-            s.Link();
-            s.SignIn("1234");
-            s.App.WaitFor("logged in");
-            s.OpenMenu("Settings");
+            using var s = Owner("Settings");
             s.App.Tap("SERVER/HOST");
             s.App.Tap("Load from cloud");
             s.App.WaitFor("BrineRex Test Store");
@@ -175,11 +167,7 @@ namespace BrineRex.Tests
         [Fact]
         public void F1_ResetClearsTheConnectionAndTheFirstRunPageReturns()
         {
-            using var s = new Session();
-            s.Link();
-            s.SignIn("1234");
-            s.App.WaitFor("logged in");
-            s.OpenMenu("Settings");
+            using var s = Owner("Settings");
             s.App.Tap("SERVER/HOST");
             s.App.Tap("Reset");
             s.App.Answer("YES. Delete all.");
@@ -191,11 +179,7 @@ namespace BrineRex.Tests
         [Fact]
         public void F2_TerminalSaveHandshakesWithThePaxStandIn()
         {
-            using var s = new Session();
-            s.Link();
-            s.SignIn("1234");
-            s.App.WaitFor("logged in");
-            s.OpenMenu("Settings");
+            using var s = Owner("Settings");
             s.App.Tap("TERMINAL/RECEIPTS");
             s.App.Pick("Select Terminal", "Pax_S_Series");
             s.App.Type("#5", "127.0.0.1");
@@ -207,11 +191,7 @@ namespace BrineRex.Tests
         [Fact]
         public void F3_AppSettingsAreStoredSentAndFollowedAfterRestart()
         {
-            using var s = new Session();
-            s.Link();
-            s.SignIn("1234");
-            s.App.WaitFor("logged in");
-            s.OpenMenu("Settings");
+            using var s = Owner("Settings");
             s.App.Tap("APP SETTINGS");
             s.App.WaitFor("Report Menu  <switch 11: on>");
             s.App.Tap("switch 11");
@@ -232,11 +212,7 @@ namespace BrineRex.Tests
         [Fact]
         public void F4_TableSetupOpensThePortalEditorForThisStore()
         {
-            using var s = new Session();
-            s.Link();
-            s.SignIn("1234");
-            s.App.WaitFor("logged in");
-            s.OpenMenu("Settings");
+            using var s = Owner("Settings");
             s.App.Tap("TABLES/STATIONS");
             s.App.WaitFor("[link: T3]");
             var url = s.WebUrl();
@@ -255,11 +231,7 @@ namespace BrineRex.Tests
         [Fact]
         public void F5_SmsCreditShowsTheBalanceAndOpensThePaymentPage()
         {
-            using var s = new Session();
-            s.Link();
-            s.SignIn("1234");
-            s.App.WaitFor("logged in");
-            s.OpenMenu("Settings");
+            using var s = Owner("Settings");
             s.App.Tap("Order SMS credit");
             s.App.Answer("YES");
             s.App.WaitFor("Your current SMS credit: 500");
@@ -300,6 +272,17 @@ namespace BrineRex.Tests
                 s.Dispose();
                 throw;
             }
+        }
+
+        /// <summary>A linked device with the owner signed in, on a page of the menu.</summary>
+        static Session Owner(string menuItem)
+        {
+            var s = new Session();
+            s.Link();
+            s.SignIn("1234");
+            s.App.WaitFor("logged in");
+            s.OpenMenu(menuItem);
+            return s;
         }
 
         static T Current<T>() where T : Xamarin.Forms.Page

@@ -1023,6 +1023,7 @@ namespace BrineRex
             // server, so a later failure does not lose it.
             SelectedSaleOrder.Payments.Add(payment);
             SelectedSaleOrder.PaidAmount += payment.Amount;
+            SelectedSaleOrder.Cashback += payment.Cashback;
 
             sqliteDatabase.UpdateSaleOrder(SelectedSaleOrder, false);
 

@@ -1318,6 +1318,7 @@ namespace BrineRex
             // check below sees this payment.
             SelectedSaleOrder.Payments.Add(payment);
             SelectedSaleOrder.PaidAmount += payment.Amount;
+            SelectedSaleOrder.Cashback += payment.Cashback;
 
             var mySaleOrder = SelectedSaleOrder;
             // A remaining balance of at least one cent keeps the screen open for another payment

@@ -375,7 +375,8 @@ namespace BrineRex
                 if (paidOrderDto != null)
                 {
                     // Under one cent still due counts as fully paid, so receipts are printed.
-                    // Otherwise the screen resets for another payment on the same order.
+                    // Either way the screen then resets: for another payment on the same order,
+                    // or cleared with the send-receipt prompt.
                     if (paidOrderDto.BalanceDue < 0.01m)
                     {
                         #region Kitchen Receipt
@@ -451,10 +452,8 @@ namespace BrineRex
                         await SendCloudSmsReceiptAsync(paidOrderDto);
                         #endregion
                     }
-                    else
-                    {
-                        ResetPaymentScreen(paidOrderDto);
-                    }
+
+                    ResetPaymentScreen(paidOrderDto);
                 }
             }
         }

@@ -920,6 +920,7 @@ namespace BrineRex
 
             SelectedSaleOrder.Payments.Add(payment);
             SelectedSaleOrder.PaidAmount += payment.Amount;
+            SelectedSaleOrder.Cashback += payment.Cashback;
 
             try
             {

@@ -110,7 +110,7 @@ namespace BrineRex
 					data = boltUrl[3];
 
 				if (boltUrl.Length >= 5)
-					tableName = boltUrl[4];
+					tableName = Uri.UnescapeDataString(boltUrl[4]);
 
 				switch (querystring.ToLower())
 				{

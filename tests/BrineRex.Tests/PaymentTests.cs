@@ -50,22 +50,24 @@ namespace BrineRex.Tests
             s.App.Type("#1", "2.00");
             s.App.Tap("15.00%");
             s.App.WaitFor("$0.30");
+            s.App.Type("#3", "2000");                           // $20.00 cash back: the order still owes $2.90
             s.App.Tap("MAKE PAYMENT");
             s.App.WaitFor("BALANCE DUE: $2.90");
             s.App.Answer("Done");
             var order = s.Server.Store.Orders.Single();
             Assert.Equal(2.90m, order.BalanceDue);
             var first = order.Payments.Single();
-            Assert.Equal(("BankCard", 2.30m, 0.30m, "1111"), (first.PaymentMethod, first.Amount, first.Gratuity, first.AcctNo));
+            Assert.Equal(("BankCard", 22.30m, 0.30m, "1111"), (first.PaymentMethod, first.Amount, first.Gratuity, first.AcctNo));
             s.App.WaitFor(() => Printed(s).Contains("Balance Due: $2.90"));     // the tip is not paid on the order
             s.App.Type("#3", "2000");                           // $20.00 cash back on the debit sale of the rest
             s.App.Tap("MAKE PAYMENT");
             s.App.WaitFor("Customer copy");
             s.App.Answer("YES");
             s.App.WaitFor("ADJUST TIPS");
+            s.App.WaitFor(() => Printed(s).Contains("Total: $45.20"));    // $4.90, the $0.30 tip and both cash backs
             Assert.True(order.Paid);
             Assert.Equal((20m, 0m), (order.Payments.Last().Cashback, order.BalanceDue));
-            Assert.Equal(new[] { "T00", "T02" }, s.Pax.Requests.Select(f => f[0]).Where(c => c == "T00" || c == "T02"));
+            Assert.Equal(new[] { "T02", "T02" }, s.Pax.Requests.Select(f => f[0]).Where(c => c == "T00" || c == "T02"));
             Assert.NotEmpty(s.Pax.Printouts);
             Assert.Single(s.Server.Store.SmsSent);
             Assert.Empty(s.OutsideCalls);
@@ -178,6 +180,21 @@ namespace BrineRex.Tests
             s.App.WaitFor("BALANCE DUE: $  4.10");
             var p = s.Server.Store.Orders.Single().Payments;
             Assert.Equal(new[] { ("Reward", 0.50m), ("Reward", 0.30m) }, p.Select(x => (x.PaymentMethod, x.Amount)));
+        }
+
+        [Fact]
+        public void C4_RewardThatPaysTheWholeOrderEndsThePayment()
+        {
+            using var s = new Session();
+            Start(s);
+            Checkout(s, "2175550123", "LATTE LARGE", "ESPRESSO SINGLE");    // Maria Lopez, 1250 points
+            s.App.Tap("REDEEM POINTS");
+            s.App.Type("#1", "800");                            // more than is due: the whole $7.62
+            s.App.Tap("REDEEM NOW");
+            s.App.Answer("NO");                                 // "Customer copy", then back to the start
+            s.App.WaitFor("- Coffee");
+            var order = s.Server.Store.Orders.Single();
+            Assert.Equal((7.62m, true), (order.Payments.Single().Amount, order.Paid));
         }
 
         [Fact]

@@ -181,14 +181,14 @@ namespace BrineRex.Tests
 
             Settings(s, null, "Use table mapping");            // now with the table map
             s.App.Tap("SELECT TABLE");
-            s.App.WaitFor("[link: T3]");
-            s.App.Tap("T3");
+            s.App.WaitFor("[link: Patio 1]");
+            s.App.Tap("Patio 1");                               // the page hands it on as Patio%201
             s.App.WaitFor("login user:");
             AddItem(s, "Coffee", "Latte", "LATTE SMALL", 1);
             OpenTicket(s);
             s.App.Tap("SUBMIT");
             s.App.WaitFor(() => s.Server.Store.Orders.Count == 2);
-            Assert.Equal(("T3", 3L), (s.Server.Store.Orders[1].TableName, s.Server.Store.Orders[1].TableId));
+            Assert.Equal(("Patio 1", 5L), (s.Server.Store.Orders[1].TableName, s.Server.Store.Orders[1].TableId));
         }
 
         [Fact]

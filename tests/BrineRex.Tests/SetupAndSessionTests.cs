@@ -223,9 +223,9 @@ namespace BrineRex.Tests
             // The token goes only to the portal's own host, which the page was loaded from; a table set closes it.
             s.App.Tap("Sign in");
             s.App.WaitFor("script: callfunc('setAuth'");
-            s.App.Tap("T3");
+            s.App.Tap("Patio 1");
             s.App.WaitFor("TABLES/STATIONS");
-            Assert.Equal((3L, "T3"), s.App.Invoke(() => (App.TableId, App.TableName)));
+            Assert.Equal((5L, "Patio 1"), s.App.Invoke(() => (App.TableId, App.TableName)));
         }
 
         [Fact]

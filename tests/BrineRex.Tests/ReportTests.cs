@@ -122,7 +122,7 @@ namespace BrineRex.Tests
         {
             using var s = Start(terminal: true, "PRINOZO Merchant Copy");
             Sell(20m, providerId: 1);
-            var start = DateTime.Now.AddHours(-2) < DateTime.Today ? DateTime.Today : DateTime.Now.AddHours(-2);
+            var start = new[] { DateTime.Now.AddHours(-2), DateTime.Today }.Max();   // begun today at any hour
             Task.Run(() => new PrinozoApi<ProviderWorkRecordDto>().PostAsync("ProviderWorkRecords",
                 new ProviderWorkRecordDto { ProviderId = 1, StartTime = start, PassCode = "5001" })).Wait();
             Open(s, "SERVER/TECH");

@@ -91,6 +91,7 @@ namespace BrineRex
             IsBusy = true;
 
             string resultString = string.Empty;
+            bool completed = false;
 
             // Up to three submission attempts; the loop stops at the first response containing
             // "complete" (case-insensitive), and receipts print only then. After three misses,
@@ -129,6 +130,7 @@ namespace BrineRex
                         await PrintGiftCardOnTerminal(card);
                     }
 
+                    completed = true;
                     break;
 
                 }
@@ -136,11 +138,14 @@ namespace BrineRex
 
             IsBusy = false;
 
-            // Advances to the next gift-card item for the following call: stt starts at 1 because
-            // the constructor already took the first item. With 3 items, calls return names of
-            // items 2, 3, then empty.
-            item = itemList.Skip(stt).FirstOrDefault();
-            stt++;
+            // After a completed submission, advances to the next gift-card item for the following
+            // call: stt starts at 1 because the constructor already took the first item. With 3
+            // items, completed calls return names of items 2, 3, then empty.
+            if (completed)
+            {
+                item = itemList.Skip(stt).FirstOrDefault();
+                stt++;
+            }
             // result[0] is the name of the next item to process, or empty when the list is done;
             // result[1] is always the server response, whether or not it reported completion.
             if (item != null)
@@ -210,8 +215,12 @@ namespace BrineRex
                 }
 
                 result[0] = string.Empty;
-                // res is dereferenced here, so a null response from either post raises an
-                // exception.
+                // A null response from either post is reported instead of a balance.
+                if (res == null)
+                {
+                    result[1] = "Gift card not posted";
+                    return result;
+                }
                 result[1] = string.Format("Card #{0} balance {1:c}", res.CardNumber, res.Balance);
 
                 return await Task.FromResult(result);

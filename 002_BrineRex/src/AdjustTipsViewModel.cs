@@ -158,6 +158,8 @@ namespace BrineRex
 				}
 			}
 
+			await Task.Yield();
+
 			CloseWindow();
 		}
 		

@@ -94,7 +94,7 @@ namespace BrineRex.Admin
 
         private void OnScanCode(object obj)
         {
-            DiplayScanCodePage();
+            DiplayScanCodePage?.Invoke();
         }
 
         private void OnGoToListProductPage(object obj)
@@ -103,7 +103,7 @@ namespace BrineRex.Admin
             // never stored.
             if (SelectedItem != null)
             {
-                GoToListProductPage(SelectedItem);
+                GoToListProductPage?.Invoke(SelectedItem);
             }
             else
             {
@@ -259,7 +259,7 @@ namespace BrineRex.Admin
             }
             catch
             {
-                DisplayNotification("Unable to load categories");
+                DisplayNotification?.Invoke("Unable to load categories");
             }
             finally
             {

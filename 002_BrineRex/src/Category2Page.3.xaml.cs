@@ -98,9 +98,9 @@ namespace BrineRex
                     TextColor = Color.DarkRed
                 };
                 // The "c" format adds the current culture's currency symbol, so 3.5 shows as a
-                // currency string such as "£3.50". The text typed back must parse into UnitPrice,
-                // which the default keyboard does not limit.
-                priceLabel.SetBinding(Entry.TextProperty, new Binding("UnitPrice", BindingMode.TwoWay, stringFormat: "{0:c}"));
+                // currency string such as "£3.50". The text typed back is parsed as currency into
+                // UnitPrice, which the default keyboard does not limit.
+                priceLabel.SetBinding(Entry.TextProperty, new Binding("UnitPrice", BindingMode.TwoWay, new CategoryPage.CurrencyConverter(), stringFormat: "{0:c}"));
                 priceLabel.Completed += Price_Completed;
                 priceLabel.Focused += Price_Focused;
 

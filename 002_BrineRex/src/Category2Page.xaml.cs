@@ -18,6 +18,7 @@ namespace BrineRex
         IDeviceInfo deviceInfo;
         Category2ViewModel vm;
         decimal _currentPrice;
+        Entry _currentPriceEntry;
         string _currentCommand;
         DeviceUserDto _currentUser;
 
@@ -546,11 +547,14 @@ namespace BrineRex
                 if (!string.IsNullOrEmpty(entryBox.Text))
                 {
                     entryBox.Text = entryBox.Text.Replace("$", "");
-                    // The first saved price is kept until Price_Completed resets it to zero, so
-                    // focusing again before Enter does not overwrite it with a price that was
-                    // already edited.
-                    if (_currentPrice == 0)
+                    // The saved price is kept until Price_Completed resets it to zero or another
+                    // price box is focused, so a second focus event on the same edit does not
+                    // overwrite it with a price that was already edited.
+                    if (_currentPrice == 0 || _currentPriceEntry != entryBox)
+                    {
                         decimal.TryParse(entryBox.Text, out _currentPrice);
+                        _currentPriceEntry = entryBox;
+                    }
                 }
             }
         }

@@ -221,9 +221,12 @@ namespace BrineRex
 
         internal void DeleteSaleOrderItem(SaleOrderItemDto item)
         {
-            // Only the first item with the same ProductId is removed. With duplicate lines of one
-            // product it may not be the line that was tapped.
+            // The tapped line itself is removed. If it is not in the order, the first item with
+            // the same ProductId is removed instead.
             var itemToRemove = App.SaleOrder.SaleOrderItems
+                                .Where(x => ReferenceEquals(x, item))
+                                .FirstOrDefault()
+                                ?? App.SaleOrder.SaleOrderItems
                                 .Where(x => x.ProductId == item.ProductId)
                                 .FirstOrDefault();
 
@@ -970,7 +973,7 @@ namespace BrineRex
             {
                 IsBusy = true;
                 PrinozoApi<List<ProviderDto>> api = new PrinozoApi<List<ProviderDto>>();
-                var dout = await api.GetAsync("providers?signedin=true&date=" + DateTime.Today);
+                var dout = await api.GetAsync("providers?signedin=true&date=" + DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
                 // A failed or null download leaves a single "No Server Found" entry. Providers are
                 // listed by last sign-in time.
                 ProviderList = dout.OrderBy(x => x.LastSignedInTime).ToList();
@@ -1333,9 +1336,8 @@ namespace BrineRex
                 {
                     // Each item's tip is its share of the order subtotal times the gratuity,
                     // rounded to cents. For example, items of 30 and 70 with a gratuity of 15.00
-                    // give 4.50 and 10.50. A zero order subtotal throws here, because decimal
-                    // division by zero raises an exception.
-                    item.Tip = Math.Round((item.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
+                    // give 4.50 and 10.50. A zero order subtotal gives each item no tip.
+                    item.Tip = App.SaleOrder.SubtotalBeforeTax == 0 ? 0 : Math.Round((item.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
 
                     computedTotalTip += item.Tip;
                 }
@@ -1437,10 +1439,11 @@ namespace BrineRex
                     }
                     if (setting.Name == PrinozoSettingName.Gratuity_Auto_Charge_Base.ToString())
                     {
-                        // TryParse sets the out value to 0 on failure, so 6 is not kept as a
-                        // fallback. A missing or unparsable value stores 0.
+                        // TryParse sets the out value to 0 on failure, so 6 is set again as the
+                        // fallback for a missing or unparsable value.
                         int startGuestCount = 6;
-                        int.TryParse(setting.Value, out startGuestCount);
+                        if (!int.TryParse(setting.Value, out startGuestCount))
+                            startGuestCount = 6;
                         App.AutoGratuityStartingGuests = startGuestCount;
                     }
 

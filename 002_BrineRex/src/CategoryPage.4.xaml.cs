@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using BrineRex.Helpers;
 using BrineRex.Models;
 using Xamarin.Forms;
@@ -67,7 +68,7 @@ namespace BrineRex
                 // The "c" format shows 3.5 as a currency string such as "$3.50" under a US
                 // culture, so the text written back includes the currency symbol and must parse as
                 // currency for UnitPrice to update.
-                price.SetBinding(Entry.TextProperty, "UnitPrice", BindingMode.TwoWay, stringFormat: "{0:c}");
+                price.SetBinding(Entry.TextProperty, "UnitPrice", BindingMode.TwoWay, new CurrencyConverter(), "{0:c}");
                 grid.Children.Add(price);
 
                 var notesLayout = new StackLayout
@@ -94,6 +95,22 @@ namespace BrineRex
 
                 return new ViewCell { View = grid };
             });
+        }
+
+        internal class CurrencyConverter : IValueConverter
+        {
+            public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+            {
+                return value;
+            }
+
+            public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+            {
+                decimal result;
+                if (decimal.TryParse(value as string, NumberStyles.Currency, CultureInfo.CurrentCulture, out result))
+                    return System.Convert.ChangeType(result, Nullable.GetUnderlyingType(targetType) ?? targetType, CultureInfo.CurrentCulture);
+                return value;
+            }
         }
     }
 }

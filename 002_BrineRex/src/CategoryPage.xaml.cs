@@ -16,6 +16,7 @@ namespace BrineRex
         private IDeviceInfo deviceInfo;
         private CategoryViewModel vm;
         private decimal _currentPrice = 0;
+        private Entry _currentPriceEntry = null;
         private string _currentCommand = null;
         private DeviceUserDto _currentUser;
 
@@ -363,12 +364,12 @@ namespace BrineRex
                 vm.IsBusy = true;
 
                 await WebOrderService.PrintWebOrders();
-                // IsBusy is reset only on success; after an exception the toast is shown and the
-                // busy flag stays on.
+                // IsBusy is reset on success, and also after an exception once the toast is shown.
                 vm.IsBusy = false;
             }
             catch (Exception ex)
             {
+                vm.IsBusy = false;
                 deviceInfo.LongToast(ex.Message);
             }
         }
@@ -694,12 +695,13 @@ namespace BrineRex
                 if (!string.IsNullOrEmpty(entry.Text))
                 {
                     entry.Text = entry.Text.Replace("$", "");
-                    // The price is captured only on the first focus after a completed edit, so
-                    // refocusing the field keeps the original price as the base for a later
-                    // percentage entry.
-                    if (_currentPrice == 0)
+                    // The price is captured on the first focus after a completed edit or when a
+                    // different price field is focused, so refocusing the same field keeps the
+                    // original price as the base for a later percentage entry.
+                    if (_currentPrice == 0 || _currentPriceEntry != entry)
                     {
                         decimal.TryParse(entry.Text, out _currentPrice);
+                        _currentPriceEntry = entry;
                     }
                 }
             }

@@ -225,6 +225,10 @@ namespace BrineRex
             {
                 LoadCategoryTask = OnLoadCategoriesAsync(false);
             }
+            else
+            {
+                Categories = App.Categories;
+            }
             CFDShow();
 
             LoadStorePolicyTask = GetStorePolicy();
@@ -265,6 +269,8 @@ namespace BrineRex
         {
             PrinozoCloudService posHandyCloudService = new PrinozoCloudService();
             SqliteTable tableString = await posHandyCloudService.GetTables();
+            if (tableString == null)
+                return;
             JsonHelpers<List<TableDto>> jsonHelperTableDto = new JsonHelpers<List<TableDto>>();
 
             // The table list is always fetched from the cloud here. The SQLite cache is not read.
@@ -294,9 +300,9 @@ namespace BrineRex
 
         internal void DeleteSaleOrderItem(SaleOrderItemDto item)
         {
-            // Items are matched by ProductId. When one product appears on several lines, only the
-            // first match is removed.
-            SaleOrderItemDto soi = App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == item.ProductId).FirstOrDefault();
+            // The selected line itself is removed when it is in the order. Otherwise items are
+            // matched by ProductId and only the first match is removed.
+            SaleOrderItemDto soi = App.SaleOrder.SaleOrderItems.Contains(item) ? item : App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == item.ProductId).FirstOrDefault();
 
             if (soi != null)
             {
@@ -863,8 +869,14 @@ namespace BrineRex
 
             var jsonHelperCategoryDto = new JsonHelpers<List<CategoryDto>>();
 
-            // A first run that both finds no cache and fails to download leaves localCategory with
-            // an unset JSON property.
+            // A first run that both finds no cache and fails to download leaves localCategory
+            // null, so no menu is loaded.
+            if (localCategory == null)
+            {
+                DisplayNotification("Unable to load menu data");
+                return;
+            }
+
             var categoryDtoList = jsonHelperCategoryDto.JsonDeserializer(localCategory.JsonStringProperty);
 
             if (categoryDtoList == null || !categoryDtoList.Any())
@@ -1154,10 +1166,10 @@ namespace BrineRex
 
             IsBusy = false;
 
-            // The error text is tested before the empty check, so a null result throws here rather
-            // than taking the rejected branch. An empty or "error" response drops the current
+            // The empty check comes before the error text test, so a null result takes the
+            // rejected branch. An empty or "error" response drops the current
             // ticket through ResetOrder.
-            if (result.ToLower().Contains("error") || string.IsNullOrEmpty(result))
+            if (string.IsNullOrEmpty(result) || result.ToLower().Contains("error"))
             {
                 DisplayLocalSavedTicket("The order was corrupted. The order is rejected by the system::" + result + "\n. Please try enter the order again or reboot the system.");
                 await ResetOrder();
@@ -1341,8 +1353,8 @@ namespace BrineRex
                     // Splits the gratuity across items in proportion to each item's pre-tax
                     // subtotal, rounded to cents. With a 30.00 gratuity and items of 20.00 and
                     // 40.00 out of 60.00, the items get 10.00 and 20.00. A zero order subtotal
-                    // makes this division throw.
-                    soi.Tip = Math.Round((soi.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
+                    // gives each item no tip.
+                    soi.Tip = App.SaleOrder.SubtotalBeforeTax == 0 ? 0 : Math.Round((soi.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
 
                     tipApplied += soi.Tip;
                 }
@@ -1446,9 +1458,10 @@ namespace BrineRex
                     if (gs.Name == PrinozoSettingName.Gratuity_Auto_Charge_Base.ToString())
                     {
                         int numGuest = 6;
-                        // TryParse writes 0 on failure, so the 6 and 0.15 defaults here are
-                        // overwritten whenever the value cannot be parsed.
-                        int.TryParse(gs.Value, out numGuest);
+                        // TryParse writes 0 on failure, so the guest count is set back to 6 when
+                        // the value cannot be parsed; the 0.15 rate below is still overwritten.
+                        if (!int.TryParse(gs.Value, out numGuest))
+                            numGuest = 6;
                         App.AutoGratuityStartingGuests = numGuest;
                     }
 

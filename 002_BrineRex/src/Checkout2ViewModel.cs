@@ -152,9 +152,9 @@ namespace BrineRex
                 {
                     // Order number must match exactly; customer name is a case-sensitive
                     // substring; pre-auth notes match whole text and pre-auth customer name is a
-                    // substring, both case-insensitive. Any of these properties being null throws
-                    // here.
-                    this.FilteredSaleOrders = new ObservableCollection<SaleOrderDto>(SaleOrders.Where(x => x.OrderNumber.Equals(SearchTerm) || x.CustomerFullName.Contains(SearchTerm) || x.PreAuthNotes.ToLower().Equals(SearchTerm.ToLower()) || x.PreAuthCustomerName.ToLower().Contains(SearchTerm.ToLower())));
+                    // substring, both case-insensitive. A null order number or customer name
+                    // throws here; null pre-auth fields never match.
+                    this.FilteredSaleOrders = new ObservableCollection<SaleOrderDto>(SaleOrders.Where(x => x.OrderNumber.Equals(SearchTerm) || x.CustomerFullName.Contains(SearchTerm) || (x.PreAuthNotes ?? string.Empty).ToLower().Equals(SearchTerm.ToLower()) || (x.PreAuthCustomerName ?? string.Empty).ToLower().Contains(SearchTerm.ToLower())));
                 }
                 else
                 {

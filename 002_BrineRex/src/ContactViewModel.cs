@@ -70,9 +70,6 @@ namespace BrineRex
 
             DeviceIdText = (deviceInfo.GetUniqueIdentifier()?.ToUpper()).GetFormatted();
 
-            // Started without await, so its exceptions are not seen here.
-            GiftCardServiceAsync();
-
         }
 
         private async Task GiftCardServiceAsync()

@@ -5,6 +5,7 @@ using BrineRex.Payment;
 using Xamarin.Forms;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Autofac;
@@ -151,14 +152,15 @@ namespace BrineRex
             var restfulCrud = new PrinozoApi<EndOfDayReportDto>();
             try
             {
-                // The dates go into the query with the current culture's default format and
-                // without URL encoding, so the server has to parse that format.
-                EndOfDayReport = await restfulCrud.GetAsync($"EndOfDayReports?startDate={startDate}&endDate={endDate}");
+                // The dates and times go into the query in the invariant sortable format, so the
+                // server parses them the same way on every device culture.
+                EndOfDayReport = await restfulCrud.GetAsync($"EndOfDayReports?startDate={startDate.ToString("s", CultureInfo.InvariantCulture)}&endDate={endDate.ToString("s", CultureInfo.InvariantCulture)}");
             }
             catch (Exception ex)
             {
-                // On failure EndOfDayReport keeps its earlier value (null on the first load), so
-                // the print and email commands may use a stale report or do nothing.
+                // On failure EndOfDayReport is cleared, so the print and email commands do
+                // nothing until a later load succeeds.
+                EndOfDayReport = null;
                 DisplayNotification("Unable to load report.");
             }
             // IsBusy is cleared only after the catch; an exception thrown by DisplayNotification

@@ -61,9 +61,9 @@ namespace BrineRex
             {
                 var message = new System.Text.StringBuilder();
                 message.Append($"Gift card #: {giftcard.CardNumber}\n");
-                // .Value throws when a found card has no activation or last-use time.
+                // .Value throws when a found card has no activation time; a missing last-use time prints blank.
                 message.Append($"Activated: {giftcard.ActivationTime.Value}\n");
-                message.Append($"Last used: {giftcard.LastUseTime.Value}\n");
+                message.Append($"Last used: {giftcard.LastUseTime}\n");
                 message.Append($"Balance: {giftcard.CurrentBalance:c}\n");
                 message.Append($"Transactions: {giftcard.Transactions.Count}\n");
                 await DisplayAlert("Giftcard Balance", message.ToString(), "OK");

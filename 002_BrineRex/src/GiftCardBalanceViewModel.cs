@@ -29,18 +29,28 @@ namespace BrineRex
             }
 
             GiftCardDto giftCard = new GiftCardDto();
-            // IsBusy is reset only after the lookup returns; if either call throws, it stays true.
+            // IsBusy is reset whether the lookup returns or throws; a failed lookup yields an empty card.
             IsBusy = true;
-            if (App.CentralizedGiftCardSystem)
-                giftCard = await CentralizedGiftCard(giftCardNumber);
-            else
+            try
             {
-                var giftCardApi = new PrinozoApi<GiftCardDto>();
-                // The cleaned number becomes the last segment of the relative path, e.g.
-                // "GiftCards/123456789012".
-                giftCard = await giftCardApi.GetAsync(string.Concat("GiftCards/", giftCardNumber));
+                if (App.CentralizedGiftCardSystem)
+                    giftCard = await CentralizedGiftCard(giftCardNumber);
+                else
+                {
+                    var giftCardApi = new PrinozoApi<GiftCardDto>();
+                    // The cleaned number becomes the last segment of the relative path, e.g.
+                    // "GiftCards/123456789012".
+                    giftCard = await giftCardApi.GetAsync(string.Concat("GiftCards/", giftCardNumber));
+                }
             }
-            IsBusy = false;
+            catch (Exception)
+            {
+                giftCard = new GiftCardDto();
+            }
+            finally
+            {
+                IsBusy = false;
+            }
             return giftCard;
         }
 

@@ -35,9 +35,17 @@ namespace BrineRex
                 giftCardNumber = CardNumber,
                 templateCode = templateCode
             };
-            // This call is outside the try and the busy overlay, so its exceptions reach the
-            // caller.
-            var link = await prinozoService.NacGetCard4Wallet(request);
+            // This call is outside the busy overlay; its exceptions are shown as an alert.
+            string link;
+            try
+            {
+                link = await prinozoService.NacGetCard4Wallet(request);
+            }
+            catch (System.Exception ex)
+            {
+                alertService.ShowAlert($"Error", ex.Message, "OK");
+                return;
+            }
             if (!string.IsNullOrEmpty(link))
             {
                 try

@@ -93,7 +93,11 @@ namespace BrineRex.Helpers
 			var emulation = Configuration.Emulation;
 			string portName = "BT:";
 			byte[] commands = CashDrawerFunctions.CreateData(emulation, PeripheralChannel.No1);
-			string portName2 = (await Communication.SearchPrinterAsync(portName)).FirstOrDefault().PortName;	
+			string portName2 = (await Communication.SearchPrinterAsync(portName)).FirstOrDefault()?.PortName;
+			if(portName2 == null)
+			{
+				return;
+			}
 			Communication.SendCommands(commands, portName2, ModelCapability.PortSettingsAtModelIndex(modelIndex), 10000, SendCommandsAction); //10000mSec for timeout.
 		}
 

@@ -50,7 +50,7 @@ namespace BrineRex.Helpers
 
         // feed in one line and tearoff
         public static readonly string lineFeed = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(new char[] { (char)10 }), 0, 1);
-        public static readonly string tearOff = Encoding.UTF8.GetString(new byte[] { 0x1B, 0x4A, 0xaf }, 0, 3);
+        public static readonly string tearOff = Encoding.GetEncoding("iso-8859-1").GetString(new byte[] { 0x1B, 0x4A, 0xaf }, 0, 3);
         public static readonly string autoCut = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(new char[] { (char)27, (char)64, (char)29, (char)86, (char)1 }), 0, 5);
 
         // for open cash drawer
@@ -77,7 +77,7 @@ namespace BrineRex.Helpers
 
         public static string setBarCodeHeight(int height)
         {
-            return Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(new char[] { (char)29, (char)104, (char)height }), 0, 3);
+            return new string(new char[] { (char)29, (char)104, (char)height });
         }
 
         public static string GetBarCodeUPCAString(string codeData)
@@ -139,7 +139,7 @@ namespace BrineRex.Helpers
             string qrCodeContent = codeContent;
             var length = qrCodeContent.Length + 3;
             byte length1 = (byte)(length % 256), length2 = (byte)(length / 256);
-            var qRcodeString = Encoding.UTF8.GetString(new byte[]{
+            var qRcodeString = Encoding.GetEncoding("iso-8859-1").GetString(new byte[]{
                 0x1D, 0x28, 0x6B, length1, length2, 0x31, 0x50, 0x30
             }, 0, 8) + qrCodeContent;
             qRcodeString += Encoding.UTF8.GetString(new byte[]{
@@ -161,14 +161,14 @@ namespace BrineRex.Helpers
 
         public static string LoadImageDataToPrinterBufffer(byte[] imagebytes)
         {
-            byte[] commandheader = Encoding.UTF8.GetBytes(new char[]{
+            byte[] commandheader = Encoding.GetEncoding("iso-8859-1").GetBytes(new char[]{
                 (char)29, (char)40, (char)76, (char)139, (char)7, (char)48, (char)67, (char)48, (char)71, (char)49, (char)1, (char)128, (char)0, (char)120, (char)0, (char)49
             });
             byte[] result = new byte[commandheader.Length + imagebytes.Length + 1];
 
             commandheader.CopyTo(result, 0);
             imagebytes.CopyTo(result, commandheader.Length);
-            return Encoding.UTF8.GetString(result, 0, result.Length);
+            return Encoding.GetEncoding("iso-8859-1").GetString(result, 0, result.Length);
         }
     }
 }

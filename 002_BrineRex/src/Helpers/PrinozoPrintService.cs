@@ -1395,8 +1395,8 @@ namespace BrineRex.Helpers
 
 		/// <summary>
 		/// Built-in printer version of the card receipt. Item lines pass the line's subtotal plus
-		/// tax as the price, and CreateItemLines multiplies that by quantity. Sales here does not
-		/// subtract the surcharge.
+		/// tax divided by quantity as the price, and CreateItemLines multiplies that back by
+		/// quantity. Sales here does not subtract the surcharge.
 		/// </summary>
 		internal static void PosxPrintPaymentReceipt(EMVSaleResponse response, SaleOrderDto saleOrderDto, bool signed, long paymentId = 0)
 		{
@@ -1430,7 +1430,7 @@ namespace BrineRex.Helpers
 					strList.Add($@"{PrinozoPrintCode.doubleStrikeModeOn}" + "Details:" + $@"{PrinozoPrintCode.doubleStrikeModeOff}");
 					foreach (var item in saleOrderDto.SaleOrderItems)
 					{
-						var lineItems = CreateItemLines(item.Quantity, item.NameNotes, item.SubtotalBeforeTax + item.SaleTax, item.Tip, item.Discount);
+						var lineItems = CreateItemLines(item.Quantity, item.NameNotes, item.Quantity != 0 ? (item.SubtotalBeforeTax + item.SaleTax) / item.Quantity : 0, item.Tip, item.Discount);
 						foreach (var line in lineItems)
 							strList.Add(line);
 					}

@@ -30,14 +30,21 @@ namespace BrineRex
 
         private string searchName;
 
+        private static ListProductViewModel subscribedViewModel;
+
         public ListProductViewModel(CategoryDto cat)
         {
             deviceInfo = DependencyService.Get<IDeviceInfo>();
             eloPaypoint = DependencyService.Get<IEloPaypointService>();
             fileService = DependencyService.Get<IFileOperation>();
-            // The handler stays subscribed for the life of the file service, which keeps this view
-            // model alive with it.
+            // Only the latest view model stays subscribed; the previous one is detached so the file
+            // service no longer keeps it alive.
+            if (subscribedViewModel != null)
+            {
+                subscribedViewModel.fileService.OnFileDownloaded -= subscribedViewModel.FileOperation_OnFileDownloaded;
+            }
             fileService.OnFileDownloaded += FileOperation_OnFileDownloaded;
+            subscribedViewModel = this;
 
             GoToNextStepCommand = new Command((s) => OnGoToNextStep(s));
             LoadItemsCommand = new Command(ExecuteLoadListProducts);

@@ -541,8 +541,8 @@ namespace BrineRex
             {
                 searchTerm = value;
                 OnPropertyChanged("SearchTerm");
-                // When no categories are shown, typing does not filter anything.
-                if (Categories.Any())
+                // When no categories are loaded, typing does not filter anything.
+                if (App.Categories != null && App.Categories.Any())
                 {
                     try
                     {
@@ -711,7 +711,10 @@ namespace BrineRex
                     if (item.Name == PrinozoSettingName.Gratuity_Auto_Charge_Base.ToString())
                     {
                         int _customerCount = 6;
-                        int.TryParse(item.Value, out _customerCount);
+                        if (!int.TryParse(item.Value, out _customerCount))
+                        {
+                            _customerCount = 6;
+                        }
                         App.AutoGratuityStartingGuests = _customerCount;
                     }
                     if (item.Name == PrinozoSettingName.Gratuity_Auto_Charge_Rate.ToString())
@@ -1151,9 +1154,10 @@ namespace BrineRex
         #region DeleteCartItem
         internal void DeleteSaleOrderItem(SaleOrderItemDto item)
         {
-            // Removes only the first line with the same ProductId, which is not always the line
-            // that was tapped when a product appears twice.
-            var it = App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == item.ProductId).FirstOrDefault();
+            // Removes the tapped line itself. Only when that object is not in the order is the
+            // first line with the same ProductId removed.
+            var it = App.SaleOrder.SaleOrderItems.FirstOrDefault(x => ReferenceEquals(x, item))
+                ?? App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == item.ProductId).FirstOrDefault();
             if (it != null)
             {
                 App.SaleOrder.SaleOrderItems.Remove(it);
@@ -1382,7 +1386,7 @@ namespace BrineRex
                 var totalTrip = 0.0m;
                 foreach (var item in App.SaleOrder.SaleOrderItems)
                 {
-                    item.Tip = Math.Round((item.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
+                    item.Tip = App.SaleOrder.SubtotalBeforeTax == 0 ? 0 : Math.Round((item.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
                     totalTrip += item.Tip;
                 }
 

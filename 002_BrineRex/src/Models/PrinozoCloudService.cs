@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using BrineRex.DtoModels;
@@ -136,9 +137,9 @@ namespace BrineRex.Models
             var database = new PrinozoDatabase();
             var jsonSerializer = new JsonHelpers<List<ProviderDto>>();
 
-            // DateTime.Today is formatted with the current culture and a midnight time part, so
-            // the date text the server receives depends on device settings.
-            var result = await signedInProviderApi.GetAsync(string.Format("providers?signedin=true&date={0}", DateTime.Today));
+            // DateTime.Today is formatted as an invariant date-only value, so the date text the
+            // server receives does not depend on device settings.
+            var result = await signedInProviderApi.GetAsync(string.Format("providers?signedin=true&date={0}", Uri.EscapeDataString(DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture))));
             var resultJsonConverted = jsonSerializer.JsonSerializer(result);
             return new SqliteProviderList() { JsonStringProperty = resultJsonConverted };
         }

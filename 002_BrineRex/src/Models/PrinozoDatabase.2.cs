@@ -453,9 +453,10 @@ namespace BrineRex.Models
         {
             lock (locker)
             {
-                // Matches on the date part only; the date argument should have a zero time of day
-                // or nothing will match.
-                var query = database.Table<SqliteSaleOrder>().Where(s => s.OrderDate.Date == date);
+                // Matches on the date part only; any time of day in the date argument is ignored.
+                var dayStart = date.Date;
+                var nextDay = dayStart.AddDays(1);
+                var query = database.Table<SqliteSaleOrder>().Where(s => s.OrderDate >= dayStart && s.OrderDate < nextDay);
 
                 return query.Select(s => s).ToList();
             }

@@ -55,9 +55,9 @@ namespace BrineRex.Models
             dataManager.Database.CreateTableAsync<LogDto>().Wait();
             dataManager.Database.CreateTableAsync<SystemLogDto>().Wait();
             dataManager.Database.CreateTableAsync<ClientPrinterInfoDto>().Wait();
+            dataManager.Database.CreateTableAsync<DeviceInfoDto>().Wait();
 
-            // DeviceInfoDto is not in the creation list above, so this insert depends on its table
-            // existing already, for example from GetNotUsedDeviceInfo or UpdateDeviceInfo.
+            // DeviceInfoDto is in the creation list above, so this insert also works on a fresh store.
             DeviceInfoDto dto = new DeviceInfoDto();
             dto.IpAddress = App.Edm_Tmp_IP;
             dto.AssignedTo = App.ThisDevice;
@@ -112,10 +112,13 @@ namespace BrineRex.Models
 
             Boolean found = false;
             // Follows PricedPluCode links until it reaches a row that prices itself, for example A
-            // -> B where B.PricedPluCode == B. A missing target makes dataResult null and throws
-            // on the next pass. A cycle such as A -> B -> A never ends.
+            // -> B where B.PricedPluCode == B. A missing target or a cycle such as A -> B -> A
+            // returns null.
+            var visited = new HashSet<object>();
             while (!found)
             {
+                if (dataResult == null || !visited.Add(dataResult.PluCode))
+                    return null;
                 if (dataResult.PluCode.Equals(dataResult.PricedPluCode))
                     found = true;
                 else dataResult = await dbConn.Table<PluDto>().FirstOrDefaultAsync(p => p.PluCode.Equals(dataResult.PricedPluCode));
@@ -135,8 +138,11 @@ namespace BrineRex.Models
 
             Boolean found = false;
             // Same priced-PLU chain walk as GetPluDetail, but the lookup uses Code only.
+            var visited = new HashSet<object>();
             while (!found)
             {
+                if (dataResult == null || !visited.Add(dataResult.PluCode))
+                    return null;
                 if (dataResult.PluCode.Equals(dataResult.PricedPluCode))
                     found = true;
                 else dataResult = await dbConn.Table<PluDto>().FirstOrDefaultAsync(p => p.PluCode.Equals(dataResult.PricedPluCode));
@@ -156,8 +162,11 @@ namespace BrineRex.Models
 
             Boolean found = false;
             // Same priced-PLU chain walk as GetPluDetail, but the lookup uses Barcode only.
+            var visited = new HashSet<object>();
             while (!found)
             {
+                if (dataResult == null || !visited.Add(dataResult.PluCode))
+                    return null;
                 if (dataResult.PluCode.Equals(dataResult.PricedPluCode))
                     found = true;
                 else dataResult = await dbConn.Table<PluDto>().FirstOrDefaultAsync(p => p.PluCode.Equals(dataResult.PricedPluCode));
@@ -230,8 +239,9 @@ namespace BrineRex.Models
             // and inserts below. It also replaces dataManager.
             Device.BeginInvokeOnMainThread(async () => await App.Database.InitDb());
 
-            var dbConn = dataManager.Database;
-            this.dataManager.BeginTransaction();
+            var manager = this.dataManager;
+            var dbConn = manager.Database;
+            manager.BeginTransaction();
             await dbConn.CreateTableAsync<PluDto>();
             await dbConn.Table<PluDto>().DeleteAsync(p => p.Updated == false);
             if (plu != null)
@@ -241,7 +251,7 @@ namespace BrineRex.Models
                     await dbConn.InsertAsync(item);
                 }
             }
-            this.dataManager.CommitTransaction();
+            manager.CommitTransaction();
         }
         /// <summary>
         /// Same replace pattern as SavePluMasterfile, applied to device users. Locally Updated
@@ -251,8 +261,9 @@ namespace BrineRex.Models
         {
             Device.BeginInvokeOnMainThread(async () => await App.Database.InitDb());
 
-            var dbConn = dataManager.Database;
-            this.dataManager.BeginTransaction();
+            var manager = this.dataManager;
+            var dbConn = manager.Database;
+            manager.BeginTransaction();
             await dbConn.CreateTableAsync<DeviceUserDto>();
             await dbConn.Table<DeviceUserDto>().DeleteAsync(p => p.Updated == false);
             if (deviceUser != null)
@@ -262,7 +273,7 @@ namespace BrineRex.Models
                     await dbConn.InsertAsync(item);
                 }
             }
-            this.dataManager.CommitTransaction();
+            manager.CommitTransaction();
         }
         #endregion
 

@@ -67,14 +67,14 @@ namespace BrineRex
 
 				if (UserList == null || !UserList.Any())
 				{
-					DisplayAppDisconnectedMessage("No device user found or PRINOZO Store is unable to connect the internet. Please use emergency user passcode 0000");
+					DisplayAppDisconnectedMessage?.Invoke("No device user found or PRINOZO Store is unable to connect the internet. Please use emergency user passcode 0000");
 					UserList = new List<DeviceUserDto> { new DeviceUserDto() { UserName = "EmergencyUser", PassCode = "0000" } };
 				}
 			}
 			catch (Exception ex)
 			{
 				IsBusy = false;
-				DisplayAppDisconnectedMessage("Unexpected exception: " + ex.Message + ". ");
+				DisplayAppDisconnectedMessage?.Invoke("Unexpected exception: " + ex.Message + ". ");
 			}
 		}
 	}

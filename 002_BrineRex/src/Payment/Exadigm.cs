@@ -580,8 +580,8 @@ namespace BrineRex.Payment
             exaReq.packetData = packetData;
 
             var transaction = new Terminal<ExadigmBatchStatementReportRequest, ExadigmBatchStatementReportResponse>();
-            // If ExecuteAsync throws, exaResponse keeps this instance rather than null, so the
-            // mapping below still runs against it.
+            // If ExecuteAsync throws, exaResponse is set to null and the error is reported in
+            // CmdResponse, so the mapping below is skipped.
             ExadigmBatchStatementReportResponse exaResponse = new ExadigmBatchStatementReportResponse();
             try
             {
@@ -590,6 +590,13 @@ namespace BrineRex.Payment
             catch (Exception ex)
             {
                 WriteXMLLog("Terminal Error ", "Process Transaction Error", ex.Message);
+                exaResponse = null;
+                response.CmdResponse = new CmdResponse
+                {
+                    CmdStatus = "ERROR",
+                    TextResponse = ex.Message,
+                    UserTrace = req.Admin.UserTrace
+                };
             }
 
             if (exaResponse != null)
@@ -638,8 +645,8 @@ namespace BrineRex.Payment
             exaReq.packetData = packetData;
 
             var transaction = new Terminal<ExadigmTransactionRequest, ExadigmTransactionResponse>();
-            // As in BatchSummary, a thrown call leaves this default instance, not null, in
-            // exaResponse.
+            // As in BatchSummary, a thrown call sets exaResponse to null and reports the error
+            // in CmdResponse.
             ExadigmTransactionResponse exaResponse = new ExadigmTransactionResponse();
             try
             {
@@ -648,6 +655,13 @@ namespace BrineRex.Payment
             catch (Exception ex)
             {
                 WriteXMLLog("Terminal Error ", "Process Transaction Error", ex.Message);
+                exaResponse = null;
+                response.CmdResponse = new CmdResponse
+                {
+                    CmdStatus = "ERROR",
+                    TextResponse = ex.Message,
+                    UserTrace = req.Admin.UserTrace
+                };
             }
 
             if (exaResponse != null)

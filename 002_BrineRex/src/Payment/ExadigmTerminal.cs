@@ -61,11 +61,12 @@ namespace BrineRex.Payment
                     try
                     {
                         // The JSON is escaped before it goes into the query string. Any failure is
-                        // swallowed, so network errors never reach the caller.
+                        // passed on, so network errors reach the caller through the returned task.
                         response = await httpClient.GetStringAsync("?input=" + Uri.EscapeDataString(jsonMessage));
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                 }
             });

@@ -312,11 +312,12 @@ namespace BrineRex.Payment
 
                 // Now process an entry box for the tip $$ amount.
                 resp = await paxTerminal.DoEntryBox(_version, title, 4, 1, 6, 0, 600,_ipAddress,_portNumber);
-                if (resp != null)
+                decimal cents;
+                if (resp != null && decimal.TryParse(resp.EntryBoxValue, out cents))
                 {
                     // The entry box returns cents, so "1250" becomes 12.5. A non-numeric value
-                    // throws here.
-                    response.packetData.text.output = ((decimal.Parse(resp.EntryBoxValue))/100).ToString();
+                    // leaves the default "0".
+                    response.packetData.text.output = (cents/100).ToString();
                 }
             }
 
@@ -491,7 +492,7 @@ namespace BrineRex.Payment
                 res.CmdResponse = new CmdResponse
                 {
                     CmdStatus = "APPROVED",
-                    TextResponse = resp.ResponseMessage + " " + resp.HostInfo.HostResponseMessage,
+                    TextResponse = resp.ResponseMessage + " " + resp.HostInfo?.HostResponseMessage,
                     UserTrace = req.Transaction.UserTrace
                 };
 
@@ -668,11 +669,11 @@ namespace BrineRex.Payment
 
             // On failure the status is the host's message rather than a fixed word, so callers
             // cannot test for "DECLINED" here.
-            if (!resp.ResponseCode.Contains("000000"))
+            if (string.IsNullOrEmpty(resp.ResponseCode) || !resp.ResponseCode.Contains("000000"))
             {
                 res.CmdResponse = new CmdResponse
                 {
-                    CmdStatus = resp.HostInfo.HostResponseMessage,
+                    CmdStatus = resp.HostInfo?.HostResponseMessage,
                     TextResponse = resp.ResponseMessage,
                     UserTrace = req.Transaction.UserTrace
                 };

@@ -138,8 +138,9 @@ namespace BrineRex.Payment
                 var statusCode = responseString.Split(FS.ToCharArray()).ToArray()[0];
                 responseCode = responseString.Split(FS.ToCharArray()).ToArray()[3];
             }
-            catch
+            catch (Exception ex)
             {
+                await PostLogAsync(App.httpClient, "ref:" + ecrRefno + " termResp parse error:" + ex.Message);
             }
             await PostLogAsync(App.httpClient, "ref:" + ecrRefno + " termResp:" + responseString);
 
@@ -213,6 +214,10 @@ namespace BrineRex.Payment
                 {
                     responseObject = new PaxResponse { ResponseCode = responseCode, ResponseMessage = "please use STANDALONE TERMINAL/VIEWTRANS to verify payment approval" };
                 }
+            }
+            else if (string.IsNullOrEmpty(responseCode))
+            {
+                responseObject = new PaxResponse { ResponseCode = responseCode, ResponseMessage = "please use STANDALONE TERMINAL/VIEWTRANS to verify payment approval" };
             }
             else
             {

@@ -80,7 +80,9 @@ namespace BrineRex.Payment
             // The token header is an HMAC-SHA1 of App.Token over the current UTC date as
             // MM/dd/yyyy, so its value changes at UTC midnight, not local midnight.
             var hashedString = StringHelpers.HMACSHA1(App.Token, $"{DateTime.UtcNow:MM/dd/yyyy}");
+            httpClient.DefaultRequestHeaders.Remove("token");
             httpClient.DefaultRequestHeaders.Add("token", hashedString);
+            httpClient.DefaultRequestHeaders.Remove("device");
             httpClient.DefaultRequestHeaders.Add("device", App.DeviceId);
 
             try
@@ -1916,7 +1918,8 @@ namespace BrineRex.Payment
         }
 
         /// <summary>
-        /// Voids by invoice number (ECRRefNum) as a credit tender. A result other than "000000" is
+        /// Voids the earlier transaction identified by RecordNo as OrigRefNum, with the invoice
+        /// number as ECRRefNum, as a credit tender. A result other than "000000" is
         /// FAILED, not DECLINED.
         /// </summary>
         public async Task<VoidSaleByRecordNoResponse> VoidSale(VoidSaleByRecordNoRequest request, bool isASeries)
@@ -1927,6 +1930,7 @@ namespace BrineRex.Payment
                 {
                     TransType = (int)EnumTransType.TRANS_TYPE_VOID,
                     ECRRefNum = request.Transaction.InvoiceNo,
+                    OrigRefNum = request.Transaction.RecordNo,
                     TenderType = (int)EnumTenderType.TENDER_TYPE_CREDIT
                 };
                 JsonHelpers<PaymentRequest> serializer = new JsonHelpers<PaymentRequest>();

@@ -1223,8 +1223,8 @@ namespace BrineRex.Payment
         }
 
         /// <summary>
-        /// Sends a VOID identified only by the invoice number as the ECR reference. It depends on
-        /// EMVSale having used the same invoice number.
+        /// Sends a VOID identified by the record number as the original reference, with the invoice
+        /// number as the ECR reference. It depends on EMVSale having used the same invoice number.
         /// </summary>
         public Task<VoidSaleByRecordNoResponse> VoidSale(VoidSaleByRecordNoRequest req, bool isGSeries)
         {
@@ -1239,6 +1239,7 @@ namespace BrineRex.Payment
                         TransactionType = TransType.VOID,
                         TraceInformation =
                         {
+                            OrigRefNum = req.Transaction.RecordNo,
                             EcrRefNum = req.Transaction.InvoiceNo
                         },
                         TransactionBehavior = new TransactionBehavior()

@@ -90,10 +90,10 @@ namespace BrineRex.Payment.SPin
                 // Only HttpRequestException is retried, up to 3 more times. The waits are 2^n
                 // seconds, so 2 s, 4 s and 8 s. Any other exception, and a non-success HTTP
                 // status, goes through without a retry.
-                var httpResponseMessage = await Policy.Handle<HttpRequestException>().WaitAndRetry(3, reTryCount =>
+                var httpResponseMessage = await Policy.Handle<HttpRequestException>().WaitAndRetryAsync(3, reTryCount =>
                 {
                     return TimeSpan.FromSeconds(Math.Pow(2, reTryCount));
-                }).Execute(async () => await httpClient.PostAsync("Transaction", content));
+                }).ExecuteAsync(async () => await httpClient.PostAsync("Transaction", content));
 
 
                 if (httpResponseMessage.IsSuccessStatusCode)

@@ -1124,9 +1124,10 @@ namespace BrineRex.Payment.SPin
             var statusRequest = new Status.request(RegisterAuthKey, RegisterId, txt);
             var displayTransApi = new DejavooPaymentApi<BrineRex.Payment.SPin.Status.request, xmp>();
             var completed = false;
+            var attempts = 0;
             // The same print text is posted again after a one-second wait until a response arrives
             // whose Message is exactly "Success". A null response or any other message retries,
-            // and there is no limit on the number of attempts.
+            // up to three attempts in total, after which the print is abandoned.
             do
             {
                 var displayTransRequest = await displayTransApi.PostAsync("Transaction", statusRequest);
@@ -1142,7 +1143,7 @@ namespace BrineRex.Payment.SPin
                 }
                 await Task.Delay(1000);
             }
-            while (!completed);
+            while (!completed && ++attempts < 3);
         }
 
         public Task Reset(string ipAddress, int portNumber, string authCodeOrVersion = "")

@@ -76,7 +76,7 @@ namespace BrineRex.Payment.SPin
                     // tip prompt.
                     result = result.Replace("<UserInput", "<UserInput title=\"Enter tip\" type=\"$n\" maxlen=\"10\"");
                 }
-                if (result.Contains("Cashback?"))
+                else if (result.Contains("Cashback?"))
                 {
                     result = result.Replace("<UserInput", "<UserInput title=\"Enter cashback\" type=\"$n\" maxlen=\"10\"");
                 }

@@ -51,7 +51,8 @@ namespace BrineRex.Payment
                 await Task.Delay(3500);
                 returnData += Encoding.UTF8.GetString(readBuffer2, 0, byteCount);
                 await client.ReadStream.FlushAsync();
-                var byteCount2 = await client.ReadStream.ReadAsync(readBuffer3, 0, readBuffer3.Length);
+                var readTask2 = client.ReadStream.ReadAsync(readBuffer3, 0, readBuffer3.Length);
+                var byteCount2 = await Task.WhenAny(readTask2, Task.Delay(1000)) == readTask2 ? await readTask2 : 0;
                 await Task.Delay(1000);
                 returnData += Encoding.UTF8.GetString(readBuffer3, 0, byteCount2);
 

@@ -50,20 +50,38 @@ namespace BrineRex.Payment.Valor
 
                 // Receive a response from the server
                 int waitCount = 0;
-                // The reply is read into one 1024-byte buffer; only a single read's worth of data
-                // is parsed.
+                // The reply is gathered into a buffer that starts at 1024 bytes and grows until
+                // it holds complete JSON.
                 data = new byte[1024];
                 int responseLength = 0;
+                Task<int> readTask = null;
                 do
                 {
-                    responseLength =
-                        await stream.ReadAsync(data, 0, data.Length);
-                    System.Threading.Thread.Sleep(1000);
+                    if (readTask == null)
+                    {
+                        if (responseLength == data.Length)
+                        {
+                            Array.Resize(ref data, data.Length * 2);
+                        }
+                        readTask = stream.ReadAsync(data, responseLength, data.Length - responseLength);
+                    }
+                    await Task.WhenAny(readTask, Task.Delay(1000));
                     waitCount++;
-                } while (responseLength <= 27 && waitCount < 10);
+                    if (readTask.IsCompleted)
+                    {
+                        int read = await readTask;
+                        readTask = null;
+                        if (read == 0)
+                        {
+                            break;
+                        }
+                        responseLength += read;
+                    }
+                } while ((responseLength <= 27 || !IsCompleteJson(data, responseLength)) && waitCount < 100);
 
-                // After ten short reads the caller gets a TIMEOUT result with STATE 1, which the
-                // service maps to an ERROR status.
+                // After 100 waits of up to a second (the customer may still be at the terminal)
+                // without a reply the caller gets a TIMEOUT result with STATE 1,
+                // which the service maps to an ERROR status.
                 if (responseLength <= 27)
                 {
                     return new ValorResponse
@@ -89,6 +107,23 @@ namespace BrineRex.Payment.Valor
                     ERROR_CODE = "EXCEPTION",
                     ERROR_MSG = ex.Message
                 };
+            }
+            finally
+            {
+                client.Close();
+            }
+        }
+
+        private static bool IsCompleteJson(byte[] data, int length)
+        {
+            try
+            {
+                Newtonsoft.Json.Linq.JToken.Parse(Encoding.UTF8.GetString(data, 0, length));
+                return true;
+            }
+            catch (JsonReaderException)
+            {
+                return false;
             }
         }
     }

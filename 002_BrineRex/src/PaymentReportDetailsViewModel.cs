@@ -10,6 +10,7 @@ using Autofac;
 using BrineRex.Helpers;
 using BrineRex.DtoModels;
 using System.Collections.ObjectModel;
+using System.Globalization;
 
 namespace BrineRex
 {
@@ -78,6 +79,9 @@ namespace BrineRex
         {
             // All three Pax terminal types print the report through the card payment service.
             // Every other terminal type falls back to the receipt printers.
+            await LoadPaymentTask;
+            if (Payments == null)
+                return;
             switch (App.TerminalType)
             {
                 case PaymentTerminalType.Pax_A_Series:
@@ -268,11 +272,11 @@ namespace BrineRex
                 // filtered by OperatorId.
                 if (App.TerminalUser.IsController)
                 {
-                    paymentReport = await prinozo.GetAsync($"paymentreports?StartDate={startDate.Date}&EndDate={endDate.Date}&PaymentMethod={paymentMethod}");
+                    paymentReport = await prinozo.GetAsync($"paymentreports?StartDate={startDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&EndDate={endDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&PaymentMethod={paymentMethod}");
                 }
                 else
                 {
-                    paymentReport = await prinozo.GetAsync($"paymentreports?StartDate={startDate.Date}&EndDate={endDate.Date}&PaymentMethod={paymentMethod}&OperatorId={App.TerminalUser.UserName}");
+                    paymentReport = await prinozo.GetAsync($"paymentreports?StartDate={startDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&EndDate={endDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&PaymentMethod={paymentMethod}&OperatorId={App.TerminalUser.UserName}");
                 }
 
                 // Newest payments come first. On failure Payments keeps its previous value, or

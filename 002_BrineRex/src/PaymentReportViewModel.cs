@@ -3,6 +3,7 @@ namespace BrineRex
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
+    using System.Globalization;
     using System.Linq;
     using System.Threading.Tasks;
     using Autofac;
@@ -85,13 +86,27 @@ namespace BrineRex
             switch (App.TerminalType)
             {
                 case PaymentTerminalType.Pax_A_Series:
-                    await DisplayTransactions(transno);
+                    try
+                    {
+                        await DisplayTransactions(transno);
+                    }
+                    catch (Exception exp)
+                    {
+                        DisplayNotification(exp.Message);
+                    }
                     break;
                 case PaymentTerminalType.Pax_A_Series_NP:
                     DisplayNotification("Please use payment app");
                     break;
                 case PaymentTerminalType.Pax_E_Series:
-                    await DisplayTransactions(transno);
+                    try
+                    {
+                        await DisplayTransactions(transno);
+                    }
+                    catch (Exception exp)
+                    {
+                        DisplayNotification(exp.Message);
+                    }
                     break;
                 default:
                     IsBusy = true;
@@ -191,7 +206,9 @@ namespace BrineRex
                 // Pending orders whose table name contains "CATER" are tolerated, so catering
                 // orders do not block closing the day. Any other pending order, including one with
                 // no table name, stops the batch.
-                SaleReportDto saleReport = await api.GetAsync($"salereports?StartDate={DateTime.Today}&EndDate={DateTime.Today}&ShowDetails=true");
+                try
+                {
+                SaleReportDto saleReport = await api.GetAsync($"salereports?StartDate={DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&EndDate={DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&ShowDetails=true");
                 foreach (ReportSaleOrderDto order in saleReport.SaleOrders)
                 {
                     if (order.Status == "Pending")
@@ -216,6 +233,13 @@ namespace BrineRex
                             return;
                         }
                     }
+                }
+                }
+                catch (Exception exp)
+                {
+                    DisplayNotification(exp.Message);
+                    IsBusy = false;
+                    return;
                 }
             }
 
@@ -486,11 +510,11 @@ namespace BrineRex
                 // Non-controller users see only payments made under their own user name.
                 if (App.TerminalUser.IsController)
                 {
-                    items = await api.GetAsync($"paymentreports?StartDate={startDate.Date}&EndDate={endDate.Date}&ShowDetails={showDetails}");
+                    items = await api.GetAsync($"paymentreports?StartDate={startDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&EndDate={endDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&ShowDetails={showDetails}");
                 }
                 else
                 {
-                    items = await api.GetAsync($"paymentreports?StartDate={startDate.Date}&EndDate={endDate.Date}&ShowDetails={showDetails}&OperatorId={App.TerminalUser.UserName}");
+                    items = await api.GetAsync($"paymentreports?StartDate={startDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&EndDate={endDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&ShowDetails={showDetails}&OperatorId={App.TerminalUser.UserName}");
                 }
 
                 // Replaced as a new collection rather than cleared and refilled, so bindings get

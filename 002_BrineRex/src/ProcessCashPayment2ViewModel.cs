@@ -450,7 +450,14 @@ namespace BrineRex
                                 // The kitchen print returns the order, and that result replaces
                                 // SelectedSaleOrder, so every receipt printed after this uses the
                                 // returned instance.
-                                SelectedSaleOrder = await PrinozoPrintService.PrintKitchenOrder(App.KitchenPrinterIpAddress, SelectedSaleOrder, App.KitchenPrinterSmallFont);
+                                try
+                                {
+                                    SelectedSaleOrder = await PrinozoPrintService.PrintKitchenOrder(App.KitchenPrinterIpAddress, SelectedSaleOrder, App.KitchenPrinterSmallFont);
+                                }
+                                catch (Exception ex)
+                                {
+                                    deviceInfo.LongToast("Kitchen printer unable to print: " + ex.Message);
+                                }
                             }
 
                             if (App.UsePOSX)
@@ -521,14 +528,28 @@ namespace BrineRex
                             {
                                 if (!string.IsNullOrEmpty(App.ReceiptPrinterIpAddress))
                                 {
-                                    await PrinozoPrintService.PrintTechOrder(App.ReceiptPrinterIpAddress, SelectedSaleOrder, true);
+                                    try
+                                    {
+                                        await PrinozoPrintService.PrintTechOrder(App.ReceiptPrinterIpAddress, SelectedSaleOrder, true);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        deviceInfo.LongToast("Network printer unable to print: " + ex.Message);
+                                    }
                                 }
 
                                 if (App.TerminalType == PaymentTerminalType.Pax_A_Series
                                || App.TerminalType == PaymentTerminalType.Pax_E_Series
                                || App.TerminalType == PaymentTerminalType.Pax_A_Series_EX)
                                 {
-                                    await paymentService.PrintTechReceipt(SelectedSaleOrder);
+                                    try
+                                    {
+                                        await paymentService.PrintTechReceipt(SelectedSaleOrder);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        deviceInfo.ShortToast(ex.Message);
+                                    }
                                 }
                             }
 

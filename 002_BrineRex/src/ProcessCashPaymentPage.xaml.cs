@@ -146,7 +146,7 @@ namespace BrineRex
             string couponType = string.Empty;
             string couponValue = string.Empty;
 
-            string[] couponData = scannedString.Split(';').ToArray();
+            string[] couponData = (scannedString ?? string.Empty).Split(';').ToArray();
             
             try // try to set couponData
             {

@@ -442,10 +442,8 @@ namespace BrineRex
                     IsBusy = false;
 
                     string messageToCustomer = String.Empty;
-                    // The payment is added to the local order and its amount to PaidAmount whether
-                    // or not the server accepted it.
-                    SelectedSaleOrder.Payments.Add(payment);
-                    SelectedSaleOrder.PaidAmount += payment.Amount;
+                    // The payment is added to the local order and its amount to PaidAmount only
+                    // when the server accepted it.
                     string orderStatusMsg;
 
                     // The reply is treated as a success only when it contains the order number.
@@ -454,6 +452,8 @@ namespace BrineRex
                     if (!String.IsNullOrEmpty(apiResult) && apiResult.Contains(SelectedSaleOrder.OrderNumber))
                     {
                         messageToCustomer = "Payment completed";
+                        SelectedSaleOrder.Payments.Add(payment);
+                        SelectedSaleOrder.PaidAmount += payment.Amount;
                     }
                     else
                     {
@@ -461,6 +461,7 @@ namespace BrineRex
                         IsSubmitButtonEnabled = true;
                         orderStatusMsg = "Order #" + SelectedSaleOrder.OrderNumber + String.Format("{0}Amount: {1:c}", Environment.NewLine, payment.Amount) + Environment.NewLine + messageToCustomer;
                         DisplayNotification(orderStatusMsg);
+                        return;
                     }
 
                     // Restores the change that was recorded on the payment, so the displays and
@@ -543,7 +544,14 @@ namespace BrineRex
                             {
                                 // The kitchen printer returns the order, and every receipt after
                                 // this point prints that returned instance.
-                                paidOrderDto = await PrinozoPrintService.PrintKitchenOrder(App.KitchenPrinterIpAddress, paidOrderDto, App.KitchenPrinterSmallFont);
+                                try
+                                {
+                                    paidOrderDto = await PrinozoPrintService.PrintKitchenOrder(App.KitchenPrinterIpAddress, paidOrderDto, App.KitchenPrinterSmallFont);
+                                }
+                                catch (Exception ex)
+                                {
+                                    deviceInfo.LongToast("Kitchen printer unable to print: " + ex.Message);
+                                }
                             }
 
                             // Each receipt channel is checked on its own, so several receipts may
@@ -634,7 +642,14 @@ namespace BrineRex
                             {
                                 if (!String.IsNullOrEmpty(App.ReceiptPrinterIpAddress))
                                 {
-                                    await PrinozoPrintService.PrintTechOrder(App.ReceiptPrinterIpAddress, paidOrderDto, true);
+                                    try
+                                    {
+                                        await PrinozoPrintService.PrintTechOrder(App.ReceiptPrinterIpAddress, paidOrderDto, true);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        deviceInfo.LongToast("Network printer unable to print: " + ex.Message);
+                                    }
                                 }
                                 if (App.TerminalType == PaymentTerminalType.Pax_A_Series ||
                                     App.TerminalType == PaymentTerminalType.Pax_A_Series_EX ||
@@ -644,7 +659,14 @@ namespace BrineRex
                                 {
                                     if (!App.StopCreditCardTermPrint)
                                     {
-                                        await paymentService.PrintTechReceipt(paidOrderDto);
+                                        try
+                                        {
+                                            await paymentService.PrintTechReceipt(paidOrderDto);
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            deviceInfo.ShortToast(ex.Message);
+                                        }
                                     }
                                 }
                             }

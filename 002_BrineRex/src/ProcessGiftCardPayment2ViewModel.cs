@@ -297,10 +297,10 @@ namespace BrineRex
             // one cent is still posted and saved here.
             if (MySaleOrder.BalanceDue < 0.01M)
             {
-                // Kitchen tickets are sent only for kiosk or quick-service setups; other business
-                // types print from the receipt path instead.
-                if (App.AppFunction.Equals("KIOSK") ||
-                  App.BusinessType.Contains("QuickService")
+                // Kitchen tickets are sent here only for kiosk or quick-service setups when this
+                // redeem did not go through; a successful redeem prints them from the receipt path.
+                if (!success && (App.AppFunction.Equals("KIOSK") ||
+                  App.BusinessType.Contains("QuickService"))
                   )
                 {
                     await PrintKitchen(MySaleOrder);

@@ -676,6 +676,7 @@ namespace BrineRex
             }
             catch (Exception pe)
             {
+                IsBusy = false;
                 DisplayNotification("Unable to connect to payment Terminal", false);
                 deviceInfo.LongToast("Payment terminal: " + pe.Message);
             }
@@ -773,7 +774,14 @@ namespace BrineRex
                     // is checked in case the sale went through but its reply was lost. It is used
                     // only when its ECR reference equals the invoice number just sent; otherwise
                     // the payment is reported as not approved.
-                    var lastTrans = await ViewTransactions();
+                    DisplayTransResponse lastTrans = null;
+                    try
+                    {
+                        lastTrans = await ViewTransactions();
+                    }
+                    catch (Exception)
+                    {
+                    }
                     if (lastTrans != null && lastTrans.ECRRefNum == req.Transaction.InvoiceNo)
                     {
                         decimal amount = 0;
@@ -814,12 +822,17 @@ namespace BrineRex
                                 }
                             };
                         }
+                        else
+                        {
+                            IsBusy = false;
+                            DisplayNotification("Error: " + ex.Message + "\nPAYMENT WAS NOT APPROVED", false);
+                            return;
+                        }
                     }
                     else
                     {
-                        // This branch runs only when no matching transaction was found. If a match
-                        // was found but its approved amount is zero, the empty response created
-                        // before the call is kept and the checks below run against it.
+                        // This branch runs only when no matching transaction was found. A match
+                        // with a zero approved amount is also reported as not approved above.
                         IsBusy = false;
                         DisplayNotification("Error: " + ex.Message + "\nPAYMENT WAS NOT APPROVED", false);
                         return;
@@ -831,11 +844,16 @@ namespace BrineRex
                 {
                     // A duplicate status means the terminal already holds this invoice, so the
                     // earlier approved transaction is loaded and applied instead of charging
-                    // again. If none matches, an empty response is returned with no status check
-                    // after it.
+                    // again. If none matches, the payment is reported as not approved.
                     if (response.CmdResponse.CmdStatus.ToUpper().Contains("DUPLICATE"))
                     {
                         response = await GetLastPaymentAndApplyToOrder(req);
+                        if (String.IsNullOrEmpty(response.CmdResponse.CmdStatus))
+                        {
+                            IsBusy = false;
+                            DisplayNotification("PAYMENT WAS NOT APPROVED.", false);
+                            return;
+                        }
                     }
                     else
                     {
@@ -1036,6 +1054,7 @@ namespace BrineRex
             {
                 IsSubmitButtonEnabled = true;
                 TipAmount = 0;
+                CashbackAmount = 0;
 
                 SaleOrderItems = new ObservableCollection<SaleOrderItemDto>(SelectedSaleOrder.SaleOrderItems);
 
@@ -1273,7 +1292,7 @@ namespace BrineRex
             {
                 // The server reply is treated as success when it contains the order number, and
                 // any other text is shown as a message. The order is reloaded in either case.
-                if (response.Contains(SelectedSaleOrder.OrderNumber))
+                if (!String.IsNullOrEmpty(SelectedSaleOrder.OrderNumber) && response.Contains(SelectedSaleOrder.OrderNumber))
                 {
                     displayMessage = "Payment completed";
                 }
@@ -1289,11 +1308,12 @@ namespace BrineRex
 
 
             // If the reload fails, it returns null, which leads to the else branch. There, nothing
-            // is printed and the screen is not reset, so IsBusy stays true.
+            // is printed and the screen is not reset.
             if (saleOrder != null && saleOrder.BalanceDue > 0)
             {
                 SelectedSaleOrder = saleOrder;
                 SaleOrderItems = new ObservableCollection<SaleOrderItemDto>(SelectedSaleOrder.SaleOrderItems);
+                TipAmount = 0;
                 PaymentAmount = Math.Round(SelectedSaleOrder.BalanceDue, 2);
                 TotalAmount = PaymentAmount;
             }
@@ -1318,6 +1338,7 @@ namespace BrineRex
                     IsBusy = false;
                     await GiftCardActivationAndResetScreen(saleOrder);
                 }
+                IsBusy = false;
             }
         }
 

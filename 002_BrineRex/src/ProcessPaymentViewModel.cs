@@ -815,6 +815,7 @@ namespace BrineRex
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 DisplayNotification("Unable to connect to payment Terminal", false);
                 deviceInfo.LongToast("Payment terminal: " + ex.Message);
             }
@@ -891,7 +892,14 @@ namespace BrineRex
                 // When the sale call throws, the terminal's last transaction is read back. If its
                 // ECRRefNum equals the invoice number just sent, that record is treated as this
                 // sale's result, so a sale approved on the terminal is not reported as a failure.
-                var resp = await ViewTransactions();
+                DisplayTransResponse resp = null;
+                try
+                {
+                    resp = await ViewTransactions();
+                }
+                catch (Exception)
+                {
+                }
                 if (resp != null && resp.ECRRefNum == req.Transaction.InvoiceNo)
                 {
                     decimal amt = 0;
@@ -930,6 +938,12 @@ namespace BrineRex
                             }
                         };
                     }
+                    else
+                    {
+                        IsBusy = false;
+                        DisplayNotification($"Error: {ex.Message}\nPAYMENT WAS NOT APPROVED", false);
+                        return;
+                    }
                 }
                 else
                 {
@@ -952,6 +966,12 @@ namespace BrineRex
                     // transaction is rebuilt from the terminal instead of charging again. If no
                     // match is found, an empty response is returned.
                     response = await GetLastPaymentAndApplyToOrder(req);
+                    if (response?.TranResponse?.Amount == null || response.TranResponse.Amount.Authorize <= 0)
+                    {
+                        IsBusy = false;
+                        DisplayNotification("PAYMENT WAS NOT APPROVED.\nDuplicate transaction not found on terminal", false);
+                        return;
+                    }
                 }
                 else if (!response.CmdResponse.CmdStatus.ToUpper().Contains("APPROV")
                     && !response.CmdResponse.CmdStatus.Contains("000000"))
@@ -1427,6 +1447,7 @@ namespace BrineRex
                 DisplayNotification("Unable to connect to payment Terminal", false);
                 deviceInfo.LongToast("Payment terminal: " + ex.Message);
             }
+            IsBusy = false;
         }
 
 
@@ -1957,7 +1978,7 @@ namespace BrineRex
             {
                 // A reply containing the order number counts as success. Any other non-empty reply
                 // is shown to the user as it is.
-                if (apiResult.Contains(SelectedSaleOrder.OrderNumber))
+                if (!string.IsNullOrEmpty(SelectedSaleOrder.OrderNumber) && apiResult.Contains(SelectedSaleOrder.OrderNumber))
                 {
                     resultMsg = "Payment completed";
                 }
@@ -1978,6 +1999,7 @@ namespace BrineRex
             {
                 SelectedSaleOrder = saleOrder;
                 SaleOrderItems = new ObservableCollection<SaleOrderItemDto>(SelectedSaleOrder.SaleOrderItems);
+                TipAmount = 0;
                 PaymentAmount = Math.Round(SelectedSaleOrder.BalanceDue, 2);
                 TotalAmount = PaymentAmount;
             }
@@ -2007,6 +2029,7 @@ namespace BrineRex
                     await GiftCardActivationAndResetScreen(saleOrder, null);
 
                 }
+                IsBusy = false;
             }
         }
         #endregion

@@ -330,7 +330,7 @@ namespace BrineRex
 
 					// The pre-auth travels as serialized JSON in the query string, while the order
 					// is sent as the body.
-					result = await api.PutAsync("saleorders?preAuth=" + jsonHelpers.JsonSerializer(preAuth), _saleOrder);
+					result = await api.PutAsync("saleorders?preAuth=" + Uri.EscapeDataString(jsonHelpers.JsonSerializer(preAuth)), _saleOrder);
 
 					string message = String.Empty;
 					// A reply containing the order number counts as success; any other reply text
@@ -369,6 +369,8 @@ namespace BrineRex
 			preAuth.OrderId = _saleOrder.Id;
 			preAuth.OrderNumber = _saleOrder.OrderNumber;
 			preAuth.TerminalIPAddress = "External";
+			preAuth.CustomerName = CustomerName;
+			preAuth.Notes = PreAuthNotes;
 			preAuth.Amount = PaymentAmount;
 			preAuth.MerchantId = App.TerminalUser.UserName;
 			// Local time in 12-hour form, for example 03/05/2024 09:07:41 PM, because an external
@@ -380,7 +382,7 @@ namespace BrineRex
 			try
 			{
 				var jsonHelpers = new JsonHelpers<PreAuth>();
-				string result = await api.PutAsync("saleorders?preAuth=" + jsonHelpers.JsonSerializer(preAuth), _saleOrder);
+				string result = await api.PutAsync("saleorders?preAuth=" + Uri.EscapeDataString(jsonHelpers.JsonSerializer(preAuth)), _saleOrder);
 
 				string message = String.Empty;
 				if (result.Contains(_saleOrder.OrderNumber))

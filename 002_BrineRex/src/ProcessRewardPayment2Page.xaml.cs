@@ -67,9 +67,8 @@ namespace BrineRex
                             if (App.TerminalType == PaymentTerminalType.Dejavoo_Vega)
                             {
                                 var ok = false;
-                                // Retries every 500 ms with no limit. Only a successful print ends
-                                // this loop, so the copy count and the navigation wait on the
-                                // terminal.
+                                // On a failed print the user is told and may retry after 500 ms
+                                // or skip, so the copy count and the navigation go on.
                                 do
                                 {
                                     try
@@ -79,8 +78,8 @@ namespace BrineRex
                                     }
                                     catch (Exception e)
                                     {
-                                        ok = false;
-                                        await System.Threading.Tasks.Task.Delay(500);
+                                        ok = !await DisplayAlert("Customer copy", "Receipt could not be printed on the terminal: " + e.Message, "Retry", "Skip");
+                                        if (!ok) await System.Threading.Tasks.Task.Delay(500);
                                     }
                                 } while (!ok);
                             }

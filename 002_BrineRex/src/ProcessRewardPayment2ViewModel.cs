@@ -249,8 +249,8 @@ namespace BrineRex
         internal async Task ProcessPayment(string paymentMethod)
         {
             // IsSubmitButtonEnabled acts as a one-shot guard so that a double tap cannot record
-            // the payment twice. It is set to false before the first await, and only the
-            // constructor sets it back to true.
+            // the payment twice. It is set to false before the first await, and set back to true
+            // once the payment has been processed.
             if (IsSubmitButtonEnabled)
             {
                 IsSubmitButtonEnabled = false;
@@ -388,6 +388,7 @@ namespace BrineRex
                 // balance keeps the screen open for another redemption. A zero balance clears the
                 // order and asks about receipts.
                 ResetPaymentScreen();
+                IsSubmitButtonEnabled = true;
             }
         }
 
@@ -474,12 +475,11 @@ namespace BrineRex
             // Display Redeem Amount
             request.PrintData.PrintLines.Add(new PrintLine { content = $"\\LREDEEM AMOUNT:\\R{RedeemAmount:c}" });
             // PaidAmount already includes this payment, because it was added in ProcessPayment
-            // before printing. So this total and the amount due below both count the payment a
-            // second time.
-            request.PrintData.PrintLines.Add(new PrintLine { content = $"\\LPAID:\\R{MySaleOrder.PaidAmount + payment.Amount:c}" });
-            if (MySaleOrder.BalanceDue - payment.Amount > decimal.Zero)
+            // before printing. So this total and the amount due below are printed as they are.
+            request.PrintData.PrintLines.Add(new PrintLine { content = $"\\LPAID:\\R{MySaleOrder.PaidAmount:c}" });
+            if (MySaleOrder.BalanceDue > decimal.Zero)
             {
-                request.PrintData.PrintLines.Add(new PrintLine { content = $"AMOUNT DUE: {(MySaleOrder.BalanceDue - payment.Amount):c}" });
+                request.PrintData.PrintLines.Add(new PrintLine { content = $"AMOUNT DUE: {MySaleOrder.BalanceDue:c}" });
             }
             request.PrintData.PrintLines.Add(new PrintLine { content = "\n\n\n" });
             try

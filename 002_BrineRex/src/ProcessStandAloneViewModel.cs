@@ -145,9 +145,8 @@ namespace BrineRex
             // items give 700. This uses App.SaleOrder, not the order passed in.
             ScrollViewHeight = ((int)App.SaleOrder.ItemCount * 100) + 300;
             // TotalAmount was already recomputed by the PaymentAmount and TipAmount setters; this
-            // assignment leaves the total as the payment amount alone, without tip or cashback,
-            // until a tip or cashback is next set.
-            TotalAmount = PaymentAmount;
+            // assignment restates it as the payment amount plus tip and cashback.
+            TotalAmount = PaymentAmount + TipAmount + CashbackAmount;
             ShowVFD();
 
             // When tips are asked, processing stays off until a tip is chosen; the TipAmount and
@@ -631,11 +630,14 @@ namespace BrineRex
             // result still contains the separating space.
             payment.Time = payment.ServerDate + " " + payment.ServerTime;
 
-            // Without internet the method returns at this point, so nothing is posted, no slip is
-            // printed and IsBusy stays true.
+            // Without internet nothing is posted; the payment is saved locally as not posted for a
+            // later post, the slip is printed and the method returns.
             if (Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
                 DisplayNotification.Invoke("Internet connection interrupted. Could not post reported payment to cloud server");
+                sqliteDatabase.SavePayment(new SqlitePayment { IsPosted = false, JsonStringProperty = new JsonHelpers<PaymentDto>().JsonSerializer(payment) });
+                await PrintPaymentReceipt(response, signed, 0);
+                IsBusy = false;
                 return;
             }
 
@@ -648,8 +650,10 @@ namespace BrineRex
             catch (Exception Ex)
             {
                 // This uses the field resolved in the constructor, not the local of the same name;
-                // both come from DependencyService. On failure apiResult stays empty, so the
-                // checks below see an empty reply.
+                // both come from DependencyService. On failure apiResult holds the error text and
+                // the payment is saved locally as not posted for a later post.
+                apiResult = Ex.Message;
+                sqliteDatabase.SavePayment(new SqlitePayment { IsPosted = false, JsonStringProperty = new JsonHelpers<PaymentDto>().JsonSerializer(payment) });
                 this.deviceInfo.LongToast("Attempt to connect cloud server: " + Ex.Message);
                 deviceInfo.PushNotification("",
                     App.BusinessName + "\n" + App.BusinessPhone +
@@ -699,7 +703,7 @@ namespace BrineRex
 
             var saleOrder = await ExecuteLoadSingleOrder(SelectedSaleOrder.Id);
             // A remaining balance of at least 0.01 means the order is still open. A null reload
-            // falls through to the completion branch below with a null order.
+            // skips both branches.
             if (saleOrder != null && saleOrder.BalanceDue >= (1M / 100M))
             {
                 PaidSaleOrder = saleOrder;
@@ -726,7 +730,7 @@ namespace BrineRex
 
                 TotalAmount = PaymentAmount;
             }
-            else
+            else if (saleOrder != null)
             {
                 //check to see if due amount is zero and print customer receipt here..
                 reportPaymentDto = new ReportPaymentDto();
@@ -934,23 +938,28 @@ namespace BrineRex
             catch
             {
                 // On any post failure the order is still saved locally with the new payment, so it
-                // is not lost. The reload then uses the order number that was already set.
+                // is not lost. The payment is then taken off the order in memory so that a retry
+                // does not add it twice. The reload then uses the order number that was already set.
                 sqliteDatabase.UpdateSaleOrder(SelectedSaleOrder, true);
+                SelectedSaleOrder.Payments.Remove(payment);
+                SelectedSaleOrder.PaidAmount -= payment.Amount;
+                DisplayNotification.Invoke("Unable to post the sale order");
             }
 
             var mySaleOrder = await ExecuteLoadSingleOrder(SelectedSaleOrder.OrderNumber);
             // Unlike the card path, any balance above zero keeps the order open, and a null reload
-            // ends with nothing printed and IsBusy left true.
+            // ends with nothing printed.
             if (mySaleOrder != null && mySaleOrder.BalanceDue > 0)
             {
                 SelectedSaleOrder = mySaleOrder;
                 SaleOrderItems = new ObservableCollection<SaleOrderItemDto>(SelectedSaleOrder.SaleOrderItems);
+                TipAmount = 0;
                 PaymentAmount = Math.Round((SelectedSaleOrder.BalanceDue), 2);
                 TotalAmount = PaymentAmount;
             }
             else
             {
-                IsBusy = true;
+                IsBusy = mySaleOrder != null;
                 if (mySaleOrder != null)
                 {
                     if (App.BusinessType.Contains("Restaurant"))
@@ -1015,7 +1024,7 @@ namespace BrineRex
 
         /// <summary>
         /// The same flow as the stand-alone path, except that only the payment record is posted and
-        /// the order is reloaded by id. A failed post is not caught here.
+        /// the order is reloaded by id. A failed post is shown and ends the attempt.
         /// </summary>
         private async Task NativePaymentAsync()
         {
@@ -1044,9 +1053,18 @@ namespace BrineRex
             payment.Time = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
 
             var postPayment = new PrinozoApi<PaymentDto>();
-            string apiResult = await postPayment.PostAsync("payments", payment);
+            string apiResult;
+            try
+            {
+                apiResult = await postPayment.PostAsync("payments", payment);
+            }
+            catch (Exception Ex)
+            {
+                DisplayNotification.Invoke("Attempt to connect cloud server: " + Ex.Message);
+                return;
+            }
             string message = string.Empty;
-            if (apiResult.Contains(SelectedSaleOrder.OrderNumber))
+            if (!string.IsNullOrEmpty(SelectedSaleOrder.OrderNumber) && apiResult.Contains(SelectedSaleOrder.OrderNumber))
             {
                 message = "Payment completed";
             }
@@ -1064,12 +1082,13 @@ namespace BrineRex
             {
                 SelectedSaleOrder = mySaleOrder;
                 SaleOrderItems = new ObservableCollection<SaleOrderItemDto>(SelectedSaleOrder.SaleOrderItems);
+                TipAmount = 0;
                 PaymentAmount = Math.Round((SelectedSaleOrder.BalanceDue), 2);
                 TotalAmount = PaymentAmount;
             }
             else
             {
-                IsBusy = true;
+                IsBusy = mySaleOrder != null;
                 if (mySaleOrder != null)
                 {
                     if (App.BusinessType.Contains("Restaurant"))

@@ -133,7 +133,7 @@ namespace BrineRex
 
                     // An empty list is never filtered, so searching does nothing until products
                     // have loaded.
-                    if (Products.Any())
+                    if (ProdBuffer.Any())
                     {
                         try
                         {
@@ -144,7 +144,7 @@ namespace BrineRex
                             // twice does not prefix the path a second time. This changes the
                             // buffered items themselves.
                             foreach (var i in filtered)
-                                if (!i.ImageUri.ToLower().Contains("/images"))
+                                if (i.ImageUri != null && !i.ImageUri.ToLower().Contains("/images"))
                                     i.ImageUri = serverzUrl + "/images/" + i.ImageUri;
 
                             Products = new System.Collections.ObjectModel.ObservableCollection<ProductDto>(filtered);
@@ -171,7 +171,7 @@ namespace BrineRex
 
                     var serverzUrl = App.ServerURL.Substring(0, App.ServerURL.Length - 5);
 
-                    if (Products.Any())
+                    if (ProdBuffer.Any())
                     {
                         try
                         {
@@ -179,7 +179,7 @@ namespace BrineRex
                             // "ABC1" but not "XAB".
                             var filtered = ProdBuffer.Where(x => x.SKU.ToUpper().StartsWith(SearchSKU?.ToUpper())).ToList();
                             foreach (var i in filtered)
-                                if (!i.ImageUri.ToLower().Contains("/images"))
+                                if (i.ImageUri != null && !i.ImageUri.ToLower().Contains("/images"))
                                     i.ImageUri = serverzUrl + "/images/" + i.ImageUri;
                             Products = new System.Collections.ObjectModel.ObservableCollection<ProductDto>(filtered);
                         }

@@ -42,7 +42,7 @@ namespace BrineRex
 		private bool ExecuteLogin(ProviderDto provider)
 		{
 			var result = false;
-			if (vm.PassCodeText.Length >= 4 && vm.ProviderList != null && vm.ProviderList.Where(x => x.Name == provider.Name && x.PassCode == vm.PassCodeText).FirstOrDefault() != null)
+			if (vm.PassCodeText != null && vm.PassCodeText.Length >= 4 && vm.ProviderList != null && vm.ProviderList.Where(x => x.Name == provider.Name && x.PassCode == vm.PassCodeText).FirstOrDefault() != null)
 			{
 				result = true;
 			}

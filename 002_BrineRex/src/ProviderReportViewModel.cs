@@ -6,6 +6,7 @@ using BrineRex.Payment;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -66,10 +67,12 @@ namespace BrineRex
         /// <summary>
         /// Summary print. POSX and Elo Paypoint are independent and can both fire; the network
         /// receipt printer takes precedence over the Dejavoo terminal, and the PAX path runs in
-        /// addition to whichever of those ran. Exceptions here are not caught, unlike OnPrint.
+        /// addition to whichever of those ran. Any failure is shown as a short toast, as in OnPrint.
         /// </summary>
         private async Task OnPrintSummary()
         {
+            try
+            {
 
 
             if (App.UsePOSX)
@@ -94,6 +97,11 @@ namespace BrineRex
             if (App.TerminalType == PaymentTerminalType.Pax_A_Series || App.TerminalType == PaymentTerminalType.Pax_A_Series_EX  || App.TerminalType == PaymentTerminalType.Pax_E_Series )
             {
                 await ProcessSimpleConnectPrint(printFullReport: false);
+            }
+            }
+            catch (Exception ex)
+            {
+                deviceInfo.ShortToast(ex.Message);
             }
 
         }
@@ -276,7 +284,7 @@ namespace BrineRex
             try
             {
                 PrinozoApi<List<ProviderWorkRecordDto>> PrinozoSrv = new PrinozoApi<List<ProviderWorkRecordDto>>();
-                var results = await PrinozoSrv.GetAsync($"ProviderWorkRecords?providerId={id}&fromDate={startDate.Date}&toDate={endDate.Date}");
+                var results = await PrinozoSrv.GetAsync($"ProviderWorkRecords?providerId={id}&fromDate={startDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&toDate={endDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}");
                 
                 // A null result leaves an empty list rather than the previous provider's records.
                 if (results != null)
@@ -329,7 +337,7 @@ namespace BrineRex
             try
             {
                 PrinozoApi<ProviderReportWrapper> PrinozoSrv = new PrinozoApi<ProviderReportWrapper>();
-                var results = await PrinozoSrv.GetAsync($"providers?StartDate={startDate.Date}&EndDate={endDate.Date}");
+                var results = await PrinozoSrv.GetAsync($"providers?StartDate={startDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&EndDate={endDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}");
                 List<SaleOrderItemDto> orderItems = new List<SaleOrderItemDto>();
                 OrderItems = new ObservableCollection<SaleOrderItemDto>(orderItems);
 

@@ -100,8 +100,8 @@ namespace BrineRex
             }
             catch
             {
-                // Load failures go through the sign-in confirm callback, not DisplayNotification.
-                DisplaySignInConfirm.Invoke("Unable to load providers");
+                // Load failures go through DisplayNotification, not the sign-in confirm callback.
+                DisplayNotification.Invoke("Unable to load providers");
             }
             // IsBusy is cleared after both success and a caught failure.
             IsBusy = false;

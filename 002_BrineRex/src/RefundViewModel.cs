@@ -55,8 +55,8 @@ namespace BrineRex
         private decimal refundAmount;
 
         /// <summary>
-        /// Runs as async void from the command, so an exception thrown outside the card try block
-        /// (a failed cash post, for example) is not caught here and IsBusy stays true.
+        /// Runs as async void from the command, so an exception thrown outside the try blocks
+        /// is not caught here and IsBusy stays true.
         /// </summary>
         private async void ProcessRefundAsync()
         {
@@ -79,10 +79,17 @@ namespace BrineRex
                     ServerTime = DateTime.Now.ToString("hh:mm:ss tt"),
                     Time = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt"),
                 };
-                var prinozo = new PrinozoApi<PaymentDto>();
-                string result = await prinozo.PostAsync("payments", payment);
+                try
+                {
+                    var prinozo = new PrinozoApi<PaymentDto>();
+                    string result = await prinozo.PostAsync("payments", payment);
 
-                DisplayNotification.Invoke(result.Replace("\"", ""));
+                    DisplayNotification.Invoke(result.Replace("\"", ""));
+                }
+                catch (Exception e)
+                {
+                    DisplayNotification.Invoke(e.Message);
+                }
             }
             else
             {

@@ -4,6 +4,7 @@ using BrineRex.Interfaces;
 using BrineRex.Payment;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -159,7 +160,7 @@ namespace BrineRex
             {
                 // Only the date parts go to the server, so any time of day on StartDate or EndDate
                 // is ignored.
-                SaleItemReport = await new PrinozoApi<DtoModels.SaleItemReportWrapper>().GetAsync($"ItemSaleReports?StartDate={startDate.Date}&EndDate={endDate.Date}");
+                SaleItemReport = await new PrinozoApi<DtoModels.SaleItemReportWrapper>().GetAsync($"ItemSaleReports?StartDate={startDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}&EndDate={endDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}");
                 // The whole collection is replaced rather than refilled, so bindings get one
                 // change notification. Printing uses this name order.
                 SaleItems = new ObservableCollection<DtoModels.SaleItemDto>(

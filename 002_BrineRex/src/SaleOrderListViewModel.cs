@@ -3,6 +3,7 @@ using BrineRex.Helpers;
 using BrineRex.Interfaces;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -55,8 +56,8 @@ namespace BrineRex
 
             // Both dates use the device's local day and an explicit month/day/year pattern, giving
             // a 90-day window ending today.
-            string endDt = DateTime.Today.ToString("MM/dd/yyyy");
-            string startDt = DateTime.Today.AddDays(0 - 90).ToString("MM/dd/yyyy");
+            string endDt = DateTime.Today.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+            string startDt = DateTime.Today.AddDays(0 - 90).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
 
             IsBusy = true;
 

@@ -17,7 +17,7 @@ namespace BrineRex
             // it.
             vm = new SaleOrderViewModel();
             if(vm.DisplayNotification == null)
-            { vm.DisplayOrderThankYou = async (s) => 
+            { vm.DisplayNotification = async (s) => 
             { 
                 await DisplayAlert("Ticket", s, "DONE"); 
                 // Returns to the root page after the alert, and only when the navigation stack

@@ -589,12 +589,12 @@ namespace BrineRex
         }
 
         /// <summary>
-        /// Removes the first line with the same product, so when a product has several lines the
-        /// one removed from the order may differ from the one removed from the screen list.
+        /// Removes the selected line itself, so the line removed from the order is the same one
+        /// removed from the screen list.
         /// </summary>
         public void RemoveSaleOrderItem()
         {
-            var _order = App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == SelectedSaleOrderItem.ProductId).FirstOrDefault();
+            var _order = App.SaleOrder.SaleOrderItems.Where(x => x == SelectedSaleOrderItem).FirstOrDefault();
             if (_order != null)
             {
                 App.SaleOrder.SaleOrderItems.Remove(_order);

@@ -6,6 +6,7 @@ using BrineRex.Models;
 using BrineRex.Payment;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -282,9 +283,9 @@ namespace BrineRex
 
                 IsBusy = true;
 
-                // Only the date part of each bound is sent, formatted with the current culture's
-                // DateTime.ToString, so the server must parse that format.
-                var resp = await api.GetAsync("salereports?StartDate=" + startDate.Date + "&EndDate=" + endDate.Date + "&ShowDetails=" + showDetails);
+                // Only the date part of each bound is sent, formatted as an invariant ISO date
+                // so the server parses it the same way on every device culture.
+                var resp = await api.GetAsync("salereports?StartDate=" + Uri.EscapeDataString(startDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)) + "&EndDate=" + Uri.EscapeDataString(endDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)) + "&ShowDetails=" + showDetails);
 
                 this.SaleReport = resp;
 
@@ -485,6 +486,12 @@ namespace BrineRex
         /// </summary>
         async Task ProcessSimpleConnectPrint(bool printFullReport)
         {
+            if (SaleReport == null)
+            {
+                DisplayNotification("No report loaded.");
+                return;
+            }
+
             IsBusy = true;
 
             IDeviceInfo devInfo = DependencyService.Get<IDeviceInfo>();
@@ -493,8 +500,8 @@ namespace BrineRex
             req.PrintData.PrintLines.Add(new PrintLine() { content = @"\CSALES REPORT" });
             req.PrintData.PrintLines.Add(new PrintLine() { content = $@"\CFROM {StartDate:d} TO {EndDate:d}" });
             req.PrintData.PrintLines.Add(new PrintLine() { content = "   " });
-            // SaleReport is used without a null check, so a failed load makes this throw before
-            // the try block, leaving IsBusy set.
+            // SaleReport is checked for null at the start, so a failed load returns before
+            // IsBusy is set.
             req.PrintData.PrintLines.Add(new PrintLine() { content = $@"\LSALES: \R{SaleReport.Sales:c}" });
             req.PrintData.PrintLines.Add(new PrintLine() { content = $@"\LTAX:\R{SaleReport.SaleTax:c}" });
             req.PrintData.PrintLines.Add(new PrintLine() { content = $@"\LTIPS:\R{SaleReport.Tips:c}" });

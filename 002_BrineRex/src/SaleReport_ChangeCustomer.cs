@@ -42,6 +42,7 @@ namespace BrineRex
             if (customer != null)
             {
                 CustomerName = customer.FullName;
+                await GetSaleOrderTask;
                 _saleOrder.CustomerId = customer.Id;
                 _saleOrder.CustomerPhone = customer.Phone;
                 _saleOrder.CustomerFirstName = customer.FirstName;

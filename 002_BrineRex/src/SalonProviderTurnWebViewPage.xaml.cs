@@ -9,11 +9,15 @@ namespace BrineRex
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalonProviderTurnWebViewPage : ContentPage
     {
+        private string portalHost;
+        private string currentHost;
+
         public SalonProviderTurnWebViewPage()
         {
             InitializeComponent();
 
             ProviderTurnWebView.Navigating += ProviderTurnWebView_Navigating;
+            ProviderTurnWebView.Navigated += ProviderTurnWebView_Navigated;
 
             string[] tmp = App.ServerURL.Split('/').ToArray();
             var hostName = tmp[2];
@@ -24,9 +28,9 @@ namespace BrineRex
             var userName = App.TerminalUser != null ? App.TerminalUser.UserName : string.Empty;
 
             string protocol = "https://";
-            var url = Convert.ToBase64String(System.Text.UTF8Encoding.UTF8.GetBytes("/boltOn/prinozoProviderTurns/turns?apiUrl=" + 
+            var url = Uri.EscapeDataString(Convert.ToBase64String(System.Text.UTF8Encoding.UTF8.GetBytes("/boltOn/prinozoProviderTurns/turns?apiUrl=" + 
                 App.ServerURL + "&storeid=" + App.StoreId + "&deviceId=" + 
-                App.DeviceId + "&user=" + userName));
+                App.DeviceId + "&user=" + userName)));
 
             if (hostName.Contains("192.168") || hostName.Contains("10.1"))
             {
@@ -45,7 +49,13 @@ namespace BrineRex
                     webUrl = protocol + "portal.devserver.example/embeddedview.htm?originalUrl=" + url;
             }
 
+            portalHost = new Uri(webUrl).Host;
             ProviderTurnWebView.Source = webUrl;
+        }
+
+        private void ProviderTurnWebView_Navigated(object sender, WebNavigatedEventArgs e)
+        {
+            currentHost = e.Result == WebNavigationResult.Success && Uri.TryCreate(e.Url, UriKind.Absolute, out var loaded) ? loaded.Host : null;
         }
 
         private void ProviderTurnWebView_Navigating(object sender, WebNavigatingEventArgs e)
@@ -66,7 +76,8 @@ namespace BrineRex
                 if (scope.ToLower() == "getauth")
                 {
                     e.Cancel = true;
-                    ProviderTurnWebView.Eval("callfunc('setAuth','" + App.Token + "')");
+                    if (currentHost != null && string.Equals(currentHost, portalHost, StringComparison.OrdinalIgnoreCase))
+                        ProviderTurnWebView.Eval("callfunc('setAuth','" + App.Token + "')");
                 }
                 else
                 {

@@ -64,6 +64,15 @@ namespace BrineRex
         private void ProviderWebView_Navigated(object sender, WebNavigatedEventArgs e)
         {
             currentPageUrl = e.Url;
+            if (IsPortalPage(e.Url))
+            {
+                // Set set-up profile info
+                var methodName = "onAppearing";
+                var requestMessage = JsonConvert.SerializeObject(App.TerminalUser, Formatting.None,
+                                new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
+
+                ProviderWebView.Eval("callfunc('" + methodName + "'," + JsonConvert.SerializeObject(requestMessage) + ")");
+            }
         }
 
         private bool IsPortalPage(string url)
@@ -78,14 +87,6 @@ namespace BrineRex
 
         private void PageInitializer()
         {
-            // Set set-up profile info
-            var methodName = "onAppearing";
-            var requestMessage = JsonConvert.SerializeObject(App.TerminalUser, Formatting.Indented,
-                            new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-
-            ProviderWebView.Eval("callfunc('" + methodName + "','" + requestMessage + "')");
-
-
             var urls = App.ServerURL.Split('/').ToArray();
             domainName = urls[2];
 
@@ -102,7 +103,7 @@ namespace BrineRex
 
             string protamble = "https://";
 
-            var url64 = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes($"/boltOn/prinozoProviderTurns/register?apiUrl={App.ServerURL}&storeid={App.StoreId}&user={App.TerminalUser.UserName}{_param}&deviceId={App.DeviceId}"));
+            var url64 = Uri.EscapeDataString(System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes($"/boltOn/prinozoProviderTurns/register?apiUrl={App.ServerURL}&storeid={App.StoreId}&user={App.TerminalUser?.UserName}{_param}&deviceId={App.DeviceId}")));
 
             if (domainName.Contains("192.168") || domainName.Contains("10.1"))
             {
@@ -224,8 +225,7 @@ namespace BrineRex
                         break;
                     case "checkoutorder":
                         e.Cancel = true;
-                        SaleOrderDto saleOrder = GetSaleOrderByOrderNumber(urlText);
-                        Navigation.PushAsync(new SelectPaymentMethodPage(saleOrder, ""));
+                        CheckoutOrder(urlText);
                         break;
                     case "getauth":
                         e.Cancel = true;
@@ -292,9 +292,37 @@ namespace BrineRex
             return saleOrder;
         }
 
+        private async System.Threading.Tasks.Task<SaleOrderDto> GetSaleOrderByOrderNumberAsync(string orderNumber)
+        {
+            var apiHelper = new PrinozoApi<SaleOrderDto>();
+            return await apiHelper.GetAsync("saleorders?ordernumber=" + orderNumber);
+        }
+
+        private async void CheckoutOrder(string orderNumber)
+        {
+            try
+            {
+                var saleOrder = await GetSaleOrderByOrderNumberAsync(orderNumber);
+                await Navigation.PushAsync(new SelectPaymentMethodPage(saleOrder, ""));
+            }
+            catch (Exception ex)
+            {
+                DependencyService.Get<IDeviceInfo>().ShortToast("Couldn't get expected information. Please try again." + Environment.NewLine + ex.Message);
+            }
+        }
+
         public async void PrintUnpaidReceiptOnNetworkPrinter(string orderNumber)
         {
-            var saleOrder = GetSaleOrderByOrderNumber(orderNumber);
+            SaleOrderDto saleOrder;
+            try
+            {
+                saleOrder = await GetSaleOrderByOrderNumberAsync(orderNumber);
+            }
+            catch (Exception ex)
+            {
+                DependencyService.Get<IDeviceInfo>().ShortToast("Couldn't get expected information. Please try again." + Environment.NewLine + ex.Message);
+                return;
+            }
             if (saleOrder != null)
             {
 
@@ -302,7 +330,7 @@ namespace BrineRex
                 {
                     // Print via POSX service.
                     PrinozoPrintService.PosxPrintUnpaidReceipt(saleOrder);
-
+                    return;
                 }
                 try
                 {

@@ -46,7 +46,7 @@ namespace BrineRex
             _SaleOrderDto = saleOrderDto;
             if (_SaleOrderDto == null && !string.IsNullOrEmpty(orderNumber))
             {
-                _SaleOrderDto = ExecuteLoadSingleOrderByOrderNumber(orderNumber).Result;
+                _SaleOrderDto = Task.Run(() => ExecuteLoadSingleOrderByOrderNumber(orderNumber)).Result;
             }
             // The command is created only after the order is known, because CanSelectPayment reads
             // _SaleOrderDto for every button.
@@ -382,7 +382,7 @@ namespace BrineRex
             }
             catch (Exception ex)
             {
-                DisplayErrorMessage(string.Format("Connection error: {0}", ex.ToString()));
+                DisplayErrorMessage?.Invoke(string.Format("Connection error: {0}", ex.ToString()));
             }
 
             IsBusy = false;

@@ -267,6 +267,9 @@ namespace BrineRex {
             saveButton.Text = "Save";
             settingsGrid.Children.Add(saveButton);
 
+            messageLabel.SetValue(Grid.RowProperty, 71);
+            messageLabel.SetValue(Grid.ColumnProperty, 1);
+            messageLabel.SetValue(Grid.ColumnSpanProperty, 2);
             settingsGrid.Children.Add(messageLabel);
 
             scrollView.Content = settingsGrid;

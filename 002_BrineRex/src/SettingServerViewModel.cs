@@ -36,6 +36,8 @@ namespace BrineRex
         {
             var api = new PrinozoApi<List<GabsSetting>>();
             var settings = await api.GetAsync("Settings");
+            if (settings == null)
+                return;
 
 
             var setting = settings.Where(x => x.Name == "Store_Slogan").FirstOrDefault();
@@ -121,7 +123,7 @@ namespace BrineRex
                 App.StoreId = StoreId;
                 App.UserName = UserName;
 
-                if (string.IsNullOrEmpty(Password))
+                if (string.IsNullOrEmpty(Password) && !string.IsNullOrEmpty(App.Token))
                 {
                     byte[] data = System.Convert.FromBase64String(App.Token);
                     string base64Decoded = System.Text.Encoding.UTF8.GetString(data, 0, data.Length);

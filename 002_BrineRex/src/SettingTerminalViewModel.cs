@@ -206,12 +206,12 @@ namespace BrineRex
                 App.AskCashBack = AskCashBack;
                 App.AskTip = AskTip;
                 App.ShowTipRecommendation = ShowTipRecommendation;
-                // The percentage is turned back into a fraction and rounded to two places, so
-                // 12.345 becomes 0.12.
-                App.Tip1 = Math.Round(Tip1 / 100, 2);
-                App.Tip2 = Math.Round(Tip2 / 100, 2);
-                App.Tip3 = Math.Round(Tip3 / 100, 2);
-                App.Tip4 = Math.Round(Tip4 / 100, 2);
+                // The percentage is turned back into a fraction without rounding, matching the
+                // value stored in the database, so 12.5 becomes 0.125.
+                App.Tip1 = Tip1 / 100;
+                App.Tip2 = Tip2 / 100;
+                App.Tip3 = Tip3 / 100;
+                App.Tip4 = Tip4 / 100;
                 App.AskCashBack = AskCashBack;
                 App.TerminalSerialNo = TerminalSerialNo;
                 App.InsertCardWarning = InsertCardWarning;

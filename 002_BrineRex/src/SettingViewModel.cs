@@ -307,8 +307,8 @@ namespace BrineRex
 
 				this.database.SaveServerConnection(serverConnection);
 
-				// AskTip is true when updating an existing row but false for a new row, while
-				// App.AskTip is set to true in both cases.
+				// AskTip is true when updating an existing row but false for a new row; App.AskTip
+				// follows the saved row, so it does not change after a restart.
 				var terminalConnection = this.database.GetAllTerminalConnections().FirstOrDefault();
 				if (terminalConnection != null)
 				{
@@ -337,6 +337,7 @@ namespace BrineRex
 				}
 
 				this.database.SaveTerminalConnection(terminalConnection);
+				App.AskTip = terminalConnection.AskTip;
 
 				App.TechRequired = false;
 				App.ShowAllProducts = true;

@@ -41,7 +41,7 @@ namespace BrineRex
 			var http = "https://";
 			// The portal route and its query are Base64-encoded so they pass through as a single
 			// originalUrl value.
-			var boltOnUrl = Convert.ToBase64String(Encoding.UTF8.GetBytes("/boltOn/prinozoTableLayout/tableLayout?apiUrl=" + App.ServerURL + "&storeid=" + App.StoreId + "&action=" + action + "&deviceId=" + App.DeviceId));
+			var boltOnUrl = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes("/boltOn/prinozoTableLayout/tableLayout?apiUrl=" + App.ServerURL + "&storeid=" + App.StoreId + "&action=" + action + "&deviceId=" + App.DeviceId)));
 
 			// Substring checks: any domain containing "192.168" or "10.1" is loaded over plain
 			// HTTP.

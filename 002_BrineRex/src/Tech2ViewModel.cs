@@ -108,9 +108,9 @@ namespace BrineRex
         else
         {          
           var api = new PrinozoApi<List<ProviderDto>>();
-          // DateTime.Today is formatted with the current culture, so the date text in the query
-          // depends on device settings.
-          var productLists = await api.GetAsync($"providers?signedin=true&date={DateTime.Today}");
+          // DateTime.Today is sent as an invariant date-only value, so the date text in the query
+          // does not depend on device settings.
+          var productLists = await api.GetAsync($"providers?signedin=true&date={DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)}");
           var sqliteModel = new SqliteProviderList
           {
             JsonStringProperty = jsonHelper.JsonSerializer(productLists)
@@ -126,7 +126,7 @@ namespace BrineRex
       {
         IsBusy = false;
         // A failure leaves ProviderList as it was, which is null on a first load.
-        DisplayNotification.Invoke("Unable to load providers"+ Environment.NewLine + x.Message);
+        DisplayNotification?.Invoke("Unable to load providers"+ Environment.NewLine + x.Message);
       }
     }
 

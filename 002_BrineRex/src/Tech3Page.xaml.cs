@@ -69,11 +69,14 @@ namespace BrineRex
                         "CLOSE",
                         "CANCEL");
 
-                    // App.SaleOrder is reset to an empty order before every action, including when
-                    // the sheet is dismissed with Cancel. EDIT then replaces it with the selected
-                    // order, so any in-progress order held in App.SaleOrder is discarded by
-                    // opening this menu.
-                    App.SaleOrder = new SaleOrderDto();
+                    // App.SaleOrder is reset to an empty order before an action that will run, but
+                    // not when the sheet is dismissed with Cancel or the user lacks supervisor
+                    // rights for CLOSE or CANCEL. EDIT then replaces it with the selected order.
+                    if (action == "EDIT" || action == "CHECKOUT" || action == "PRINT" ||
+                        ((action == "CLOSE" || action == "CANCEL") && App.TerminalUser.IsSupervisor))
+                    {
+                        App.SaleOrder = new SaleOrderDto();
+                    }
                     // IsBusy here is the page's own property, not vm.IsBusy, so the "Loading
                     // Items..." overlay bound to the view model does not show during these
                     // actions.

@@ -175,7 +175,7 @@ namespace BrineRex
                 {
                     // A provider missing from the list leaves the selection unchanged, because the
                     // setter ignores null.
-                    SelectedProvider = ProviderList.Where(x => x.Id == previousOrderItem.ProviderId).FirstOrDefault();
+                    SelectedProvider = ProviderList?.Where(x => x.Id == previousOrderItem.ProviderId).FirstOrDefault();
                 }
             }
         }
@@ -340,7 +340,7 @@ namespace BrineRex
                 if (App.RealtimeTechInfo)
                 {
                     var api = new PrinozoApi<List<ProviderDto>>();
-                    var providerList = await api.GetAsync($"providers?signedin=true&date={DateTime.Today}");
+                    var providerList = await api.GetAsync($"providers?signedin=true&date={DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)}");
                     foreach (var provider in providerList)
                     {
                         // Only providers who signed in after today's opening time are flagged as
@@ -366,7 +366,7 @@ namespace BrineRex
                     else
                     {
                         var api = new PrinozoApi<List<ProviderDto>>();
-                        var providerList = await api.GetAsync($"providers?signedin=true&date={DateTime.Today}");
+                        var providerList = await api.GetAsync($"providers?signedin=true&date={DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)}");
                         sqliteDatabase.SaveProviderList(new SqliteProviderList
                         {
                             JsonStringProperty = jsonHelper.JsonSerializer(providerList)
@@ -446,7 +446,7 @@ namespace BrineRex
             {
                 {
                     var api = new PrinozoApi<List<ProviderDto>>();
-                    var providerList = await api.GetAsync($"providers?signedin=true&date={DateTime.Today}");
+                    var providerList = await api.GetAsync($"providers?signedin=true&date={DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)}");
                     foreach (var provider in providerList)
                     {
                         if (provider.LastSignedInTime > App.StartWorkTime)
@@ -464,8 +464,8 @@ namespace BrineRex
             }
 
             // Runs even when the download failed, re-saving whatever ProviderList already holds.
-            // If ProviderList was never set, this throws, since it sits outside the try.
-            if (ProviderList.Any())
+            // If ProviderList was never set, nothing is saved.
+            if (ProviderList != null && ProviderList.Any())
             {
                 var providerListString = new JsonHelpers<List<ProviderDto>>().JsonSerializer(ProviderList.ToList());
                 var p = sqliteDatabase.GetAllProviderLists().LastOrDefault();
@@ -540,6 +540,11 @@ namespace BrineRex
 
             // Categories come from the cached row even if the download failed. If no row exists
             // and the download was empty, previousCategoryList is null here.
+            if (previousCategoryList == null)
+            {
+                return;
+            }
+
             App.Categories = new ObservableCollection<CategoryDto>(
                 new JsonHelpers<List<CategoryDto>>().JsonDeserializer(previousCategoryList.JsonStringProperty));
             // Drops the last five characters of ServerURL to get the image host root; this relies
@@ -808,9 +813,9 @@ namespace BrineRex
                     {
                         var resultValue = 6;
                         var succeeded = int.TryParse(s.Value, out resultValue);
-                        // int.TryParse writes 0 to its out argument on failure, so the 6 set above
-                        // never survives; a missing or non-numeric value yields 0 guests, not 6.
-                        App.AutoGratuityStartingGuests = resultValue;
+                        // int.TryParse writes 0 to its out argument on failure, so a missing or
+                        // non-numeric value falls back to 6 guests here.
+                        App.AutoGratuityStartingGuests = succeeded ? resultValue : 6;
                     }
 
                     if (s.Name == PrinozoSettingName.Gratuity_Auto_Charge_Rate.ToString())

@@ -159,12 +159,13 @@ namespace BrineRex
         }
         /// <summary>
         /// Summary printing goes to every output that is enabled, not just the first one, so
-        /// several flags can print the same report more than once. Unlike OnPrint, nothing here
-        /// catches an exception, and the first failing output stops the rest.
+        /// several flags can print the same report more than once. As in OnPrint, an exception
+        /// is shown as a toast, and the first failing output stops the rest.
         /// </summary>
         async Task OnPrintSummary()
         {
-
+            try
+            {
             if (App.UsePOSX)
             {
                 PrinozoPrintService.PosxPrintProviderReport(_provider.Name,ProviderReport, StartDate, EndDate,false);
@@ -182,6 +183,11 @@ namespace BrineRex
                 App.TerminalType == PaymentTerminalType.Pax_E_Series)
             {
                 await ProcessSimpleConnectPrint(false);
+            }
+            }
+            catch (Exception ex)
+            {
+                deviceInfo.ShortToast(ex.Message);
             }
         }
         internal async Task Signout()
@@ -277,7 +283,9 @@ namespace BrineRex
         async Task ProcessSimpleConnectPrint(bool printFullReport)
         {
             // IsBusy is reset only at the end of the method. An exception while the lines are
-            // being built, such as a null ProviderReport, leaves it set to true.
+            // being built leaves it set to true. A null ProviderReport prints nothing.
+            if (ProviderReport == null)
+                return;
             IsBusy = true;
             var deviceInfo = DependencyService.Get<IDeviceInfo>();
             PrintTextRequest request = new PrintTextRequest();           

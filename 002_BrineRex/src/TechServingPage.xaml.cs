@@ -89,10 +89,18 @@ namespace BrineRex
             // Status is set to "Serving" even when no provider is passed, which leaves the current
             // provider fields unchanged.
             _signInDto.Status = "Serving";
-            IsBusy = true;
-            PrinozoApi<SignInDto> prinozoApi = new PrinozoApi<SignInDto>();
-            await prinozoApi.PutAsync("signins", _signInDto);
-            IsBusy = false;
+            try
+            {
+                IsBusy = true;
+                PrinozoApi<SignInDto> prinozoApi = new PrinozoApi<SignInDto>();
+                await prinozoApi.PutAsync("signins", _signInDto);
+                IsBusy = false;
+            }
+            catch (Exception ex)
+            {
+                IsBusy = false;
+                DisplayNotification?.Invoke("Unable to update sign-in" + System.Environment.NewLine + ex.Message);
+            }
         }
 
         private void OnSelectProvider(object obj)
@@ -156,9 +164,9 @@ namespace BrineRex
             {
                 IsBusy = true;
                 PrinozoApi<List<ProviderDto>> prinozoApi = new PrinozoApi<List<ProviderDto>>();
-                // DateTime.Today is concatenated with its default ToString, so the date text
-                // follows the device culture.
-                List<ProviderDto> providers = await prinozoApi.GetAsync("providers?signedin=true&date=" + DateTime.Today);
+                // DateTime.Today goes in the invariant yyyy-MM-dd form, so the date text is the
+                // same on any device culture.
+                List<ProviderDto> providers = await prinozoApi.GetAsync("providers?signedin=true&date=" + DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
                 foreach (var provider in providers)
                 {
                     // Strictly later than StartWorkTime is tardy, so signing in exactly at the

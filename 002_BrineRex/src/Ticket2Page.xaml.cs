@@ -23,6 +23,7 @@ namespace BrineRex
         Ticket2ViewModel vm;
         IDeviceInfo deviceInfo;
         decimal _currentPrice;
+        Entry _currentPriceEntry;
         string _currentCommand;
         DeviceUserDto _currentUser = null;
 
@@ -124,9 +125,13 @@ namespace BrineRex
                                 if (App.SaleOrder.CustomerId == 0)
                                 {
                                     // A lookup runs only when no customer is attached yet
-                                    // (CustomerId 0); if one is already attached, nothing is
-                                    // submitted here.
+                                    // (CustomerId 0); if one is already attached, the order is
+                                    // submitted directly.
                                     await GetCustomerAsync();
+                                }
+                                else
+                                {
+                                    await vm.OnSubmitOrderAndCheckout(command);
                                 }
                             }
                         }
@@ -342,7 +347,7 @@ namespace BrineRex
                     notesName += " -- " + orderItem.NameNotes + "\n";
                 }
 
-                if (App.AppFunction.Contains("KIOSK"))
+                if (App.AppFunction.ToUpper().Contains("KIOSK"))
                 {
                     // On a kiosk, confirming a known customer also checks out, but only when the
                     // order already has items.
@@ -467,9 +472,10 @@ namespace BrineRex
 
                 // The price is captured only once per edit; it is reset to 0 in Price_Completed,
                 // so refocusing the same cell keeps the original.
-                if (_currentPrice == 0)
+                if (_currentPrice == 0 || _currentPriceEntry != input)
                 {
                     decimal.TryParse(input.Text, out _currentPrice);
+                    _currentPriceEntry = input;
                 }
             }
         }
@@ -532,11 +538,16 @@ namespace BrineRex
             if (App.TerminalUser.IsSupervisor || !item.ServicePrinted)
             {
                 vm.DeleteSaleOrderItem(item);
-
+                if (App.TerminalUser.IsSupervisor && _currentUser != null)
+                {
+                    App.TerminalUser = _currentUser;
+                    _currentUser = null;
+                }
             }
             else 
             {
                 deviceInfo.LongToast("SUPERVISOR's permission required");
+                _currentUser = App.TerminalUser;
                 await Logout(true);
             }
         }

@@ -208,9 +208,10 @@ namespace BrineRex
         }
         internal void DeleteSaleOrderItem(SaleOrderItemDto item)
         {
-            // Matching is by product id only, so when the same product appears on several lines,
-            // only the first matching line is removed.
-            var delitem = App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == item.ProductId).FirstOrDefault();
+            // The selected line itself is removed; matching by product id is used only when that
+            // exact line is not found on the order.
+            var delitem = App.SaleOrder.SaleOrderItems.FirstOrDefault(x => ReferenceEquals(x, item))
+                ?? App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == item.ProductId).FirstOrDefault();
             if (delitem != null)
             {
                 App.SaleOrder.SaleOrderItems.Remove(delitem);
@@ -377,7 +378,7 @@ namespace BrineRex
             {
                 IsBusy = true;
                 var api = new PrinozoApi<List<ProviderDto>>();
-                var providerListDto = await api.GetAsync($"providers?signedin=true&date={DateTime.Today}");
+                var providerListDto = await api.GetAsync($"providers?signedin=true&date={DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)}");
                 // Signed-in servers are listed by sign-in time. On failure, one placeholder entry
                 // is shown so the picker is never empty.
                 ProviderList = providerListDto.OrderBy(x => x.LastSignedInTime).ToList();
@@ -570,9 +571,9 @@ namespace BrineRex
                     break;
                 case "KIOSK_OrderOnly":
                     await CheckoutOrder(App.SaleOrder, command);
-                    // This message reads the order number from the app-wide order, which the
-                    // checkout has already reset.
-                    DisplayTicketMessage("Order #: " + App.SaleOrder.OrderNumber + Environment.NewLine + "Table: " + App.SaleOrder.TableName);
+                    // This message reads the order number from the order that was checked out,
+                    // since the checkout has already reset the app-wide order.
+                    DisplayTicketMessage("Order #: " + _myOrderToCheckout?.OrderNumber + Environment.NewLine + "Table: " + _myOrderToCheckout?.TableName);
                     break;
                 default:
                     await CheckoutOrder(App.SaleOrder, command);
@@ -650,6 +651,7 @@ namespace BrineRex
             OrderNotes = string.Empty;
             SelectedGroupPeopleList = null;
             DiscountPercentage = 0;
+            SelectedTable = null;
             // Tables are reloaded; outside kiosk and preset-table modes this also clears the
             // stored table id and name.
             LoadTables();
@@ -689,8 +691,8 @@ namespace BrineRex
                     // Spreads the gratuity across items in proportion to each item's share of the
                     // order subtotal, rounded to cents. Example: a 10.00 gratuity on items of
                     // 30.00 and 70.00 (subtotal 100.00) gives tips of 3.00 and 7.00. A zero order
-                    // subtotal with items present makes this division throw.
-                    item.Tip = Math.Round((item.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
+                    // subtotal gives each item a zero share.
+                    item.Tip = App.SaleOrder.SubtotalBeforeTax == 0 ? 0 : Math.Round((item.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
                     SumSubTotalBeforeTax += item.Tip;
                 }
                 // Per-item rounding can leave the tips a cent or two off the total; for 10.00 over

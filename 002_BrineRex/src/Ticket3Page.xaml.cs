@@ -22,6 +22,8 @@ namespace BrineRex
         private decimal _currentPrice;
         private string _currentCommand;
         private DeviceUserDto _currentUser;
+        private Entry _currentPriceEntry;
+        private bool _customerLookupRunning;
 
         public Ticket3Page()
         {
@@ -136,10 +138,14 @@ namespace BrineRex
                         }
 
                         // This lookup runs only when no customer is attached yet. If a customer is
-                        // already attached, nothing is submitted on this path.
+                        // already attached, the order is submitted directly.
                         if (App.SaleOrder.CustomerId == 0)
                         {
                             GetCustomerAsync();
+                        }
+                        else
+                        {
+                            await vm.OnSubmitOrderAndCheckout(command);
                         }
                     }
                     else if (App.CustomerRequired &&
@@ -357,6 +363,12 @@ namespace BrineRex
                 return;
             }
 
+            if (_customerLookupRunning)
+            {
+                return;
+            }
+            _customerLookupRunning = true;
+
             vm.IsBusy = true;
             var customer = await vm.GetCustomerAsync(customerPhone.GetDigitOnly());
             vm.IsBusy = false;
@@ -369,7 +381,7 @@ namespace BrineRex
                     itemList += $" -- {saleItem.NameNotes}\n";
                 }
 
-                if (App.AppFunction.Contains("KIOSK"))
+                if (App.AppFunction.ToUpper().Contains("KIOSK"))
                 {
                     if (App.SaleOrder.ItemCount > 0)
                     {
@@ -427,6 +439,8 @@ namespace BrineRex
 
                 await Navigation.PushAsync(new SaleOrderPage_Customer(customerPhone));
             }
+
+            _customerLookupRunning = false;
         }
 
         private async Task SelectSeat()
@@ -501,9 +515,10 @@ namespace BrineRex
                 // The price from before the edit is captured only once per edit, because
                 // Price_Completed resets it to 0. That base is what a percentage entry is applied
                 // to.
-                if (_currentPrice == 0)
+                if (_currentPrice == 0 || entry != _currentPriceEntry)
                 {
                     decimal.TryParse(entry.Text, out _currentPrice);
+                    _currentPriceEntry = entry;
                 }
             }
         }

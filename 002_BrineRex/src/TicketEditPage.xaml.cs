@@ -31,8 +31,8 @@ namespace BrineRex
 
             var autoLogout = false;
 
-            // A null order gives no view model, yet InitializeActions and the binding still run
-            // after this.
+            // A null order gives no view model; InitializeActions is then skipped, while the
+            // binding still runs after this.
             if (_saleOrder == null)
             {
                 GoToPrevPageTask = GotoPrevPage();
@@ -57,7 +57,8 @@ namespace BrineRex
                 await GotoLogout();
             }, ToolbarItemOrder.Secondary));
 
-            InitializeActions();
+            if (vm != null)
+                InitializeActions();
 
             BindingContext = vm;
         }
@@ -147,6 +148,12 @@ namespace BrineRex
         {
             // Runs on every appearance, including a return from the passcode page, so totals,
             // notes and the submit button's enabled state reflect the current ticket.
+            if (vm == null)
+            {
+                base.OnAppearing();
+                return;
+            }
+
             vm.UpdateCart();
             vm.OrderNotes = vm._saleOrder.Notes;
             vm.SubmitOrderAndCheckoutCommand.ChangeCanExecute();
@@ -218,7 +225,7 @@ namespace BrineRex
                 entry.Text = finalResult;
 
                 //2. Assign current price
-                if (_currentPrice == 0)
+                if (!finalResult.Contains("%"))
                 {
                     decimal.TryParse(finalResult, out _currentPrice);
                 }

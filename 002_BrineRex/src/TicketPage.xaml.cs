@@ -20,6 +20,7 @@ namespace BrineRex
         TicketViewModel vm;
         IDeviceInfo deviceInfo;
         decimal _currentPrice;
+        Entry _currentPriceEntry;
         string _currentCommand;
         DeviceUserDto _currentUser;
         /// <summary>
@@ -251,7 +252,7 @@ namespace BrineRex
 
         private void CustomerPhone_Completed(object sender, EventArgs e)
         {
-            GetCustomerAsync();
+            CustomerPhoneEntry.Unfocus();
         }
         private void CustomerPhone_Unfocused(object sender, FocusEventArgs e)
         {
@@ -278,9 +279,8 @@ namespace BrineRex
                 {
                     lastOrder += " -- " + item.NameNotes + "\n";
                 }
-                // This check is case-sensitive, whereas VerifyCheckout upper-cases AppFunction
-                // first.
-                if (App.AppFunction.Contains("KIOSK"))
+                // Like VerifyCheckout, this check upper-cases AppFunction first.
+                if (App.AppFunction.ToUpper().Contains("KIOSK"))
                 {
                     if (App.SaleOrder.ItemCount > 0)
                     {
@@ -388,10 +388,14 @@ namespace BrineRex
             {
                 Entry temp = (Entry)sender;
                 temp.Text = temp.Text.Replace("$", "");
-                // The price from before the edit is captured only once per edit. It resets to 0
-                // after completion, and a later percentage is calculated from it.
-                if (_currentPrice == 0)
+                // The price from before the edit is captured once per edit, and again when another
+                // price field is focused. It resets to 0 after completion, and a later percentage
+                // is calculated from it.
+                if (_currentPrice == 0 || _currentPriceEntry != temp)
+                {
                     decimal.TryParse(temp.Text, out _currentPrice);
+                    _currentPriceEntry = temp;
+                }
             }
         }
         void Price_Completed(object sender, EventArgs e)
@@ -492,7 +496,7 @@ namespace BrineRex
                 case "MODIFY":
                     await vm.ExecuteLoadProductById(item.ProductId);
                     List<ModifierDto> modifiers = new List<ModifierDto>();
-                    if (vm._productDto.FirstCategoryId > 0)
+                    if (vm._productDto != null && vm._productDto.FirstCategoryId > 0)
                         modifiers = await vm.GetModifiersByCategoryById(vm._productDto.FirstCategoryId);                    
                     if (vm._productDto != null)
                     {

@@ -208,10 +208,9 @@ namespace BrineRex
 
         internal void DeleteSaleOrderItem(SaleOrderItemDto item)
         {
-            // Matches by ProductId and removes only the first match, so when the same product
-            // appears on several lines, another line with that id may be removed instead of the
-            // one passed in.
-            var itemToRemove = App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == item.ProductId).FirstOrDefault();
+            // Removes the exact line passed in. If that instance is not in the order, it falls
+            // back to the first line with the same ProductId.
+            var itemToRemove = App.SaleOrder.SaleOrderItems.FirstOrDefault(x => ReferenceEquals(x, item)) ?? App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == item.ProductId).FirstOrDefault();
             if (itemToRemove != null)
             {
                 App.SaleOrder.SaleOrderItems.Remove(itemToRemove);
@@ -605,8 +604,8 @@ namespace BrineRex
             so = await (new PrinozoCloudService()).PostSaleOrder(App.SaleOrder, false);
             IsBusy = false;
             // The server answer is treated as failure when empty or when it contains "error"
-            // anywhere. A null result would throw at ToLower before the empty check is reached.
-            if (so.ToLower().Contains("error") || string.IsNullOrEmpty(so))
+            // anywhere. A null result counts as empty.
+            if (string.IsNullOrEmpty(so) || so.ToLower().Contains("error"))
             {
                 DisplayTicketMessage.Invoke("Network issue! Unable to submit to database server::" + so);
                 // On failure the whole order is cleared, so the entered items are not kept for
@@ -738,6 +737,7 @@ namespace BrineRex
             DiscountPercentage = 0;
             ((Command)SubmitOrderAndCheckoutCommand).ChangeCanExecute();
             ClearCustomerPhoneBox.Invoke();
+            SelectedTable = null;
             LoadTableTask = LoadTables();
         }
 
@@ -780,10 +780,9 @@ namespace BrineRex
 
                     // Splits the gratuity across items in proportion to each item's pre-tax
                     // subtotal, rounded to cents. For example, a 10.00 gratuity on a 30.00 order
-                    // with items of 10.00 and 20.00 gives 3.33 and 6.67. Division throws when the
-                    // order subtotal is zero, so an order holding only zero-priced items cannot
-                    // take auto gratuity.
-                    item.Tip = Math.Round((item.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
+                    // with items of 10.00 and 20.00 gives 3.33 and 6.67. When the order subtotal is
+                    // zero, each item's share is zero.
+                    item.Tip = App.SaleOrder.SubtotalBeforeTax == 0 ? 0 : Math.Round((item.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
                     subTip += item.Tip;
                 }
 

@@ -80,13 +80,23 @@ namespace BrineRex
                ServerTime = DateTime.Now.ToString("hh:mm:ss tt"),
                Time = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt")
             };
-            var posApi = new PrinozoApi<PaymentDto>();
-            var apiResult = await posApi.PostAsync("payments", myVoidPayment);
-            // The order is deleted right after the payment post and regardless of its result, and
-            // deleteResult is not checked.
-            var deleteResult = await posApi.DeleteAsync($"saleorders/{_payment.OrderId}");
-            // The quotes are stripped because the API returns its message as a JSON string.
-            DisplayNotification(apiResult.Replace("\"", ""));
+            try
+            {
+               var posApi = new PrinozoApi<PaymentDto>();
+               var apiResult = await posApi.PostAsync("payments", myVoidPayment);
+               // The order is deleted only when the payment post response includes the original
+               // invoice number, and deleteResult is not checked.
+               if (apiResult.Contains(_payment.InvoiceNo))
+               {
+                  var deleteResult = await posApi.DeleteAsync($"saleorders/{_payment.OrderId}");
+               }
+               // The quotes are stripped because the API returns its message as a JSON string.
+               DisplayNotification(apiResult.Replace("\"", ""));
+            }
+            catch (Exception e)
+            {
+               DisplayNotification(e.Message);
+            }
          }
          else
          {
@@ -292,8 +302,7 @@ namespace BrineRex
                DisplayNotification(e.Message);
             }
          }
-         // IsBusy is reset only here, so an exception thrown outside the try block, such as one
-         // from the cash path, leaves it set.
+         // IsBusy is reset only here, so an exception thrown outside the try blocks leaves it set.
          IsBusy = false;
       }
 

@@ -20,12 +20,13 @@ namespace BrineRex.Droid.Helpers
         /// </summary>
         public void CallComponentName(string componentName)
         {
-            var intent = PackageManager.GetLaunchIntentForPackage(componentName);
+            var intent = Android.App.Application.Context.PackageManager.GetLaunchIntentForPackage(componentName);
             if (intent != null)
             {
                 try
                 {
-                    StartActivity(intent);
+                    intent.AddFlags(ActivityFlags.NewTask);
+                    Android.App.Application.Context.StartActivity(intent);
                 }
                 catch
                 {
@@ -46,14 +47,14 @@ namespace BrineRex.Droid.Helpers
                 if (intent != null)
                 {
                     intent.AddFlags(ActivityFlags.NewTask);
-                    StartActivity(intent);
+                    Android.App.Application.Context.StartActivity(intent);
                 }
                 else
                 {
                     intent = new Intent(Intent.ActionView);
                     intent.AddFlags(ActivityFlags.NewTask);
                     intent.SetData(Android.Net.Uri.Parse("market://details?id=" + stringUri));
-                    StartActivity(intent);
+                    Android.App.Application.Context.StartActivity(intent);
                 }
 
                 return Task.FromResult(true);

@@ -29,7 +29,6 @@ namespace BrineRex.Droid.Helpers
             // error JSON instead of sending.
             while (Interlocked.CompareExchange(ref this.tcs, tcsNewInstance, null) != null)
             {
-                Interlocked.Exchange(ref this.tcs, null);
                 Task.Delay(1000).Wait();
                 waitCount++;
                 if (waitCount > 10)
@@ -60,16 +59,19 @@ namespace BrineRex.Droid.Helpers
                 Intent intent = new Intent("com.prinozo.paxrequest");
                 intent.PutExtra("RequestType", requestType.ToUpper());
                 intent.PutExtra("Data", req);
-                // If this throws, the error is only logged and the returned task waits for a
-                // result event.
+                // If this throws, the error is logged, the handler is detached and the returned
+                // task faults.
                 CrossCurrentActivity.Current.Activity.StartActivityForResult(intent, PaymentReqCode);
             }
             catch (Exception ex)
             {
                 MainActivity.LogUnhandledException(ex);
+                MainActivity.OnPoslinkResult -= onPoslinkResult;
+                Interlocked.CompareExchange(ref this.tcs, null, tcsNewInstance);
+                tcsNewInstance.TrySetException(ex);
             }
 
-            return tcs.Task;
+            return tcsNewInstance.Task;
         }
     }
 }

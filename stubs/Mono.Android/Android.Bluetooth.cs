@@ -49,5 +49,11 @@ namespace Android.Bluetooth
 			outputStream = BluetoothPrinter.OpenStream ();
 			return Task.CompletedTask;
 		}
+
+		public virtual void Close ()
+		{
+			outputStream?.Dispose ();
+			outputStream = null;
+		}
 	}
 }

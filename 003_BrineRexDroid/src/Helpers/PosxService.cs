@@ -33,8 +33,17 @@ namespace BrineRex.Droid.Helpers
                 }
 
 
-                _socket = device.CreateRfcommSocketToServiceRecord(UUID.FromString("00001101-0000-1000-8000-00805f9b34fb"));
-                await _socket.ConnectAsync();
+                var socket = device.CreateRfcommSocketToServiceRecord(UUID.FromString("00001101-0000-1000-8000-00805f9b34fb"));
+                try
+                {
+                    await socket.ConnectAsync();
+                }
+                catch
+                {
+                    socket.Close();
+                    throw;
+                }
+                _socket = socket;
             }
         }
 

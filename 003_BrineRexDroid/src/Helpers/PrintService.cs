@@ -116,26 +116,35 @@ namespace BrineRex.Droid.Helpers
         }
 
         // customer facing display
-        static Android.App.Activity activity = CrossCurrentActivity.Current.Activity;
+        static Android.App.Activity activity;
         /// <summary>
-        /// These statics run once, when PrintService is first touched, using the activity current
-        /// at that moment. With no current activity the type initializer throws. The display found
-        /// then is reused for every later call.
+        /// These statics are refreshed on each PrintHPCFD call, using the activity current
+        /// at that moment. With no current activity the call does nothing.
         /// </summary>
-        static MediaRouter mediaRouter = (MediaRouter)activity.GetSystemService(Android.Content.Context.MediaRouterService);
-        static MediaRouter.RouteInfo routeInfo = mediaRouter.GetSelectedRoute(MediaRouteType.LiveVideo);
+        static MediaRouter mediaRouter;
+        static MediaRouter.RouteInfo routeInfo;
         /// <summary>
         /// Null when no live-video route has a presentation display. PrintHPCFD then does nothing.
         /// </summary>
-        static Android.Views.Display display = routeInfo.PresentationDisplay;
+        static Android.Views.Display display;
         private static HpPresentation presentation;
 
         public void PrintHPCFD(HPCFDdata data)
         {
             try
             {
+                activity = CrossCurrentActivity.Current.Activity;
+                mediaRouter = (MediaRouter)activity.GetSystemService(Android.Content.Context.MediaRouterService);
+                routeInfo = mediaRouter.GetSelectedRoute(MediaRouteType.LiveVideo);
+                display = routeInfo.PresentationDisplay;
                 if (display != null)
                 {
+                    if (presentation != null)
+                    {
+                        var previous = presentation;
+                        presentation = null;
+                        previous.Dismiss();
+                    }
                     // Always uses screen type 0. Only the newest presentation is kept for
                     // BackToMainScreen to dismiss.
                     presentation = new HpPresentation(activity, display, data, 0);

@@ -16,6 +16,7 @@ namespace BrineRex
     {
         IDeviceInfo deviceInfo;
         private decimal _currentPrice;
+        private Entry _currentPriceEntry;
         private string _currentCommand;
         private DeviceUserDto _currentUser;
         private MTicketViewModel vm;
@@ -703,10 +704,14 @@ namespace BrineRex
                 Entry txt = (Entry)sender;
                 // The currency sign is removed so the text parses as a number.
                 txt.Text = txt.Text.Replace("$", "");
-                // The original price is captured only once per edit, so focusing the field again
-                // does not replace it with a value already changed.
-                if (_currentPrice == 0)
+                // The original price is captured once per edit or when another price box is
+                // focused, so focusing the same field again does not replace it with a value
+                // already changed.
+                if (_currentPrice == 0 || _currentPriceEntry != txt)
+                {
                     decimal.TryParse(txt.Text, out _currentPrice);
+                    _currentPriceEntry = txt;
+                }
             }
         }
 

@@ -259,9 +259,14 @@ namespace BrineRex
             {
                 var entry = (Entry)sender;
                 entry.Text = entry.Text.Replace("$", "");
-                // The price is captured only while no earlier capture is pending, so refocusing
-                // the field before Enter keeps the original base for a percentage discount.
-                if (_currentPrice == 0) decimal.TryParse(entry.Text, out _currentPrice);
+                // The price is captured while no earlier capture is pending or when another price
+                // box is focused, so refocusing the field before Enter keeps the original base for
+                // a percentage discount.
+                if (_currentPrice == 0 || _currentPriceEntry != entry)
+                {
+                    decimal.TryParse(entry.Text, out _currentPrice);
+                    _currentPriceEntry = entry;
+                }
             }
         }
 

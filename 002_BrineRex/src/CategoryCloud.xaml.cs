@@ -14,6 +14,7 @@ namespace BrineRex
     {
         private IDeviceInfo deviceInfo;
         decimal _currentPrice = 0;
+        Entry _currentPriceEntry;
         private string _currentCommand;
         private readonly IOpenAppService openAppService;
 

@@ -453,9 +453,9 @@ namespace BrineRex
 
         internal void DeleteSaleOrderItem(SaleOrderItemDto item)
         {
-            // Matches on ProductId, so when several lines share a product, only the first line in
-            // App.SaleOrder is removed, whichever line was tapped.
-            var itemToRemove = App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == item.ProductId).FirstOrDefault(); 
+            // Removes the tapped line itself; only when that object is not in App.SaleOrder is the
+            // first line with the same ProductId removed.
+            var itemToRemove = App.SaleOrder.SaleOrderItems.FirstOrDefault(x => ReferenceEquals(x, item)) ?? App.SaleOrder.SaleOrderItems.Where(x => x.ProductId == item.ProductId).FirstOrDefault(); 
             if (itemToRemove!=null)
             {
                 App.SaleOrder.SaleOrderItems.Remove(itemToRemove);
@@ -846,9 +846,8 @@ namespace BrineRex
                 foreach (var item in App.SaleOrder.SaleOrderItems) {
                     // Splits the gratuity by each item's share of the order subtotal, rounded to
                     // cents. Example: items 30.00 and 70.00 with 10.00 gratuity give 3.00 and
-                    // 7.00. An order subtotal of zero with items present makes this divide by
-                    // zero.
-                    item.Tip = Math.Round((item.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
+                    // 7.00. An order subtotal of zero with items present gives each item no tip.
+                    item.Tip = App.SaleOrder.SubtotalBeforeTax == 0 ? 0 : Math.Round((item.SubtotalBeforeTax / App.SaleOrder.SubtotalBeforeTax) * autoGratuityAmount, 2);
                     tip += item.Tip;
                 }
                 //to ensure tip amount is exact to the value in setting

@@ -455,7 +455,7 @@ namespace BrineRex
                 price.Completed += Price_Completed;
                 price.Focused += Price_Focused;
                 price.Unfocused += Price_Unfocused;
-                price.SetBinding(Entry.TextProperty, "UnitPrice", BindingMode.TwoWay, stringFormat: "{0:c}");
+                price.SetBinding(Entry.TextProperty, "UnitPrice", BindingMode.TwoWay, new CategoryPage.CurrencyConverter(), "{0:c}");
                 grid.Children.Add(price);
 
                 var nameNotesLabel = new Label

@@ -112,7 +112,7 @@ namespace BrineRex
 
             priceEntry.ReturnType = ReturnType.Done;
 
-            priceEntry.SetBinding(Entry.TextProperty, new Binding("UnitPrice", stringFormat: "{0:c}"));
+            priceEntry.SetBinding(Entry.TextProperty, new Binding("UnitPrice", converter: new CategoryPage.CurrencyConverter(), stringFormat: "{0:c}"));
 
             priceEntry.TextColor = Color.DarkRed;
 

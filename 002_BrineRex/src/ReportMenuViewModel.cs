@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Autofac;
@@ -166,10 +167,10 @@ namespace BrineRex
             try
             {
                 PrinozoApi<List<PaymentReportDto>> service = new PrinozoApi<List<PaymentReportDto>>();
-                // Dates are formatted with the current culture's DateTime text, so the query
-                // string depends on device locale.
+                // Dates are sent as invariant ISO dates, so the query string is the same on every
+                // device locale.
                 PaymentReports = await service.GetAsync(string.Format("paymentreports?StartDate={0}&EndDate={1}&ShowDetails={2}",
-                                                                      startDate.Date, endDate.Date, showDetails));
+                                                                      startDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), endDate.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), showDetails));
             }
             catch
             {

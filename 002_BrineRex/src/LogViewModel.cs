@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using Xamarin.Forms;
 using BrineRex.Interfaces;
 using System.Runtime.CompilerServices;
@@ -83,7 +84,7 @@ namespace BrineRex
                 var _api = new PrinozoApi<List<UserLogDto>>();
                 // The query uses the stored field, which matches the argument because the Date
                 // setter stores it before loading.
-                var data =  await _api.GetAsync("Logs?date="+this.date.Date);
+                var data =  await _api.GetAsync("Logs?date="+this.date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 // A null result keeps the previously shown list.
                 if (data != null)
                 {

@@ -3,6 +3,7 @@ using BrineRex.Helpers;
 using BrineRex.Interfaces;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -66,10 +67,10 @@ namespace BrineRex
             {
                 return;
             }
-            var endDate = DateTime.Today.ToString("MM/dd/yyyy");
+            var endDate = DateTime.Today.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             // Window runs from 90 days before today through today, both as MM/dd/yyyy strings
             // placed in the query.
-            var startDate = DateTime.Today.AddDays(-90).ToString("MM/dd/yyyy");
+            var startDate = DateTime.Today.AddDays(-90).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             IsBusy = true;
 
             try

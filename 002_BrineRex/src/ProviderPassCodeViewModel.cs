@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Autofac;
@@ -220,9 +221,8 @@ namespace BrineRex
             {
                 IsBusy = true;
                 var api = new PrinozoApi<List<ProviderDto>>();
-                // Today's date is formatted with the device culture, so the query value follows
-                // local date settings.
-                var items = await api.GetAsync($"providers?signedin=true&date={DateTime.Today}");
+                // Today's date is sent as an invariant ISO date, whatever the device culture.
+                var items = await api.GetAsync($"providers?signedin=true&date={DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}");
 
                 ProviderList = items.OrderBy(x => x.LastSignedInTime).ToList();
             }

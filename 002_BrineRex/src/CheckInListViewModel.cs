@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using BrineRex.DtoModels;
@@ -115,7 +116,7 @@ namespace BrineRex
             {
                 IsBusy = true;
                 var api = new PrinozoApi<List<ProviderDto>>();
-                var data = await api.GetAsync($"providers?signedin=true&date={DateTime.Today}");
+                var data = await api.GetAsync($"providers?signedin=true&date={DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}");
                 // Providers are sorted by name for display; a null result throws here and is
                 // reported through the catch below.
                 ProviderList = new List<ProviderDto>(data.OrderBy(x=> x.Name));

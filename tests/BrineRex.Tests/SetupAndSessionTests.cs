@@ -146,6 +146,31 @@ namespace BrineRex.Tests
             Assert.DoesNotContain("Software Update", s.App.Screen());
         }
 
+        // With the centralized gift-card system on, opening About must not touch any card.
+        [Fact]
+        public void A6_AboutLeavesCentralizedGiftCardsAlone()
+        {
+            using var s = Owner("Settings");
+            s.App.Tap("APP SETTINGS");
+            s.App.WaitFor("App Function");
+            s.App.Tap("switch 21");   // centralized GC system
+            s.App.Type("#5", "giftcards");
+            s.App.Type("#6", "giftcards-pass");
+            s.App.Tap("Save");
+            s.App.WaitFor("Setting updated");
+            s.App.Answer("OK");
+            var store = s.Server.Store;
+            lock (store.Gate)
+                store.CentralGiftCards["4049349997"] = new Stubs.Server.GiftCard { CardNumber = "4049349997", Transactions = { new Stubs.Server.GiftCardTran { CardNumber = "4049349997", GiftCardTransType = "Reload", Amount = 25m, Time = DateTime.Now } } };
+            s.Restart();
+            s.SignIn("1234");
+            s.App.WaitFor("logged in");
+            s.OpenMenu("About");
+            s.App.WaitFor(() => s.OutsideCalls.Count(c => c.StartsWith("CONNECT www.pos-vendor.example:443")) == 3);
+            lock (store.Gate)
+                Assert.Equal(25m, store.CentralGiftCards["4049349997"].CurrentBalance);
+        }
+
         [Fact]
         public void F1_ServerSettingsLoadFromTheServerAndSave()
         {

@@ -280,8 +280,8 @@ namespace BrineRex
                 if (SearchTerm.Length >= 2)
                     FilteredSaleOrders = new System.Collections.ObjectModel.ObservableCollection<SaleOrderDto>(SaleOrders.Where(x => x.OrderNumber.Equals(SearchTerm)
                        || x.CustomerFullName.Contains(SearchTerm)
-                       || x.PreAuthNotes.ToLower().Equals(SearchTerm.ToLower())
-                       || x.PreAuthCustomerName.ToLower().Contains(SearchTerm.ToLower())));
+                       || (x.PreAuthNotes ?? string.Empty).ToLower().Equals(SearchTerm.ToLower())
+                       || (x.PreAuthCustomerName ?? string.Empty).ToLower().Contains(SearchTerm.ToLower())));
                 else
                     DisplayNotification("Require at least 2 characters to search", "Clear text box to reset");
             }

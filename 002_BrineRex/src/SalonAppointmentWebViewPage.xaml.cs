@@ -27,9 +27,9 @@ namespace BrineRex
             var userName = App.TerminalUser != null ? App.TerminalUser.UserName : string.Empty;
 
             string protocol = "https://";
-            var url = Convert.ToBase64String(System.Text.UTF8Encoding.UTF8.GetBytes("/boltOn/prinozoCalendar/calendar?apiUrl=" + 
+            var url = Uri.EscapeDataString(Convert.ToBase64String(System.Text.UTF8Encoding.UTF8.GetBytes("/boltOn/prinozoCalendar/calendar?apiUrl=" + 
                 App.ServerURL + "&storeid=" + App.StoreId + "&deviceId=" + 
-                App.DeviceId + "&user=" + userName));
+                App.DeviceId + "&user=" + userName)));
 
             if (hostName.Contains("192.168") || hostName.Contains("10.1"))
             {

@@ -41,7 +41,7 @@ namespace BrineRex
 			var http = "https://";
 			// Same route as the table map, plus enableedit=true, Base64-encoded into one
 			// originalUrl value.
-			var boltOnUrl = Convert.ToBase64String(Encoding.UTF8.GetBytes("/boltOn/prinozoTableLayout/tableLayout?apiUrl=" + App.ServerURL + "&storeid=" + App.StoreId + "&action=" + action + "&deviceId=" + App.DeviceId + "&enableedit=true"));
+			var boltOnUrl = Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes("/boltOn/prinozoTableLayout/tableLayout?apiUrl=" + App.ServerURL + "&storeid=" + App.StoreId + "&action=" + action + "&deviceId=" + App.DeviceId + "&enableedit=true")));
 
 			// Substring checks: any domain containing "192.168" or "10.1" is loaded over plain
 			// HTTP.

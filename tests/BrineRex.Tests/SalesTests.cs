@@ -334,7 +334,7 @@ namespace BrineRex.Tests
             s.App.WaitFor("[link: Sign in]");
             var url = s.WebUrl();
             Assert.StartsWith($"http://{s.Server.Address}:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
-            var route = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(url.Split("originalUrl=")[1]));
+            var route = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(url.Split("originalUrl=")[1])));
             Assert.StartsWith($"/boltOn/prinozoProviderTurns/register?apiUrl={s.Server.ApiUrl}&storeid=local&user=owner&orderNumber=1001&orderId={order.Id}&deviceId=", route);
 
             s.App.Tap("Sign in");
@@ -365,7 +365,7 @@ namespace BrineRex.Tests
             s.App.WaitFor("[link: Sign in]");
             var url = s.WebUrl();
             Assert.StartsWith($"http://{s.Server.Address}:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
-            var route = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(url.Split("originalUrl=")[1]));
+            var route = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(url.Split("originalUrl=")[1])));
             Assert.StartsWith($"/boltOn/prinozoCalendar/calendar?apiUrl={s.Server.ApiUrl}&storeid=local&deviceId=", route);
             s.App.Tap("Sign in");
             s.App.WaitFor("script: callfunc('setAuth'");

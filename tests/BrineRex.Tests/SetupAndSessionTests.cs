@@ -242,7 +242,7 @@ namespace BrineRex.Tests
             s.App.WaitFor("[link: T3]");
             var url = s.WebUrl();
             Assert.StartsWith($"http://{s.Server.Address}:{s.Server.Port}/portal/embeddedview.htm?originalUrl=", url);
-            var inner = Encoding.UTF8.GetString(Convert.FromBase64String(url.Substring(url.IndexOf('=') + 1)));
+            var inner = Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(url.Substring(url.IndexOf('=') + 1))));
             Assert.Contains($"apiUrl={s.Server.ApiUrl}&storeid=local", inner);
             Assert.EndsWith("enableedit=true", inner);
             // The token goes only to the portal's own host, which the page was loaded from; a table set closes it.

@@ -132,6 +132,23 @@ namespace BrineRex.Tests
         }
 
         [Fact]
+        public void B2_RemoveTheTappedOfTwoLinesOfOneProduct()
+        {
+            using var s = new Session();
+            Ready(s, null);
+            AddItem(s, "Coffee", "Espresso", "ESPRESSO DOUBLE", 1);
+            OpenTicket(s);
+            Line(s, "ESPRESSO DOUBLE", "CLONE");
+            s.App.WaitFor("Quantity:   2");
+            Line(s, "ESPRESSO DOUBLE", "SELECT SEAT");          // the first line
+            s.App.Answer("S2");
+            s.App.WaitFor("ESPRESSO DOUBLE   . Seat: S2");
+            Line(s, "ESPRESSO DOUBLE", "REMOVE");               // the other line, without a seat
+            s.App.WaitFor("Quantity:   1");
+            Assert.Contains("ESPRESSO DOUBLE   . Seat: S2", s.App.Screen());
+        }
+
+        [Fact]
         public void B2_CashierDiscountAsksForSupervisorThenRestoresCashier()
         {
             using var s = new Session();

@@ -93,9 +93,9 @@ namespace BrineRex
             {
                 IsBusy = true;
                 var prinozoApi = new PrinozoApi<List<ProviderDto>>();
-                // The date goes into the query as DateTime.Today formatted with the current
-                // culture and is not URL-encoded, so the server sees that culture's date text.
-                var result = await prinozoApi.GetAsync(string.Format("providers?signedin=true&date={0}", DateTime.Today));
+                // The date goes into the query as DateTime.Today in the invariant yyyy-MM-dd form,
+                // so the server sees the same date text on any device culture.
+                var result = await prinozoApi.GetAsync(string.Format("providers?signedin=true&date={0}", DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)));
 
                 foreach (var item in result)
                 {

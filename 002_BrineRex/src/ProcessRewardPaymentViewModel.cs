@@ -583,15 +583,15 @@ namespace BrineRex
 
             request.PrintData.PrintLines.Add(new PrintLine { content = $"\\LPAYMENT AMOUNT:\\R{payment.Amount:c}" });
             request.PrintData.PrintLines.Add(new PrintLine { content = $"\\LREDEEM AMOUNT:\\R{RedeemAmount:c}" });
-            request.PrintData.PrintLines.Add(new PrintLine { content = $"\\LPAID:\\R{_SaleOrder.PaidAmount + payment.Amount:c}" });
+            request.PrintData.PrintLines.Add(new PrintLine { content = $"\\LPAID:\\R{_SaleOrder.PaidAmount:c}" });
 
-            // The amount-due line appears only when the balance minus this payment is still
-            // positive.
-            if ((_SaleOrder.BalanceDue - payment.Amount) > 0)
+            // PaidAmount and the balance already include this payment. The amount-due line
+            // appears only when the balance is still positive.
+            if (_SaleOrder.BalanceDue > 0)
             {
                 request.PrintData.PrintLines.Add(new PrintLine
                 {
-                    content = $"AMOUNT DUE: {_SaleOrder.BalanceDue - payment.Amount:c}"
+                    content = $"AMOUNT DUE: {_SaleOrder.BalanceDue:c}"
                 });
             }
 

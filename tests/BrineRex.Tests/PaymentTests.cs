@@ -198,6 +198,19 @@ namespace BrineRex.Tests
         }
 
         [Fact]
+        public void C4_RewardSlipOnThePaxCountsThePaymentOnce()
+        {
+            using var s = new Session();
+            Start(s, "Pax_A_Series_EX");
+            Checkout(s, "2175550123", "LATTE LARGE", "ESPRESSO SINGLE");    // Maria Lopez, 1250 points
+            s.App.Tap("REDEEM POINTS");
+            s.App.Type("#1", "800");
+            s.App.Tap("REDEEM NOW");
+            s.App.WaitFor(() => s.Pax.Printouts.Any(p => p.Contains("REDEEM AMOUNT:")));
+            Assert.Contains(s.Pax.Printouts, p => p.Contains("PAID:\\R$7.62"));
+        }
+
+        [Fact]
         public void C5_C6_BarTabPreAuthThenCaptureWithTip()
         {
             using var s = new Session();

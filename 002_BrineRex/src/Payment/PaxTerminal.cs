@@ -43,9 +43,7 @@ namespace BrineRex.Payment
         public async Task<string> ExecuteCommand(string base64ReqString, string terminalIP, int port)
         {
             string responseString = string.Empty;
-            string strLog = string.Empty;
 
-            string paymentTypeLog = string.Empty;
             try
             {
 
@@ -166,9 +164,8 @@ namespace BrineRex.Payment
                     responseObject = GetTransactionResponse(responseString);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var exx = ex;
                 await Task.Delay(50);
                 responseObject = await CallTerminalForLastTransaction(responseCode, version, terminalIP, port, ecrRefno);
             }

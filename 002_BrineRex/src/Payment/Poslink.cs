@@ -879,8 +879,8 @@ namespace BrineRex.Payment
                         decimal.TryParse(deSerializedRes.RequestedAmount, out requestedAmount);
                         decimal approvedAmount = new decimal();
                         decimal.TryParse(deSerializedRes.ApprovedAmount, out approvedAmount);
-                        response.TranResponse.Amount.Purchase = Math.Round((decimal)requestedAmount/100, 2, MidpointRounding.AwayFromZero);
-                        response.TranResponse.Amount.Authorize = Math.Round((decimal)approvedAmount/100, 2, MidpointRounding.AwayFromZero);
+                        response.TranResponse.Amount.Purchase = Math.Round(requestedAmount/100, 2, MidpointRounding.AwayFromZero);
+                        response.TranResponse.Amount.Authorize = Math.Round(approvedAmount/100, 2, MidpointRounding.AwayFromZero);
                         response.TranResponse.AcctNo = deSerializedRes.BogusAccountNum;
                         response.TranResponse.CaptureStatus = deSerializedRes.Message;
                         response.TranResponse.CardType = deSerializedRes.CardType;
@@ -970,8 +970,8 @@ namespace BrineRex.Payment
                             decimal.TryParse(deSerializedRes.ApprovedAmount, out approvedAmount);
                             // When the terminal's amounts parse, they replace the requested-amount
                             // fallback set above.
-                            response.TranResponse.Amount.Purchase = Math.Round((decimal)requestedAmount / 100, 2, MidpointRounding.AwayFromZero);
-                            response.TranResponse.Amount.Authorize = Math.Round((decimal)approvedAmount / 100, 2, MidpointRounding.AwayFromZero);
+                            response.TranResponse.Amount.Purchase = Math.Round(requestedAmount / 100, 2, MidpointRounding.AwayFromZero);
+                            response.TranResponse.Amount.Authorize = Math.Round(approvedAmount / 100, 2, MidpointRounding.AwayFromZero);
                             response.TranResponse.RecordNo = deSerializedRes.RefNum;
                         }
                     }

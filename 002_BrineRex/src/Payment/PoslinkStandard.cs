@@ -184,9 +184,9 @@ namespace BrineRex.Payment
                             cashBackAmount2 = sr.TranResponse.Amount.CashBack = Math.Round(cashBackAmount / 100.00M, 2, MidpointRounding.AwayFromZero);
                             tipAmount2 = sr.TranResponse.Amount.Gratuity = Math.Round(tipAmount / 100.00M, 2, MidpointRounding.AwayFromZero);
                         }
-                        catch (Exception exxc)
+                        catch (Exception ex)
                         {
-                            throw exxc;
+                            throw ex;
                         }
 
                         // A surcharged sale was sent as purchase plus surcharge. Here the two are
@@ -1297,7 +1297,7 @@ namespace BrineRex.Payment
             {
                 try
                 {
-                    ParsedAmounts[i] = (decimal)int.Parse(importsplit[i]);
+                    ParsedAmounts[i] = int.Parse(importsplit[i]);
                 }
                 catch
                 {

@@ -58,7 +58,7 @@ namespace BrineRex.Droid
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            if (requestCode == 5)
+            if (requestCode == PoslinkService.PaymentReqCode)
                 OnPoslinkResult?.Invoke(this, new PoslinkResult { ResultString = data?.GetStringExtra("Data") });
         }
     }

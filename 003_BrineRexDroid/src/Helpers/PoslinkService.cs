@@ -12,7 +12,7 @@ namespace BrineRex.Droid.Helpers
 {
     internal class PoslinkService : IPoslink
     {
-        private const int PaymentReqCode = 5;
+        internal const int PaymentReqCode = 5;
 
 
         /// <summary>

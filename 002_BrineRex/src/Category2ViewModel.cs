@@ -973,10 +973,10 @@ namespace BrineRex
             {
                 IsBusy = true;
                 PrinozoApi<List<ProviderDto>> api = new PrinozoApi<List<ProviderDto>>();
-                var dout = await api.GetAsync("providers?signedin=true&date=" + DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
+                var providers = await api.GetAsync("providers?signedin=true&date=" + DateTime.Today.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
                 // A failed or null download leaves a single "No Server Found" entry. Providers are
                 // listed by last sign-in time.
-                ProviderList = dout.OrderBy(x => x.LastSignedInTime).ToList();
+                ProviderList = providers.OrderBy(x => x.LastSignedInTime).ToList();
             }
             catch
             {

@@ -965,8 +965,8 @@ namespace BrineRex
 
         public async Task<CustomerDto> GetCustomerAsync(string phone)
         {
-            PrinozoApi<CustomerDto> gpotCloud = new PrinozoApi<CustomerDto>();
-            return await gpotCloud.GetAsync("customers/" + phone);
+            PrinozoApi<CustomerDto> api = new PrinozoApi<CustomerDto>();
+            return await api.GetAsync("customers/" + phone);
         }
 
         public List<ProviderDto> ProviderList

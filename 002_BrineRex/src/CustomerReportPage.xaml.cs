@@ -23,8 +23,8 @@ namespace BrineRex
 			// Only assigned when unset, so handlers the view model already holds are kept.
 			if (vm.GoToSaleItemReport == null) {
 				vm.GoToSaleItemReport = new Action (async () => {
-					CustomerDto lev2 = vm.SelectedCustomer;
-					if (lev2 != null) {
+					CustomerDto customer = vm.SelectedCustomer;
+					if (customer != null) {
 						await Navigation.PushAsync (new SaleItemListPage(vm.SelectedCustomer.Id));
 					} 
 				});

@@ -90,10 +90,10 @@ namespace BrineRex
 					{
 						// "Previous" loads only the record numbered one below this one. A RefNum
 						// of 1, 0 or non-numeric text shows nothing more.
-						int novar = 0;
-						int.TryParse(trans.RefNum, out novar);
-						if (novar>1){
-							await vm.ViewTransactions((novar - 1).ToString());
+						int refNo = 0;
+						int.TryParse(trans.RefNum, out refNo);
+						if (refNo>1){
+							await vm.ViewTransactions((refNo - 1).ToString());
 						}
 					}
 				}; 

@@ -120,7 +120,7 @@ namespace BrineRex
                 ((ListView)sender).SelectedItem = null;
             };
 
-            var woodlandView = new StackLayout();
+            var mainLayout = new StackLayout();
             _printSwitch = new Switch { HorizontalOptions = LayoutOptions.Start, Scale = 1.5 };
             _printSwitch.Toggled += _printSwitch_Toggled;
             var stackLayout = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.CenterAndExpand };
@@ -131,10 +131,10 @@ namespace BrineRex
             if (App.BusinessType.Contains("Restaurant"))
             {
                 stackLayout.Children.Add(_printSwitch);
-                woodlandView.Children.Add(stackLayout);
+                mainLayout.Children.Add(stackLayout);
             }
 
-            woodlandView.Children.Add(new Button { Text = " DONE ", Command = AddProductToTicket, FontSize = 25, WidthRequest = 300, HorizontalOptions = LayoutOptions.CenterAndExpand, BackgroundColor = Color.LightSeaGreen, TextColor = Color.White });
+            mainLayout.Children.Add(new Button { Text = " DONE ", Command = AddProductToTicket, FontSize = 25, WidthRequest = 300, HorizontalOptions = LayoutOptions.CenterAndExpand, BackgroundColor = Color.LightSeaGreen, TextColor = Color.White });
 
             xtraModifier = new Entry
             {
@@ -157,14 +157,14 @@ namespace BrineRex
                 Placeholder = "$      ",
             };
 
-            var stackOfflabel = new StackLayout { Orientation = StackOrientation.Horizontal };
-            stackOfflabel.Children.Add(xtraModifier);
-            stackOfflabel.Children.Add(xtraModifierPrice);
-            woodlandView.Children.Add(stackOfflabel);
+            var xtraLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
+            xtraLayout.Children.Add(xtraModifier);
+            xtraLayout.Children.Add(xtraModifierPrice);
+            mainLayout.Children.Add(xtraLayout);
 
-            woodlandView.Children.Add(list);
+            mainLayout.Children.Add(list);
 
-            Frame frame = new Frame() { Content = woodlandView };
+            Frame frame = new Frame() { Content = mainLayout };
             this.Content = frame;
 
             ToolbarItems.Add(new ToolbarItem("All ", null, SelectAll, order: ToolbarItemOrder.Primary, priority: 0));

@@ -100,7 +100,7 @@ namespace BrineRex
             IsBusy = false;
         }
 
-        public Action<string, long> DisplaySelecteelviVanptions;
+        public Action<string, long> DisplayOrderOptions;
         public Action<string> DisplayNotification;
         public Action DiplayScanCodePage;
         

@@ -225,8 +225,8 @@ namespace BrineRex
                 // If the text fails to parse, TryParse leaves the value at zero, so RedeemAmount
                 // becomes zero and the pay command is disabled. The entry is in points and is
                 // divided by 100 to get dollars. For example, "250" becomes $2.50.
-                decimal.TryParse(value, out var tocolist);
-                RedeemAmount = tocolist / 100M;
+                decimal.TryParse(value, out var userValue);
+                RedeemAmount = userValue / 100M;
                 // The redeemed amount is capped at the balance due, so a large point entry never
                 // overpays the order. For example, 1500 points against a $12.00 balance gives
                 // RedeemAmount and PaymentAmount of $12.00.

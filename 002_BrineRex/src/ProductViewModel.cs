@@ -129,7 +129,7 @@ namespace BrineRex
                 {
                     // Drops the last five characters of the server URL before "/images/" is
                     // appended.
-                    var serverzUrl = App.ServerURL.Substring(0, App.ServerURL.Length - 5);
+                    var imageBaseUrl = App.ServerURL.Substring(0, App.ServerURL.Length - 5);
 
                     // An empty list is never filtered, so searching does nothing until products
                     // have loaded.
@@ -145,7 +145,7 @@ namespace BrineRex
                             // buffered items themselves.
                             foreach (var i in filtered)
                                 if (i.ImageUri != null && !i.ImageUri.ToLower().Contains("/images"))
-                                    i.ImageUri = serverzUrl + "/images/" + i.ImageUri;
+                                    i.ImageUri = imageBaseUrl + "/images/" + i.ImageUri;
 
                             Products = new System.Collections.ObjectModel.ObservableCollection<ProductDto>(filtered);
 
@@ -169,7 +169,7 @@ namespace BrineRex
                 if (value.Length > 1)
                 {
 
-                    var serverzUrl = App.ServerURL.Substring(0, App.ServerURL.Length - 5);
+                    var imageBaseUrl = App.ServerURL.Substring(0, App.ServerURL.Length - 5);
 
                     if (ProdBuffer.Any())
                     {
@@ -180,7 +180,7 @@ namespace BrineRex
                             var filtered = ProdBuffer.Where(x => x.SKU.ToUpper().StartsWith(SearchSKU?.ToUpper())).ToList();
                             foreach (var i in filtered)
                                 if (i.ImageUri != null && !i.ImageUri.ToLower().Contains("/images"))
-                                    i.ImageUri = serverzUrl + "/images/" + i.ImageUri;
+                                    i.ImageUri = imageBaseUrl + "/images/" + i.ImageUri;
                             Products = new System.Collections.ObjectModel.ObservableCollection<ProductDto>(filtered);
                         }
                         catch (Exception ex)
@@ -228,7 +228,7 @@ namespace BrineRex
                 {
                     Products.Clear();
                     string imgFolder = fileService.GetImageFolder();
-                    var serverzUrl = App.ServerURL.Substring(0, App.ServerURL.Length - 5);
+                    var imageBaseUrl = App.ServerURL.Substring(0, App.ServerURL.Length - 5);
                     // Products is rebuilt in DisplayOrder order from copies, so the upper-cased
                     // names and the category image fallback never reach the buffered items.
                     foreach (var i in ProdBuffer.OrderBy(x => x.DisplayOrder))

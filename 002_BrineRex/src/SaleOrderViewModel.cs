@@ -440,17 +440,17 @@ namespace BrineRex
                 }
                 else //HPCFDData
                 {
-                    HPCFDdata HPOSmemberdata = new HPCFDdata();
-                    HPOSmemberdata.ScreenName = "Order";
-                    HPOSmemberdata.CompanyName = App.BusinessName;
-                    HPOSmemberdata.ImageUrl = CFDEnum.PrinozoQR.ToString();
-                    HPOSmemberdata.Name = "SALE ORDER";
-                    HPOSmemberdata.Amount = saleOrder.BalanceDue;
+                    HPCFDdata hpcfdData = new HPCFDdata();
+                    hpcfdData.ScreenName = "Order";
+                    hpcfdData.CompanyName = App.BusinessName;
+                    hpcfdData.ImageUrl = CFDEnum.PrinozoQR.ToString();
+                    hpcfdData.Name = "SALE ORDER";
+                    hpcfdData.Amount = saleOrder.BalanceDue;
                     // The QR payload is the store key followed by today's date in the current
                     // culture's format.
-                    HPOSmemberdata.QRCodeData = $"{App.StoreKey}{DateTime.Today}";
+                    hpcfdData.QRCodeData = $"{App.StoreKey}{DateTime.Today}";
 
-                    HPCFDService.PrintHPCDF(HPOSmemberdata);
+                    HPCFDService.PrintHPCDF(hpcfdData);
                 }
             }
         }

@@ -23,9 +23,9 @@ namespace BrineRex
                 vm.DisplayNotification += (s) => { DisplayAlert("Sale Report", s, "Done"); };
             }
 
-            if (vm.DisplaySelecteelviVanptions == null)
+            if (vm.DisplayOrderOptions == null)
             {
-                vm.DisplaySelecteelviVanptions += async (s, id) =>
+                vm.DisplayOrderOptions += async (s, id) =>
                 {
                     // The returned string is matched against the case labels below, so each button
                     // text must stay identical in both places. Dismissing the sheet without a

@@ -17,7 +17,7 @@ namespace BrineRex
     public class SaleReportViewModel : BaseViewModel
     {
 
-        public Action<string, long> DisplaySelecteelviVanptions;
+        public Action<string, long> DisplayOrderOptions;
         public Action<string> DisplayNotification;
         public Action DiplayScanCodePage;
         private IEloPaypointService eloSrv;
@@ -195,7 +195,7 @@ namespace BrineRex
 
         void OpenOrderOptions(ReportSaleOrderDto s)
         {
-            this.DisplaySelecteelviVanptions.Invoke(string.Format("Created By: {0}   Table: {1}{4}" +
+            this.DisplayOrderOptions.Invoke(string.Format("Created By: {0}   Table: {1}{4}" +
                                         "Paid: {2:c}   Balance Due: {3:c}",
                                     s.CreatedBy,
                                     s.TableName, 

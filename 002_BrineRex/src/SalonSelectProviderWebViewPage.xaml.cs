@@ -101,28 +101,28 @@ namespace BrineRex
                 store = string.Empty;
             }
 
-            string protamble = "https://";
+            string protocol = "https://";
 
             var url64 = Uri.EscapeDataString(System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes($"/boltOn/prinozoProviderTurns/register?apiUrl={App.ServerURL}&storeid={App.StoreId}&user={App.TerminalUser?.UserName}{_param}&deviceId={App.DeviceId}")));
 
             if (domainName.Contains("192.168") || domainName.Contains("10.1"))
             {
-                protamble = "http://";
+                protocol = "http://";
                 store = string.Empty;
             }
 
-            sourceUrl = $"{protamble}{domainName}{store}/portal/embeddedview.htm?originalUrl={url64}";
+            sourceUrl = $"{protocol}{domainName}{store}/portal/embeddedview.htm?originalUrl={url64}";
             if (App.TerminalUser != null && !string.IsNullOrEmpty(App.TerminalUser.UserName))
             {
                 if (App.TerminalUser.UserName.ToLower().Contains("alpha"))
                 {
-                    sourceUrl = $"{protamble}portal.staging.example/alpha/embeddedview.htm?originalUrl={url64}";
+                    sourceUrl = $"{protocol}portal.staging.example/alpha/embeddedview.htm?originalUrl={url64}";
 
                 }
 
                 if (App.TerminalUser.UserName.ToLower().Contains("beta"))
                 {
-                    sourceUrl = $"{protamble}portal.staging.example/embeddedview.htm?originalUrl={url64}";
+                    sourceUrl = $"{protocol}portal.staging.example/embeddedview.htm?originalUrl={url64}";
 
                 }
             }
@@ -141,12 +141,12 @@ namespace BrineRex
 
         private async void ScanTicketBarCode()
         {
-            var serv = new MobileBarcodeScanningOptions();
+            var options = new MobileBarcodeScanningOptions();
             if (App.UseFrontCamera)
             {
-                serv.UseFrontCameraIfAvailable = true;
+                options.UseFrontCameraIfAvailable = true;
             }
-            var scanPage = new ZXingScannerPage(serv);
+            var scanPage = new ZXingScannerPage(options);
 
             scanPage.Title = "PRINOZO® code scanning";
             scanPage.DefaultOverlayTopText = "Align red line across the scanned code";

@@ -173,9 +173,9 @@ namespace BrineRex
         public async Task<string> SplitOrderByBySeat()
         {
             PrinozoApi<SaleOrderDto> api = new PrinozoApi<SaleOrderDto>();
-            string slashwodh = await api.PutAsync($"SaleOrderOptions", _SaleOrderDto);
+            string result = await api.PutAsync($"SaleOrderOptions", _SaleOrderDto);
 
-            if (slashwodh.Contains("Success"))
+            if (result.Contains("Success"))
             {
                 return "Completed";
             }

@@ -32,10 +32,10 @@ namespace BrineRex
 		{
 			try
 			{
-				var prinozoNordelixApi = new PrinozoApi<ProviderWorkRecordDto>();
+				var api = new PrinozoApi<ProviderWorkRecordDto>();
 				// WorkingTime is derived from the recombined values, e.g. start 22:00 and next-day
 				// end 06:00 give 8 hours.
-				var resultMsg = await prinozoNordelixApi.PutAsync("ProviderWorkRecords?adjust=true", new ProviderWorkRecordDto
+				var resultMsg = await api.PutAsync("ProviderWorkRecords?adjust=true", new ProviderWorkRecordDto
 				{ 
 					Id = WR.Id, 
 					ProviderId = WR.ProviderId,

@@ -49,8 +49,8 @@ namespace BrineRex.Droid.Helpers
             {
                 TextSize = (float) allPackageSizes[languageIndex][paperSizeIndex]
             };
-            var game = Font.Create(Font.Monospace, TypefaceStyle.Normal);
-            paint.SetTypeface(game);
+            var typeface = Font.Create(Font.Monospace, TypefaceStyle.Normal);
+            paint.SetTypeface(typeface);
             var r = new Rect();
             paint.GetTextBounds(text, 0, text.Length, r);
             

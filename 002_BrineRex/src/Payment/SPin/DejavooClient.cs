@@ -71,8 +71,7 @@ namespace BrineRex.Payment.SPin
                 }
                 else
                 {
-                    var abcd = GetResponseInstance();
-                    return abcd;
+                    return GetResponseInstance();
                 }
             }
             catch (Exception ex)
@@ -121,8 +120,8 @@ namespace BrineRex.Payment.SPin
             result.response.ParseExtData();
 
             var m = new BrineRex.Payment.SPin.TipAdjust.request("YOUR_AUTH_TOKEN", "YOUR_REGISTER_ID", result.response.TransNum, result.response.RefId, result.response.Amount, 3.50M, result.response.AcntLast4, "TipAdjust");
-            var apic = new DejavooPaymentApi<BrineRex.Payment.SPin.TipAdjust.request, xmp>();
-            await apic.PostAsync("Transaction", m);
+            var tipAdjustApi = new DejavooPaymentApi<BrineRex.Payment.SPin.TipAdjust.request, xmp>();
+            await tipAdjustApi.PostAsync("Transaction", m);
 
 
 

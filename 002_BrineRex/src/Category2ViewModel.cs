@@ -928,8 +928,7 @@ namespace BrineRex
         public async Task<CustomerDto> GetCustomerAsync(string phone)
         {
             var api = new PrinozoApi<CustomerDto>();
-            var customerViewModel = await api.GetAsync("customers/" + phone);
-            return customerViewModel;
+            return await api.GetAsync("customers/" + phone);
         }
 
         public List<ProviderDto> ProviderList

@@ -5,7 +5,6 @@ using System.Reflection;
 using Android.Graphics;
 using Android.Text;
 using BrineRex.Peripherals;
-using Font = Android.Graphics.Typeface;
 
 namespace BrineRex.Droid.Helpers
 {
@@ -23,7 +22,7 @@ namespace BrineRex.Droid.Helpers
         /// </summary>
         public Stream CreateBitmap(string text, LanguageIndex languageIndex, PaperSizeIndex paperSizeIndex)
         {
-            var allPackageSizes = new Dictionary<LanguageIndex, Dictionary<PaperSizeIndex, int>>
+            var fontSizes = new Dictionary<LanguageIndex, Dictionary<PaperSizeIndex, int>>
             {
                 {
                     LanguageIndex.ENGLISH, new Dictionary<PaperSizeIndex, int>
@@ -47,9 +46,9 @@ namespace BrineRex.Droid.Helpers
 
             Paint paint = new Paint
             {
-                TextSize = (float) allPackageSizes[languageIndex][paperSizeIndex]
+                TextSize = (float) fontSizes[languageIndex][paperSizeIndex]
             };
-            var typeface = Font.Create(Font.Monospace, TypefaceStyle.Normal);
+            var typeface = Typeface.Create(Typeface.Monospace, TypefaceStyle.Normal);
             paint.SetTypeface(typeface);
             var r = new Rect();
             paint.GetTextBounds(text, 0, text.Length, r);

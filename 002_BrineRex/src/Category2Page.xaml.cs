@@ -347,7 +347,7 @@ namespace BrineRex
             try {
                 vm.UpdateCart();
 
-                ((Command)vm.SubmitOrderAndCheckoutCommand).ChangeCanExecute();
+                vm.SubmitOrderAndCheckoutCommand.ChangeCanExecute();
 
                 vm.TableName = App.SaleOrder.TableName;
 

@@ -474,7 +474,7 @@ namespace BrineRex
             {
                 vm.UpdateCart();
                 CustomerPhoneEntry.Text = App.SaleOrder.CustomerPhone;
-                ((Command)vm.SubmitOrderAndCheckoutCommand).ChangeCanExecute();
+                vm.SubmitOrderAndCheckoutCommand.ChangeCanExecute();
                 if (App.AppFunction.Contains("KIOSK"))
                 {
                     if (!string.IsNullOrEmpty(App.TableName))

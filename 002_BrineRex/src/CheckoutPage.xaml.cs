@@ -322,16 +322,15 @@ namespace BrineRex
                         "key fob number",
                         -1,
                         Keyboard.Numeric);
-                    var result = answer as string;
                         // An empty or cancelled key fob prompt leaves the current filter
                         // unchanged.
-                        if (!string.IsNullOrEmpty(result))
+                        if (!string.IsNullOrEmpty(answer))
                         {
                             // Orders without a customer key are dropped first so Contains is never
                             // called on null; the match is a substring match, so one fob number
                             // can select several orders.
                             var filteredOrders = vm.SaleOrders.Where(x => x.CustomerKeyString != null);
-                            vm.FilteredSaleOrders = new ObservableCollection<SaleOrderDto>(filteredOrders.Where(x => x.CustomerKeyString.Contains(result)));
+                            vm.FilteredSaleOrders = new ObservableCollection<SaleOrderDto>(filteredOrders.Where(x => x.CustomerKeyString.Contains(answer)));
                     }
                 })
             });

@@ -1209,7 +1209,7 @@ namespace BrineRex
                 try
                 {
                     PrinozoApi<SaleOrderDto> _apiClient = new PrinozoApi<SaleOrderDto>();
-                    String response = await _apiClient.PostAsync("saleorders", mySaleOrder) as String;
+                    String response = await _apiClient.PostAsync("saleorders", mySaleOrder);
 
                     if (!String.IsNullOrEmpty(response))
                     {
@@ -1285,7 +1285,7 @@ namespace BrineRex
             payment.Time = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
 
             PrinozoApi<PaymentDto> _apiClient = new PrinozoApi<PaymentDto>();
-            string response = await _apiClient.PostAsync("payments", payment) as String;
+            string response = await _apiClient.PostAsync("payments", payment);
 
             string displayMessage = string.Empty;
             if (!String.IsNullOrEmpty(response))
@@ -1353,7 +1353,7 @@ namespace BrineRex
             sms.MessageBody = App.BusinessName;
 
             PrinozoApi<SmsMessageDto> _apiClient = new PrinozoApi<SmsMessageDto>();
-            var response = await _apiClient.PostAsync("SmsService?orderNumber=" + orderNumber, sms) as String;
+            var response = await _apiClient.PostAsync("SmsService?orderNumber=" + orderNumber, sms);
 
             IsBusy = false;
 
@@ -1401,7 +1401,7 @@ namespace BrineRex
                 sms.MessageBody = App.BusinessName + "\n* " + App.PromoMessage;
 
                 PrinozoApi<SmsMessageDto> _apiClient = new PrinozoApi<SmsMessageDto>();
-                var response = await _apiClient.PostAsync("SmsService?orderNumber=" + saleOrder.OrderNumber, sms) as String;
+                var response = await _apiClient.PostAsync("SmsService?orderNumber=" + saleOrder.OrderNumber, sms);
                 deviceInfo.LongToast(response);
             }
         }

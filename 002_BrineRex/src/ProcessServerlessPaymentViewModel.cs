@@ -45,7 +45,7 @@ namespace BrineRex
         {
             // Throws if tipRate is not an integer string. Example: a sale of 23.45 with "15" gives
             // 3.5175, rounded to 3.52 (decimal Math.Round rounds halves to even).
-            TipAmount = Math.Round(PaymentAmount * (decimal)(int.Parse(tipRate)) / 100m, 2);
+            TipAmount = Math.Round(PaymentAmount * int.Parse(tipRate) / 100m, 2);
             // Setting the text, not just TipAmount, is what recomputes the total and enables the
             // process button.
             TipAmountText = TipAmount.ToString();

@@ -139,7 +139,7 @@ namespace BrineRex
 							vm.TransNo = i;
 							vm.CardNo = trans.BogusAccountNum;
 							vm.AuthCode = trans.AuthCode;
-							vm.TotalAmount = (decimal)(approveAmount / 100);
+							vm.TotalAmount = approveAmount / 100;
 							// Any approved amount above the payment is booked as tip, e.g. 15.00
 							// approved on a 12.50 payment gives a 2.50 tip.
 							if (vm.TotalAmount > vm.PaymentAmount)

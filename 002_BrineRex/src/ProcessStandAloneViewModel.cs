@@ -677,7 +677,7 @@ namespace BrineRex
             var arrResponse = apiResult.Split(';').ToArray();
             if (arrResponse.Length > 1)
             {
-                var blnRslt = int.TryParse(arrResponse[1].Replace(@"\", "").Replace(@"""", ""), out paymentId);
+                int.TryParse(arrResponse[1].Replace(@"\", "").Replace(@"""", ""), out paymentId);
             }
 
             string message = string.Empty;

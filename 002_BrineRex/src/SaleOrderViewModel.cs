@@ -691,9 +691,8 @@ namespace BrineRex
 
                 SaleOrderList = new ObservableCollection<SaleOrderDto>(_orders);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var message = ex.Message;
                 error = true;
             }
 

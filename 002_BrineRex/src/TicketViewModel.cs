@@ -70,7 +70,7 @@ namespace BrineRex
             if (!string.IsNullOrEmpty(App.SaleOrder.TableName))
             {
                 TableName = App.SaleOrder.TableName;
-                ((Command)SubmitOrderAndCheckoutCommand).ChangeCanExecute();
+                SubmitOrderAndCheckoutCommand.ChangeCanExecute();
             }
             else
             {
@@ -310,7 +310,7 @@ namespace BrineRex
             SaleOrderSaleTax = App.SaleOrder.SaleTax;
             SaleOrderServiceCharge = App.SaleOrder.Tips;
             SaleOrderGrandTotal = App.SaleOrder.GrandTotal;
-            ((Command)SubmitOrderAndCheckoutCommand).ChangeCanExecute();
+            SubmitOrderAndCheckoutCommand.ChangeCanExecute();
 
             // A non-zero PreAuthAmount means a card amount is already held. A balance above that
             // hold only triggers a warning and does not block the order.
@@ -487,7 +487,7 @@ namespace BrineRex
                     // the choice carries over to the next order on this device.
                     App.SaleOrder.TableId = App.TableId = value.Id;
                     App.SaleOrder.TableName = App.TableName = value.Name;
-                    ((Command)SubmitOrderAndCheckoutCommand).ChangeCanExecute();
+                    SubmitOrderAndCheckoutCommand.ChangeCanExecute();
                 }
             }
         }
@@ -735,7 +735,7 @@ namespace BrineRex
             // order keeps its default guest count.
             SelectedGroupPeopleList = null;
             DiscountPercentage = 0;
-            ((Command)SubmitOrderAndCheckoutCommand).ChangeCanExecute();
+            SubmitOrderAndCheckoutCommand.ChangeCanExecute();
             ClearCustomerPhoneBox.Invoke();
             SelectedTable = null;
             LoadTableTask = LoadTables();

@@ -46,7 +46,7 @@ namespace BrineRex.Droid.Helpers
 
             Paint paint = new Paint
             {
-                TextSize = (float) fontSizes[languageIndex][paperSizeIndex]
+                TextSize = fontSizes[languageIndex][paperSizeIndex]
             };
             var typeface = Typeface.Create(Typeface.Monospace, TypefaceStyle.Normal);
             paint.SetTypeface(typeface);

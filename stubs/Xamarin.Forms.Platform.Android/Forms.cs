@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms' Android platform assembly (Xamarin.Forms.Platform.Android): Forms.Init
-// and the headless platform it installs (map/host.md): the main thread's queue, Device.PlatformServices,
+// and the headless platform it installs: the main thread's queue, Device.PlatformServices,
 // Device.Info, the phone idiom, the system styles and the store behind Application.Properties. No
 // drawing: sizes are Android's sp sizes and a rough text measure.
 using System;

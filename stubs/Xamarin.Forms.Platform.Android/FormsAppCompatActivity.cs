@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms' Android platform assembly (Xamarin.Forms.Platform.Android): the
-// activity that a MainActivity derives from (map android.md 2.3), running the application headless
-// (map/host.md): it starts it, enables what is shown (a web view gets its page, WebPage.cs), sends
+// activity that a MainActivity derives from, running the application headless: it starts it,
+// enables what is shown (a web view gets its page, WebPage.cs), sends
 // Appearing/Disappearing as the shown page changes, keeps the pages' alerts, action sheets and prompts
 // open until answered, moves focus when asked, and handles the back button; Finish ends the app.
 // Nothing is drawn: the host reads the pages themselves.

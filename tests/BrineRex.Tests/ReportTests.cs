@@ -13,7 +13,7 @@ using Xunit;
 
 namespace BrineRex.Tests
 {
-    /// <summary>Issue 13: the reports (E1-E11), from the Reports menu, on sales posted through the app's own client.</summary>
+    /// <summary>The reports, from the Reports menu, on sales posted through the app's own client.</summary>
     public class ReportTests
     {
         [Fact]

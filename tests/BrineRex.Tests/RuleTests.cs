@@ -41,7 +41,7 @@ namespace BrineRex.Tests
             new PaymentDto { OrderId = order.Id, InvoiceNo = order.OrderNumber, PaymentMethod = "Cash", Amount = amount, Tender = amount, OperatorId = "owner" };
     }
 
-    /// <summary>Issue 3: rules carried by the types the first commit lacked.</summary>
+    /// <summary>Rules carried by the types the first commit lacked.</summary>
     public class NewTypeRuleTests
     {
         [Fact]
@@ -82,7 +82,7 @@ namespace BrineRex.Tests
         }
     }
 
-    /// <summary>Issue 4: a page merged from its variant files builds the controls its code-behind uses.</summary>
+    /// <summary>A page merged from its variant files builds the controls its code-behind uses.</summary>
     public class MergedPageTests
     {
         [Fact]
@@ -114,7 +114,7 @@ namespace BrineRex.Tests
         }
     }
 
-    /// <summary>Issue 6: the pages the first commit lacked open from the place that names them.</summary>
+    /// <summary>The pages the first commit lacked open from the place that names them.</summary>
     public class AddedPageTests
     {
         [Fact]
@@ -179,7 +179,7 @@ namespace BrineRex.Tests
         }
     }
 
-    /// <summary>Issue 7: the store rules the jobs rest on, through the app's own client (PrinozoApi) and settings.</summary>
+    /// <summary>The store rules the jobs rest on, through the app's own client (PrinozoApi) and settings.</summary>
     public class StoreClientRuleTests
     {
         [Fact]

@@ -164,7 +164,7 @@ namespace BrineRex.Stubs.Server
 
         public Order ByNumber(string number) => Orders.LastOrDefault(o => o.OrderNumber == number?.Trim());
 
-        /// <summary>By id, or "orderNumber=N" (the path C0 builds without a '?').</summary>
+        /// <summary>By id, or "orderNumber=N" (the path the payment-method page builds without a '?').</summary>
         public Order FindOrder(string key)
         {
             if (key != null && key.StartsWith("orderNumber=", StringComparison.OrdinalIgnoreCase))

@@ -371,7 +371,7 @@ namespace BrineRex.Stubs.Server
                 lock (log) log.WriteLine(line.Replace("\r", "").Replace("\n", " / "));
         }
 
-        /// <summary>Basic auth: the store's user (any case, as A1 lower-cases it) and password, or the centralized
+        /// <summary>Basic auth: the store's user (any case, as the first-run setup lower-cases it) and password, or the centralized
         /// gift-card account for its routes.</summary>
         public bool Authorized(string header, bool central)
         {

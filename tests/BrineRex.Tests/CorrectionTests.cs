@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BrineRex.Tests
 {
-    /// <summary>Jobs D1–D8: corrections after the sale, on sales set up through the app's own server client and terminal.</summary>
+    /// <summary>Corrections after the sale, on sales set up through the app's own server client and terminal.</summary>
     public class CorrectionTests
     {
         [Fact]
@@ -167,7 +167,7 @@ namespace BrineRex.Tests
             s.App.WaitFor(() => s.Pax.Printouts.Count == 2 && s.Pax.Printouts[1].Contains("CREDIT SALE"));
         }
 
-        // A1, A3 and the PAX stand-in set on the terminal settings page (F2, a PAX A-series EX, which also prints
+        // Linked, signed in and the PAX stand-in set on the terminal settings page (a PAX A-series EX, which also prints
         // receipts); back on the sales screen.
         static Session Start()
         {
@@ -183,7 +183,7 @@ namespace BrineRex.Tests
             return s;
         }
 
-        // The payment report's line of a payment, with its options open (E2).
+        // The payment report's line of a payment, with its options open.
         static void OpenPayment(Session s, string method, long paymentId)
         {
             s.App.Tap("menu");
@@ -197,7 +197,7 @@ namespace BrineRex.Tests
             s.App.WaitFor("Cancel]");
         }
 
-        // The sale report's line of an order, with its options open (E1).
+        // The sale report's line of an order, with its options open.
         static void OpenOrder(Session s, string number)
         {
             s.App.Tap("menu");

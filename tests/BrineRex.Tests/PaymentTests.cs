@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BrineRex.Tests
 {
-    /// <summary>Jobs C0-C8 (payments) from the payment-method page, and the PAX frame rules behind them.</summary>
+    /// <summary>Payments from the payment-method page, and the PAX frame rules behind them.</summary>
     public class PaymentTests
     {
         [Fact]
@@ -310,7 +310,7 @@ namespace BrineRex.Tests
 
         // --- helpers ---
 
-        /// <summary>A1, A3, F3, and F2 with the terminal page's switches and entries set as given.</summary>
+        /// <summary>Links, signs in, sets the printers and points the terminal at the PAX stand-in, with the terminal page's switches and entries set as given.</summary>
         static void Start(Session s, string type = "Pax_S_Series", Action<AppDriver> terminal = null)
         {
             s.Link();
@@ -328,7 +328,7 @@ namespace BrineRex.Tests
             s.App.Answer("OK");
         }
 
-        /// <summary>B1-B5: coffees on a ticket (with the customer of the phone), checked out to the payment-method page.</summary>
+        /// <summary>Coffees on a ticket (with the customer of the phone), checked out to the payment-method page.</summary>
         static void Checkout(Session s, string phone, params string[] coffees)
         {
             s.OpenMenu("Sales");

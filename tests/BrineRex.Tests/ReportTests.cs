@@ -229,8 +229,8 @@ namespace BrineRex.Tests
             Assert.Contains(buttons, s.App.Screen());
         }
 
-        // A1, A3 (the user given), the printer stand-in (F3) and, for the jobs that use it, the PAX stand-in with
-        // the terminal page's switches named on (F2).
+        // Linked and signed in (the user given), the printer stand-in and, for the tests that use it, the PAX stand-in with
+        // the terminal page's switches named on.
         static Session Start(bool terminal = false, params string[] switches) => Start("1234", true, terminal, switches);
 
         static Session Start(string passCode, bool printers, bool terminal = false, params string[] switches)

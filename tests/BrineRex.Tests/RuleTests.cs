@@ -14,7 +14,7 @@ namespace BrineRex.Tests
 {
     static class RuleSteps
     {
-        /// <summary>A1 then A3: linked to the store, signed in as the owner on the sales page.</summary>
+        /// <summary>Linked to the store, signed in as the owner on the sales page.</summary>
         public static void LinkAndSignIn(Session s, Action<PrinozoDatabase> stored = null)
         {
             s.Link();

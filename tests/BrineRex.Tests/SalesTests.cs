@@ -527,7 +527,7 @@ namespace BrineRex.Tests
 
         static string Printed(Session s) => File.Exists(s.Printer.TextPath) ? File.ReadAllText(s.Printer.TextPath) : "";
 
-        /// <summary>A provider signs in for work at the store (G1, done on another device).</summary>
+        /// <summary>A provider signs in for work at the store (a clock-in done on another device).</summary>
         static void SignInProvider(Session s, long id, string passCode)
         {
             lock (s.Server.Store.Gate)

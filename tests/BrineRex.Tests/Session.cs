@@ -112,7 +112,7 @@ namespace BrineRex.Tests
             App = Launch();
         }
 
-        /// <summary>A1: links the device to the store server through the first-run page, then restarts.</summary>
+        /// <summary>Links the device to the store server through the first-run page, then restarts.</summary>
         public void Link(string businessName = "Brine Bistro")
         {
             App.WaitFor("SETTINGS");
@@ -133,7 +133,7 @@ namespace BrineRex.Tests
             App.Tap(item);
         }
 
-        /// <summary>F2: points the card terminal at the PAX stand-in (Settings, TERMINAL/RECEIPTS; a manager signed in).</summary>
+        /// <summary>Points the card terminal at the PAX stand-in (Settings, TERMINAL/RECEIPTS; a manager signed in).</summary>
         public void SetTerminal(string type = "Pax_S_Series")
         {
             OpenMenu("Settings");
@@ -146,7 +146,7 @@ namespace BrineRex.Tests
             App.Answer("OK");
         }
 
-        /// <summary>F3: receipt, kitchen and label printer at the printer stand-in, printing on (Settings, APP SETTINGS).</summary>
+        /// <summary>Receipt, kitchen and label printer at the printer stand-in, printing on (Settings, APP SETTINGS).</summary>
         public void SetPrinters()
         {
             OpenMenu("Settings");
@@ -173,7 +173,7 @@ namespace BrineRex.Tests
             }
         }
 
-        /// <summary>A3: signs in on the pass-code page that the sales screen opens.</summary>
+        /// <summary>Signs in on the pass-code page that the sales screen opens.</summary>
         public void SignIn(string passCode = "1234")
         {
             App.WaitFor("Pass Code");

@@ -233,7 +233,7 @@ namespace BrineRex.Tests
             Assert.Equal((s.PrinterIp, 150m), s.App.Invoke(() => (App.ReceiptPrinterIpAddress, App.BeginningCash)));
         }
 
-        // F4 and F5 open web pages: the URL the code builds is checked; F4's portal page calls back through its links.
+        // Table setup and SMS credit open web pages: the URL the code builds is checked; the table setup's portal page calls back through its links.
         [Fact]
         public void F4_TableSetupOpensThePortalEditorForThisStore()
         {

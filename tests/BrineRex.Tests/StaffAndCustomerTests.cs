@@ -240,7 +240,7 @@ namespace BrineRex.Tests
         }
 
         /// <summary>Links and signs in, points the terminal at the PAX stand-in with tickets on the receipt printer
-        /// (plus the given terminal switches), sets the app function (F3), restarts and signs in again.</summary>
+        /// (plus the given terminal switches), sets the app function, restarts and signs in again.</summary>
         static Session Start(string appFunction = "POS", string businessType = null, Action<AppDriver> appPage = null, string screen = null, params string[] terminalSwitches)
         {
             var s = new Session(screen);

@@ -15,7 +15,7 @@ namespace BrineRex.Tests
     public class CorrectionTests
     {
         [Fact]
-        public void D1_AdjustTipsFromCheckoutSearch()
+        public void AdjustTipsFromCheckoutSearch()
         {
             using var s = Start();
             var paid = CardSale(s);
@@ -33,7 +33,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void D1_AdjustTipsSearchOfAnUnknownPaymentSaysNotFound()
+        public void AdjustTipsSearchOfAnUnknownPaymentSaysNotFound()
         {
             using var s = Start();
             s.App.Tap("Pending Tickets");
@@ -44,7 +44,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void D1_AdjustTipsFromPaymentReport()
+        public void AdjustTipsFromPaymentReport()
         {
             using var s = Start();
             var paid = CardSale(s);
@@ -58,7 +58,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void D2_AllocateTipsAmongTechnicians()
+        public void AllocateTipsAmongTechnicians()
         {
             using var s = Start();
             var paid = CardSale(s, tip: 3m);
@@ -83,7 +83,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void D3_VoidCardSaleOnTheTerminal()
+        public void VoidCardSaleOnTheTerminal()
         {
             using var s = Start();
             var paid = CardSale(s);
@@ -98,7 +98,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void D4_RefundCardPayment()
+        public void RefundCardPayment()
         {
             using var s = Start();
             var paid = CardSale(s);
@@ -113,7 +113,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void D5_VoidCashPayment()
+        public void VoidCashPayment()
         {
             using var s = Start();
             var paid = Sale(s, new PaymentDto { PaymentMethod = "Cash", Amount = 20m, Tender = 20m, OperatorId = "owner" });
@@ -128,7 +128,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void D6_CancelOrderFromSaleReport()
+        public void CancelOrderFromSaleReport()
         {
             using var s = Start();
             var number = Order(s).OrderNumber;
@@ -140,7 +140,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void D7_ChangeCustomerOfPastOrder()
+        public void ChangeCustomerOfPastOrder()
         {
             using var s = Start();
             var number = Order(s).OrderNumber;
@@ -154,7 +154,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void D8_ReprintReceiptsAndLastTicket()
+        public void ReprintReceiptsAndLastTicket()
         {
             using var s = Start();
             var paid = CardSale(s);

@@ -11,7 +11,7 @@ namespace BrineRex.Tests
     public class PaymentTests
     {
         [Fact]
-        public void C0_PaymentMethodPageButtonsPrintsAndSplits()
+        public void PaymentMethodPageButtonsPrintsAndSplits()
         {
             using var s = new Session();
             Start(s);
@@ -40,7 +40,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C1_CardPaymentTipPartialThenFullOnPax()
+        public void CardPaymentTipPartialThenFullOnPax()
         {
             using var s = new Session();
             Start(s, "Pax_A_Series_EX", t => { t.Tap("switch 3"); t.Tap("switch 4"); t.Type("#1", "15"); t.Tap("switch 5"); t.Tap("switch 12"); t.Tap("switch 15"); });
@@ -74,7 +74,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C1_DeclinedCardSaleShowsTheTerminalCode()
+        public void DeclinedCardSaleShowsTheTerminalCode()
         {
             using var s = new Session();
             Start(s);
@@ -87,7 +87,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C1_ExternalCardPaymentIsRecordedAndFinishes()
+        public void ExternalCardPaymentIsRecordedAndFinishes()
         {
             using var s = new Session();
             Start(s, terminal: t => t.Tap("switch 1"));
@@ -101,7 +101,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C1_CardSaleThroughPoslinkBridge()
+        public void CardSaleThroughPoslinkBridge()
         {
             using var s = new Session();
             Start(s, "Pax_A_Series");
@@ -115,7 +115,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C2_CouponThenCashOpensDrawerAndShowsChange()
+        public void CouponThenCashOpensDrawerAndShowsChange()
         {
             using var s = new Session();
             Start(s, terminal: t => t.Tap("switch 12"));        // receipts on the network printer
@@ -142,7 +142,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C3_GiftCardBalanceRedeemAndPayment()
+        public void GiftCardBalanceRedeemAndPayment()
         {
             using var s = new Session();
             Start(s);
@@ -163,7 +163,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C4_RewardPointsOnlyWithinTheCustomersPoints()
+        public void RewardPointsOnlyWithinTheCustomersPoints()
         {
             using var s = new Session();
             Start(s);
@@ -183,7 +183,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C4_RewardThatPaysTheWholeOrderEndsThePayment()
+        public void RewardThatPaysTheWholeOrderEndsThePayment()
         {
             using var s = new Session();
             Start(s);
@@ -198,7 +198,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C4_RewardSlipOnThePaxCountsThePaymentOnce()
+        public void RewardSlipOnThePaxCountsThePaymentOnce()
         {
             using var s = new Session();
             Start(s, "Pax_A_Series_EX");
@@ -211,7 +211,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C5_C6_BarTabPreAuthThenCaptureWithTip()
+        public void BarTabPreAuthThenCaptureWithTip()
         {
             using var s = new Session();
             Start(s);
@@ -239,7 +239,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C7_StandAloneTerminalPaymentBehindSupervisorPassCode()
+        public void StandAloneTerminalPaymentBehindSupervisorPassCode()
         {
             using var s = new Session();
             Start(s);
@@ -262,7 +262,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void C8_DirectPayThenTipAdjustOnTheTerminal()
+        public void DirectPayThenTipAdjustOnTheTerminal()
         {
             using var s = new Session();
             Start(s, "Pax_A_Series_EX");

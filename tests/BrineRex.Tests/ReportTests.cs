@@ -17,7 +17,7 @@ namespace BrineRex.Tests
     public class ReportTests
     {
         [Fact]
-        public void E1_SalesReportShowsDetailsPrintsAndLeadsToOrderActions()
+        public void SalesReportShowsDetailsPrintsAndLeadsToOrderActions()
         {
             using var s = Start();
             var paid = Sell(4m);
@@ -37,7 +37,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void E2_PaymentReportByMethodDetailsPrintAndCardActions()
+        public void PaymentReportByMethodDetailsPrintAndCardActions()
         {
             using var s = Start();
             Sell(4m);
@@ -57,7 +57,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void E3_SettlementWaitsForPendingOrdersThenClosesTheBatchPrintsAndMails()
+        public void SettlementWaitsForPendingOrdersThenClosesTheBatchPrintsAndMails()
         {
             using var s = Start(terminal: true);
             s.OpenMenu("Settings");
@@ -87,7 +87,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void E4_TerminalFunctionsOpenTheTerminalsMenu()
+        public void TerminalFunctionsOpenTheTerminalsMenu()
         {
             using var s = Start(terminal: true);
             Open(s, "PAYMENTS");
@@ -96,7 +96,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void E5_CustomerReportIndexesPagesShowsItemsAndSendsSms()
+        public void CustomerReportIndexesPagesShowsItemsAndSendsSms()
         {
             using var s = Start(terminal: true, "Use Cloud SMS");
             Sell(3m, phone: "2175550123");
@@ -118,7 +118,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void E6_TechnicianReportForAllAndOnePrintsEditsAndLogsOut()
+        public void TechnicianReportForAllAndOnePrintsEditsAndLogsOut()
         {
             using var s = Start(terminal: true, "PRINOZO Merchant Copy");
             Sell(20m, providerId: 1);
@@ -150,7 +150,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void E7_ItemsSoldListsAndPrints()
+        public void ItemsSoldListsAndPrints()
         {
             using var s = Start();
             Sell(3m);
@@ -162,7 +162,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void E8_EndOfPeriodPrintsSummaryAndFullAndMailsIt()
+        public void EndOfPeriodPrintsSummaryAndFullAndMailsIt()
         {
             using var s = Start(terminal: true, "PRINOZO Merchant Copy");
             Sell(8m);
@@ -180,7 +180,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void E9_GiftCardReportFindsACardAndShowsItsHistory()
+        public void GiftCardReportFindsACardAndShowsItsHistory()
         {
             using var s = Start();
             Open(s, "GIFT CARDS");
@@ -191,7 +191,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void E10_LogsShowWhatTheAppLoggedToday()
+        public void LogsShowWhatTheAppLoggedToday()
         {
             using var s = Start();
             var order = Sell(5m, method: null);
@@ -201,7 +201,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void E11_CashDrawerOpensAndShowsThisDevicesCash()
+        public void CashDrawerOpensAndShowsThisDevicesCash()
         {
             using var s = Start();
             s.OpenMenu("Settings");

@@ -12,7 +12,7 @@ namespace BrineRex.Tests
     public class SalesTests
     {
         [Fact]
-        public void B1_BuildTicketWithTechModifiersAndInventoryItem()
+        public void BuildTicketWithTechModifiersAndInventoryItem()
         {
             using var s = new Session();
             Ready(s, null, "Modifier required", "Technician required", "Realtime Technician Info");
@@ -47,7 +47,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B5_SubmitPrintsKitchenTicketsByPrinterAndCheckoutOpensPayment()
+        public void SubmitPrintsKitchenTicketsByPrinterAndCheckoutOpensPayment()
         {
             using var s = new Session();
             using var bar = SecondPrinter(s, out var barIp);
@@ -79,7 +79,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B5_ServerErrorReplyIsShownAndTicketCleared()
+        public void ServerErrorReplyIsShownAndTicketCleared()
         {
             using var s = new Session();
             Ready(s, null);
@@ -98,7 +98,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B2_EditTicketLines()
+        public void EditTicketLines()
         {
             using var s = new Session();
             Ready(s, s.PrinterIp);
@@ -132,7 +132,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B2_RemoveTheTappedOfTwoLinesOfOneProduct()
+        public void RemoveTheTappedOfTwoLinesOfOneProduct()
         {
             using var s = new Session();
             Ready(s, null);
@@ -149,7 +149,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B2_CashierDiscountAsksForSupervisorThenRestoresCashier()
+        public void CashierDiscountAsksForSupervisorThenRestoresCashier()
         {
             using var s = new Session();
             s.Link();
@@ -167,7 +167,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B3_UnknownPhoneCreatesCustomer()
+        public void UnknownPhoneCreatesCustomer()
         {
             using var s = new Session();
             Ready(s, null);
@@ -185,7 +185,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B4_ChosenTableGoesWithTheOrder()
+        public void ChosenTableGoesWithTheOrder()
         {
             using var s = new Session();
             Ready(s, null);
@@ -209,7 +209,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B7_TableMapReopensOrder()
+        public void TableMapReopensOrder()
         {
             using var s = new Session(Session.Tablet);
             Ready(s, null, "Use table mapping");
@@ -221,7 +221,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B6_PendingTicketsViewCombineSplitCloseCancel()
+        public void PendingTicketsViewCombineSplitCloseCancel()
         {
             using var s = new Session();
             Ready(s, s.PrinterIp);
@@ -256,7 +256,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B6_PrintPickupDeliveredAndSwitchWaiter()
+        public void PrintPickupDeliveredAndSwitchWaiter()
         {
             using var s = new Session();
             Ready(s, null);
@@ -294,7 +294,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B8_WebOrdersPrintToKitchenAndTextTheCustomer()
+        public void WebOrdersPrintToKitchenAndTextTheCustomer()
         {
             using var s = new Session();
             Ready(s, s.PrinterIp, "Web Order");
@@ -311,7 +311,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B9_ViewTerminalTransactionsStepsBack()
+        public void ViewTerminalTransactionsStepsBack()
         {
             using var s = new Session();
             Ready(s, null);
@@ -331,7 +331,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B10_SalonWebPosCallbacks()
+        public void SalonWebPosCallbacks()
         {
             using var s = new Session(Session.Tablet);
             Ready(s, null);
@@ -365,7 +365,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B11_SchedulerPageUrlAndAuthCallback()
+        public void SchedulerPageUrlAndAuthCallback()
         {
             // A tablet: the sales page offers Scheduler on screens wider than 720.
             using var s = new Session(Session.Tablet);
@@ -389,7 +389,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void B12_StandAloneQuickServiceSaleIsPostedWhenPaid()
+        public void StandAloneQuickServiceSaleIsPostedWhenPaid()
         {
             using var s = new Session();
             Ready(s, null);

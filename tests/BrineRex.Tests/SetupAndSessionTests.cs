@@ -11,7 +11,7 @@ namespace BrineRex.Tests
     public class SetupAndSessionTests
     {
         [Fact]
-        public void A1_FirstRunSetupLinksTheStoreAndTheMenuShowsAfterRestart()
+        public void FirstRunSetupLinksTheStoreAndTheMenuShowsAfterRestart()
         {
             using var s = new Session();
             // A server address where nothing listens first: the page's message; the right text then links.
@@ -33,7 +33,7 @@ namespace BrineRex.Tests
         // The plain fields reach the stand-in (server 127.0.10.1:PORT, store local) but carry the page's default
         // login, which the store refuses: the page's own message, nothing stored. An empty field keeps Save off.
         [Fact]
-        public void A1_PlainFieldsLoginIsRefusedAndAnEmptyFieldKeepsSaveOff()
+        public void PlainFieldsLoginIsRefusedAndAnEmptyFieldKeepsSaveOff()
         {
             using var s = new Session();
             s.App.WaitFor("SETTINGS");
@@ -52,7 +52,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void A2_StartUpLoadsTheStoredSettingsAndTheCardPayment()
+        public void StartUpLoadsTheStoredSettingsAndTheCardPayment()
         {
             using var s = new Session();
             s.Link("Brine Bistro");
@@ -62,7 +62,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void A3_SwipedPassCodeSignsInAndTheToastNamesTheUser()
+        public void SwipedPassCodeSignsInAndTheToastNamesTheUser()
         {
             using var s = new Session();
             s.Link();
@@ -72,7 +72,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void A3_ThreeWrongCodesCloseTheApp()
+        public void ThreeWrongCodesCloseTheApp()
         {
             using var s = new Session();
             s.Link();
@@ -84,7 +84,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void A4_LogoutWithTicketItemsOnlyForASupervisor()
+        public void LogoutWithTicketItemsOnlyForASupervisor()
         {
             using var s = new Session();
             s.Link();
@@ -99,7 +99,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void A5_DiscountEditAsksForASupervisorThenHandsBack()
+        public void DiscountEditAsksForASupervisorThenHandsBack()
         {
             using var s = CashierTicket();
             s.App.Type("#5", "10");
@@ -115,7 +115,7 @@ namespace BrineRex.Tests
         // The line's price entry: a cashier is sent to sign in a supervisor, whose "10%" takes 10 % off the
         // line price; then the cashier is back.
         [Fact]
-        public void A5_PriceEditAsksForASupervisor()
+        public void PriceEditAsksForASupervisor()
         {
             using var s = CashierTicket();
             s.App.WaitFor("[#4 : $2.50] | ESPRESSO SINGLE");
@@ -132,7 +132,7 @@ namespace BrineRex.Tests
         // The version check goes to a fixed host: here it only reaches the session's local proxy, fails, and
         // the page stays without an update offer.
         [Fact]
-        public void A6_AboutShowsVersionAndDeviceIdAndLivesThroughTheFailedVersionCheck()
+        public void AboutShowsVersionAndDeviceIdAndLivesThroughTheFailedVersionCheck()
         {
             using var s = Owner("About");
             s.App.WaitFor("Powered by PRINOZO® v1.0.0.0");
@@ -148,7 +148,7 @@ namespace BrineRex.Tests
 
         // With the centralized gift-card system on, opening About must not touch any card.
         [Fact]
-        public void A6_AboutLeavesCentralizedGiftCardsAlone()
+        public void AboutLeavesCentralizedGiftCardsAlone()
         {
             using var s = Owner("Settings");
             s.App.Tap("APP SETTINGS");
@@ -172,7 +172,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void F1_ServerSettingsLoadFromTheServerAndSave()
+        public void ServerSettingsLoadFromTheServerAndSave()
         {
             using var s = Owner("Settings");
             s.App.Tap("SERVER/HOST");
@@ -190,7 +190,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void F1_ResetClearsTheConnectionAndTheFirstRunPageReturns()
+        public void ResetClearsTheConnectionAndTheFirstRunPageReturns()
         {
             using var s = Owner("Settings");
             s.App.Tap("SERVER/HOST");
@@ -202,7 +202,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void F2_TerminalSaveHandshakesWithThePaxStandIn()
+        public void TerminalSaveHandshakesWithThePaxStandIn()
         {
             using var s = Owner("Settings");
             s.App.Tap("TERMINAL/RECEIPTS");
@@ -214,7 +214,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void F3_AppSettingsAreStoredSentAndFollowedAfterRestart()
+        public void AppSettingsAreStoredSentAndFollowedAfterRestart()
         {
             using var s = Owner("Settings");
             s.App.Tap("APP SETTINGS");
@@ -235,7 +235,7 @@ namespace BrineRex.Tests
 
         // Table setup and SMS credit open web pages: the URL the code builds is checked; the table setup's portal page calls back through its links.
         [Fact]
-        public void F4_TableSetupOpensThePortalEditorForThisStore()
+        public void TableSetupOpensThePortalEditorForThisStore()
         {
             using var s = Owner("Settings");
             s.App.Tap("TABLES/STATIONS");
@@ -254,7 +254,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void F5_SmsCreditShowsTheBalanceAndOpensThePaymentPage()
+        public void SmsCreditShowsTheBalanceAndOpensThePaymentPage()
         {
             using var s = Owner("Settings");
             s.App.Tap("Order SMS credit");

@@ -11,7 +11,7 @@ namespace BrineRex.Tests
     public class StaffAndCustomerTests
     {
         [Fact]
-        public void G1_ProviderClockInPrintsTicketAfterWrongPassCodeIsRefused()
+        public void ProviderClockInPrintsTicketAfterWrongPassCodeIsRefused()
         {
             using var s = Start("CHECK_IN");
             Go(s, "menu", "Provider Sign_in", "Anna");
@@ -26,7 +26,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void G2_ProviderClockOutPrintsSignOutReport()
+        public void ProviderClockOutPrintsSignOutReport()
         {
             using var s = Start("CHECK_IN");
             Working(s, 1);
@@ -38,7 +38,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void G3_SupervisorSignsEveryProviderOut()
+        public void SupervisorSignsEveryProviderOut()
         {
             using var s = Start("CHECK_IN");
             Working(s, 1, 2);
@@ -53,7 +53,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void G4_ViewTechShowsWhoIsWorking()
+        public void ViewTechShowsWhoIsWorking()
         {
             // A tablet: the sales page shows View-Tech on screens wider than 720.
             using var s = Start("POS", "NativeSalon", screen: Session.Tablet);
@@ -64,7 +64,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void H1_CustomerChecksInAfterConsenting()
+        public void CustomerChecksInAfterConsenting()
         {
             using var s = Start("CHECK_IN");
             s.App.WaitFor("(XXX) XXX-XXXX");
@@ -82,7 +82,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void H1_CustomerAlreadyWaitingIsTurnedAway()
+        public void CustomerAlreadyWaitingIsTurnedAway()
         {
             using var s = Start("CHECK_IN");
             CheckedIn(s, "2175550123", "Maria");
@@ -97,7 +97,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void H2_WaitingListServesWithTechAndChecksOutIntoTicket()
+        public void WaitingListServesWithTechAndChecksOutIntoTicket()
         {
             using var s = Start();
             Working(s, 1);
@@ -115,7 +115,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void H2_CheckInMenuDeletesAndCancelsAll()
+        public void CheckInMenuDeletesAndCancelsAll()
         {
             using var s = Start();
             var zed = CheckedIn(s, "2175559999", "Zed");
@@ -134,7 +134,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void H4_MarketingSmsGoesToCouponCustomersAndToThePhoneApp()
+        public void MarketingSmsGoesToCouponCustomersAndToThePhoneApp()
         {
             using var s = Start("POS", null, null, null, "switch 15", "switch 16");   // cloud SMS, phone SMS
             int composed = Xamarin.Essentials.Sms.Composed.Count;
@@ -156,7 +156,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void H5_CashPaymentSendsSmsReceipt()
+        public void CashPaymentSendsSmsReceipt()
         {
             using var s = Start("POS", null, null, null, "switch 15");   // cloud SMS
             PayCash(s, "2175550123", "500", "Food", "Croissant");
@@ -164,7 +164,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void H6_EndOfPeriodReportIsEmailed()
+        public void EndOfPeriodReportIsEmailed()
         {
             using var s = Start();
             s.OpenMenu("Reports");
@@ -181,7 +181,7 @@ namespace BrineRex.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void I1_PayingForGiftCardActivatesIt(bool centralized)
+        public void PayingForGiftCardActivatesIt(bool centralized)
         {
             using var s = Start("POS", null, !centralized ? null : app =>
             {

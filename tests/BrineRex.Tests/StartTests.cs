@@ -5,7 +5,7 @@ namespace BrineRex.Tests
     public class StartTests
     {
         [Fact]
-        public void A2_FirstStartWithoutServerShowsTheFirstRunPage()
+        public void FirstStartWithoutServerShowsTheFirstRunPage()
         {
             using var s = new Session();
             s.App.WaitFor("SETTINGS");

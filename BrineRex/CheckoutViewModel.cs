@@ -199,16 +199,8 @@ namespace BrineRex
                     PrinozoApi<string> api = new PrinozoApi<string>();
                     // Both ids and the user go in the query string, and the time is sent in a
                     // fixed 12-hour month-first pattern such as 03/07/2024 02:05:09 PM.
-                    string str = null;
-                    try
-                    {
-                        str = await api.GetAsync(string.Format("SaleOrderOptions?saleOrderId1={0}&saleOrderId2={1}&userName={2}&createTime={3}", 
+                    string str = await api.GetAsync(string.Format("SaleOrderOptions?saleOrderId1={0}&saleOrderId2={1}&userName={2}&createTime={3}", 
                                                                     so1.Id, so2.Id, App.TerminalUser.UserName, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt")));
-                    }
-                    catch (Exception ex)
-                    {
-                        deviceInfo.LongToast("Unable to connect store server: " + ex.Message);
-                    }
                     
                     // The merge counts as successful only when the reply contains the first
                     // order's number. A null reply counts as failed.

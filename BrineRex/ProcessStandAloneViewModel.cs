@@ -1024,7 +1024,7 @@ namespace BrineRex
 
         /// <summary>
         /// The same flow as the stand-alone path, except that only the payment record is posted and
-        /// the order is reloaded by id. A failed post is shown and ends the attempt.
+        /// the order is reloaded by id. A failed post comes back from PrinozoApi as error text.
         /// </summary>
         private async Task NativePaymentAsync()
         {
@@ -1053,16 +1053,7 @@ namespace BrineRex
             payment.Time = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
 
             var postPayment = new PrinozoApi<PaymentDto>();
-            string apiResult;
-            try
-            {
-                apiResult = await postPayment.PostAsync("payments", payment);
-            }
-            catch (Exception Ex)
-            {
-                DisplayNotification.Invoke("Attempt to connect cloud server: " + Ex.Message);
-                return;
-            }
+            string apiResult = await postPayment.PostAsync("payments", payment);
             string message = string.Empty;
             if (!string.IsNullOrEmpty(SelectedSaleOrder.OrderNumber) && apiResult.Contains(SelectedSaleOrder.OrderNumber))
             {

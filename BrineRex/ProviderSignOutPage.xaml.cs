@@ -56,19 +56,13 @@ namespace BrineRex
         {
             if (await DisplayAlert("Are you sure to?", "You get all technicians signed out.", "YES", "NO,CANCEL"))
             {
-                try
-                {
-                    var api = new PrinozoApi<string>();
-                    // Sends the device's local time in the invariant sortable format. The server's
-                    // reply text becomes the alert title, and the page closes afterwards.
-                    var txt = await api.PutAsync($"ProviderWorkRecords?logoutTime={DateTime.Now.ToString("s", CultureInfo.InvariantCulture)}");
-                    await DisplayAlert(txt, "", "DONE");
-                    await this.Navigation.PopAsync();
-                }
-                catch (Exception ex)
-                {
-                    await DisplayAlert("Sign-all-out failed", ex.Message, "OK");
-                }
+                var api = new PrinozoApi<string>();
+                // Sends the device's local time in the invariant sortable format. The server's
+                // reply text (an error text when the call fails) becomes the alert title, and the
+                // page closes afterwards.
+                var txt = await api.PutAsync($"ProviderWorkRecords?logoutTime={DateTime.Now.ToString("s", CultureInfo.InvariantCulture)}");
+                await DisplayAlert(txt, "", "DONE");
+                await this.Navigation.PopAsync();
             }
         }
 

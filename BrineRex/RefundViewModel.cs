@@ -55,8 +55,9 @@ namespace BrineRex
         private decimal refundAmount;
 
         /// <summary>
-        /// Runs as async void from the command, so an exception thrown outside the try blocks
-        /// is not caught here and IsBusy stays true.
+        /// Runs as async void from the command, so an exception thrown outside the card try block
+        /// is not caught here and IsBusy stays true. A failed cash post comes back from PrinozoApi
+        /// as error text, which is shown.
         /// </summary>
         private async void ProcessRefundAsync()
         {
@@ -79,17 +80,10 @@ namespace BrineRex
                     ServerTime = DateTime.Now.ToString("hh:mm:ss tt"),
                     Time = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt"),
                 };
-                try
-                {
-                    var prinozo = new PrinozoApi<PaymentDto>();
-                    string result = await prinozo.PostAsync("payments", payment);
+                var prinozo = new PrinozoApi<PaymentDto>();
+                string result = await prinozo.PostAsync("payments", payment);
 
-                    DisplayNotification.Invoke(result.Replace("\"", ""));
-                }
-                catch (Exception e)
-                {
-                    DisplayNotification.Invoke(e.Message);
-                }
+                DisplayNotification.Invoke(result.Replace("\"", ""));
             }
             else
             {

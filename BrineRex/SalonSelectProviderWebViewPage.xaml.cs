@@ -280,18 +280,6 @@ namespace BrineRex
             var jsonHelpers = new JsonHelpers<CustomPrintData>();
             var jsonData = jsonHelpers.JsonDeserializer(decodedData);
         }
-        private SaleOrderDto GetSaleOrderByOrderNumber(string orderNumber)
-        {
-            var apiHelper = new PrinozoApi<SaleOrderDto>();
-            // Off the main thread: the call resumes on the thread it started from, which .Result blocks.
-            var saleOrder = System.Threading.Tasks.Task.Run(() => apiHelper.GetAsync("saleorders?ordernumber=" + orderNumber)).Result;
-            if (saleOrder == null)
-            {
-                System.Threading.Tasks.Task.Delay(1000).Wait();
-            }
-            return saleOrder;
-        }
-
         private async System.Threading.Tasks.Task<SaleOrderDto> GetSaleOrderByOrderNumberAsync(string orderNumber)
         {
             var apiHelper = new PrinozoApi<SaleOrderDto>();
@@ -313,16 +301,7 @@ namespace BrineRex
 
         public async void PrintUnpaidReceiptOnNetworkPrinter(string orderNumber)
         {
-            SaleOrderDto saleOrder;
-            try
-            {
-                saleOrder = await GetSaleOrderByOrderNumberAsync(orderNumber);
-            }
-            catch (Exception ex)
-            {
-                DependencyService.Get<IDeviceInfo>().ShortToast("Couldn't get expected information. Please try again." + Environment.NewLine + ex.Message);
-                return;
-            }
+            var saleOrder = await GetSaleOrderByOrderNumberAsync(orderNumber);
             if (saleOrder != null)
             {
 

@@ -89,18 +89,10 @@ namespace BrineRex
             // Status is set to "Serving" even when no provider is passed, which leaves the current
             // provider fields unchanged.
             _signInDto.Status = "Serving";
-            try
-            {
-                IsBusy = true;
-                PrinozoApi<SignInDto> prinozoApi = new PrinozoApi<SignInDto>();
-                await prinozoApi.PutAsync("signins", _signInDto);
-                IsBusy = false;
-            }
-            catch (Exception ex)
-            {
-                IsBusy = false;
-                DisplayNotification?.Invoke("Unable to update sign-in" + System.Environment.NewLine + ex.Message);
-            }
+            IsBusy = true;
+            PrinozoApi<SignInDto> prinozoApi = new PrinozoApi<SignInDto>();
+            await prinozoApi.PutAsync("signins", _signInDto);
+            IsBusy = false;
         }
 
         private void OnSelectProvider(object obj)

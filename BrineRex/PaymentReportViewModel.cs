@@ -86,6 +86,7 @@ namespace BrineRex
             switch (App.TerminalType)
             {
                 case PaymentTerminalType.Pax_A_Series:
+                case PaymentTerminalType.Pax_E_Series:
                     try
                     {
                         await DisplayTransactions(transno);
@@ -97,16 +98,6 @@ namespace BrineRex
                     break;
                 case PaymentTerminalType.Pax_A_Series_NP:
                     DisplayNotification("Please use payment app");
-                    break;
-                case PaymentTerminalType.Pax_E_Series:
-                    try
-                    {
-                        await DisplayTransactions(transno);
-                    }
-                    catch (Exception exp)
-                    {
-                        DisplayNotification(exp.Message);
-                    }
                     break;
                 default:
                     IsBusy = true;

@@ -964,9 +964,9 @@ namespace BrineRex
                 {
                     // A duplicate means the terminal already holds this invoice, so the stored
                     // transaction is rebuilt from the terminal instead of charging again. If no
-                    // match is found, an empty response is returned.
+                    // match is found, the payment is reported as not approved.
                     response = await GetLastPaymentAndApplyToOrder(req);
-                    if (response?.TranResponse?.Amount == null || response.TranResponse.Amount.Authorize <= 0)
+                    if (response.TranResponse.Amount.Authorize <= 0)
                     {
                         IsBusy = false;
                         DisplayNotification("PAYMENT WAS NOT APPROVED.\nDuplicate transaction not found on terminal", false);

@@ -116,27 +116,19 @@ namespace BrineRex.Droid.Helpers
         }
 
         // customer facing display
-        static Android.App.Activity activity;
-        /// <summary>
-        /// These statics are refreshed on each PrintHPCFD call, using the activity current
-        /// at that moment. With no current activity the call does nothing.
-        /// </summary>
-        static MediaRouter mediaRouter;
-        static MediaRouter.RouteInfo routeInfo;
-        /// <summary>
-        /// Null when no live-video route has a presentation display. PrintHPCFD then does nothing.
-        /// </summary>
-        static Android.Views.Display display;
         private static HpPresentation presentation;
 
         public void PrintHPCFD(HPCFDdata data)
         {
             try
             {
-                activity = CrossCurrentActivity.Current.Activity;
-                mediaRouter = (MediaRouter)activity.GetSystemService(Android.Content.Context.MediaRouterService);
-                routeInfo = mediaRouter.GetSelectedRoute(MediaRouteType.LiveVideo);
-                display = routeInfo.PresentationDisplay;
+                // The activity and its route are read on each call, using the activity current at
+                // that moment. With no current activity the call does nothing. The display is null
+                // when no live-video route has a presentation display; nothing is shown then.
+                var activity = CrossCurrentActivity.Current.Activity;
+                var mediaRouter = (MediaRouter)activity.GetSystemService(Android.Content.Context.MediaRouterService);
+                var routeInfo = mediaRouter.GetSelectedRoute(MediaRouteType.LiveVideo);
+                var display = routeInfo.PresentationDisplay;
                 if (display != null)
                 {
                     if (presentation != null)

@@ -48,11 +48,16 @@ namespace BrineRex.Tests
             {
                 while (true)
                     using (var client = await proxy.AcceptTcpClientAsync())
-                    {
-                        var line = new StreamReader(client.GetStream()).ReadLine();
-                        lock (list) list.Add(line);
-                        client.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 502 Bad Gateway\r\nContent-Length: 0\r\n\r\n"));
-                    }
+                        try
+                        {
+                            var line = new StreamReader(client.GetStream()).ReadLine();
+                            lock (list) list.Add(line);
+                            client.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 502 Bad Gateway\r\nContent-Length: 0\r\n\r\n"));
+                        }
+                        catch (IOException)
+                        {
+                            // A client that went away (its session ended mid-request) must not end the loop for the others.
+                        }
             });
             return list;
         }

@@ -239,7 +239,7 @@ namespace BrineRex
                     var action = await DisplayActionSheet("Select Vehicle Color", "Cancel", null, "White vehicle ", "Black vehicle ", "Silver vehicle "
                         , "Grey vehicle ", "Blue vehicle ", "Beige vehicle ", "Brown vehicle", "Red vehicle ", "Green vehicle ", "Orange vehicle ", "Yellow vehicle ");
 
-                    if (!string.IsNullOrEmpty(action))
+                    if (!string.IsNullOrEmpty(action) && action != "Cancel")
                     {
                         OrderNotesEntry.Text = action;
                         App.SaleOrder.Notes = action;

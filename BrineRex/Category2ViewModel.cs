@@ -1201,7 +1201,7 @@ namespace BrineRex
                 case "KIOSK_OrderOnly":
                     {
                         await PrintOrder(App.SaleOrder, command);
-                        DisplayTicketMessage("Table: " + App.SaleOrder.TableName);
+                        DisplayTicketMessage("Table: " + _myOrderToCheckout.TableName);
                     }
                     break;
 

@@ -202,10 +202,9 @@ namespace BrineRex
                         "Brown vehicle", "Red vehicle ", "Green vehicle ");
 
 
-                    // Cancel or a tap outside returns null or "Cancel"; only a null or empty
-                    // result is filtered out, and the chosen colour replaces any existing order
-                    // notes.
-                    if (!string.IsNullOrEmpty(color))
+                    // Cancel or a tap outside returns "Cancel" or null, and leaves the notes
+                    // alone; the chosen colour replaces any existing order notes.
+                    if (!string.IsNullOrEmpty(color) && color != "Cancel")
                     {
                         OrderNotesEntry.Text = color;
                         App.SaleOrder.Notes = color;
@@ -222,12 +221,10 @@ namespace BrineRex
                     // 12.
                     var guest = await DisplayActionSheet("Select Number Of Guests", "Cancel", null, "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12+");
 
-                    if (!string.IsNullOrEmpty(guest))
+                    if (!string.IsNullOrEmpty(guest) && guest != "Cancel")
                     {
                         var guestNum = 1;
-                        // The parse result is ignored; a failed parse leaves guestNum at 0 because
-                        // TryParse overwrites the initial 1. The "Cancel" text fails to parse, so
-                        // cancelling sets the guest count to 0.
+                        // The parse result is ignored; TryParse overwrites the initial 1.
                         int.TryParse(guest.Replace("+", ""), out guestNum);
 
                         App.SaleOrder.GuestCount = guestNum;

@@ -345,7 +345,7 @@ namespace BrineRex
                 Command = new Command(async () =>
                 {
                     var confirm = await DisplayActionSheet("Select Vehicle Color", "Cancel", null, "White vehicle ", "Black vehicle ", "Silver vehicle ", "Grey vehicle ", "Blue vehicle ", "Beige vehicle ", "Brown vehicle", "Red vehicle ", "Green vehicle ", "Orange vehicle ", "Yellow vehicle ");
-                    if (!string.IsNullOrEmpty(confirm))
+                    if (!string.IsNullOrEmpty(confirm) && confirm != "Cancel")
                     {
                         OrderNotesEntry.Text = confirm;
                         App.SaleOrder.Notes = confirm;

@@ -265,6 +265,8 @@ namespace BrineRex
             // Must run after both prices are set so the item's derived values use the new unit
             // price.
             _saleOrderItem.ComputeValues();
+            // "Kitchen print not required" marks the item as printed; an item already printed stays so.
+            _saleOrderItem.ServicePrinted |= isKitchenPrint;
 
             // Item count is recomputed from every order line, not only the edited one.
             App.SaleItemQuantity = App.SaleOrder.SaleOrderItems.Sum(x => x.Quantity);

@@ -51,13 +51,13 @@ namespace BrineRex
 
         /// <summary>
         /// Looks up a card by its number. The lookup is treated as not found when it returns a card
-        /// with a null CardNumber.
+        /// with a null CardNumber, or the "Unauthorized" placeholder of a failed sign-in.
         /// </summary>
         async void GetBalance(string text)
         {
             var giftcard = await vm.GetGiftCardDetails(text);
 
-            if (giftcard.CardNumber != null)
+            if (giftcard.CardNumber != null && giftcard.CardNumber != "Unauthorized")
             {
                 var message = new System.Text.StringBuilder();
                 message.Append($"Gift card #: {giftcard.CardNumber}\n");

@@ -1222,9 +1222,9 @@ namespace BrineRex
                 DiscountPercentage = 100;
             foreach (var item in App.SaleOrder.SaleOrderItems)
             {
-                // Lines priced at zero or below are skipped, so free items keep their price and
-                // discount as they are.
-                if (item.UnitPrice > 0)
+                // Lines with no price, before or after a discount, are skipped, so free items keep
+                // their price and discount as they are; a 100% discount can still be lowered.
+                if (item.UnitPrice > 0 || item.UnitPriceBeforeDiscount > 0)
                 {
                     // A zero base price is taken to mean it was never recorded. The current price
                     // becomes the base, so later discounts are worked out from it.

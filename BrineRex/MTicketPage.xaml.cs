@@ -505,7 +505,7 @@ namespace BrineRex
                     Command = new Command(async () =>
                     {
                         var selection = await DisplayActionSheet("Select Vehicle Color", "Cancel", null, "White vehicle ", "Black vehicle ", "Silver vehicle ", "Grey vehicle ", "Blue vehicle ", "Beige vehicle ", "Brown vehicle", "Red vehicle ", "Green vehicle ", "Orange vehicle ", "Yellow vehicle " );
-                        if (!string.IsNullOrEmpty(selection))
+                        if (!string.IsNullOrEmpty(selection) && selection != "Cancel")
                         {
                             OrderNotesEntry.Text = selection;
                             App.SaleOrder.Notes = selection;

@@ -519,9 +519,9 @@ namespace BrineRex
             }
             foreach (var saleItem in App.SaleOrder.SaleOrderItems)
             {
-                // Items priced at zero or below are skipped, so their discount fields stay
-                // unchanged.
-                if (saleItem.UnitPrice>0) {
+                // Items with no price, before or after a discount, are skipped, so their
+                // discount fields stay unchanged; a 100% discount can still be lowered.
+                if (saleItem.UnitPrice>0 || saleItem.UnitPriceBeforeDiscount>0) {
 
                     // UnitPriceBeforeDiscount is captured only once, the first time a discount is
                     // applied. Later discounts are computed from that original price, so they
@@ -717,7 +717,7 @@ namespace BrineRex
             }
 
             // Every branch prepares checkout. The order-only kiosk also shows the table
-            // afterwards, once the order has already been reset.
+            // afterwards, from the order handed to checkout, as App.SaleOrder is reset by then.
             switch (App.AppFunction) {
                 case "POS":
                     await PrepareToCheckout(App.SaleOrder, command);
@@ -727,7 +727,7 @@ namespace BrineRex
                     break;
                 case "KIOSK_OrderOnly":
                     await PrepareToCheckout(App.SaleOrder, command);
-                    DisplayTicketMessage.Invoke("Table: " + App.SaleOrder.TableName);
+                    DisplayTicketMessage.Invoke("Table: " + _myOrderToCheckout.TableName);
                     break;
                 default:
                     await PrepareToCheckout(App.SaleOrder, command);

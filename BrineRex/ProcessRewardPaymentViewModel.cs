@@ -335,17 +335,13 @@ namespace BrineRex
                 PrinozoApi<PaymentDto> api = new PrinozoApi<PaymentDto>();
                 string apiResult = string.Empty;
 
-                // A failed post leaves apiResult empty. That sends the flow into the notification
-                // branch below, which re-enables the button. The payment is added to the order
-                // only after PostAsync returns without throwing.
+                // A failed post leaves apiResult without the order number. That sends the flow into
+                // the notification branch below, which re-enables the button. The payment is added
+                // to the order only when the reply names the order.
                 try
                 {
                     // Execute payment
                     apiResult = await api.PostAsync("payments", payment);
-
-                    // Add payment info to order
-                    _SaleOrder.Payments.Add(payment);
-                    _SaleOrder.PaidAmount = _SaleOrder.PaidAmount + payment.Amount;
                 }
                 catch (Exception ex)
                 {
@@ -358,6 +354,10 @@ namespace BrineRex
                 if (apiResult.Contains(_SaleOrder.OrderNumber))
                 {
                     paidOrderNum = "Payment completed";
+
+                    // Add payment info to order
+                    _SaleOrder.Payments.Add(payment);
+                    _SaleOrder.PaidAmount = _SaleOrder.PaidAmount + payment.Amount;
                 }
                 else
                 {

@@ -114,7 +114,9 @@ namespace BrineRex
 				var aServerConnection = this.database.GetAllServerConnections().FirstOrDefault();
 				if (aServerConnection != null)
 				{
-					this.ServerName = aServerConnection.ApiServerUrl;
+					// The saved URL holds the whole API address; the form takes back the server part
+					// that OnSaveSettings builds it from ("merchants", or host:port for "local").
+					this.ServerName = new Uri(aServerConnection.ApiServerUrl).Authority.Replace(".cloudpos.example", "");
 					this.BusinessName = aServerConnection.BusinessName;
 				}
 

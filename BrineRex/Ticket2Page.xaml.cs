@@ -252,7 +252,7 @@ namespace BrineRex
                     var color = await DisplayActionSheet("Select Vehicle Color", "Cancel", null, new[]
                         {"White vehicle ", "Black vehicle ", "Silver vehicle ", "Grey vehicle ", "Blue vehicle ",
                         "Beige vehicle ", "Brown vehicle", "Red vehicle ", "Green vehicle ", "Orange vehicle ", "Yellow vehicle " });
-                    if (!string.IsNullOrEmpty(color))
+                    if (!string.IsNullOrEmpty(color) && color != "Cancel")
                     {
                         // The chosen color goes both into the visible entry and straight onto the
                         // order, so it is kept even if the binding is not updated.

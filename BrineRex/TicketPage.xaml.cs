@@ -193,7 +193,7 @@ namespace BrineRex
                 Command = new Command(async () =>
                 {
                     string returnValue = await DisplayActionSheet("Select Vehicle Color", "Cancel", null, new string[]{"White vehicle ", "Black vehicle ", "Silver vehicle ", "Grey vehicle ","Blue vehicle ","Beige vehicle ","Brown vehicle","Red vehicle ","Green vehicle ","Orange vehicle ","Yellow vehicle "});
-                    if(!string.IsNullOrEmpty(returnValue)){
+                    if(!string.IsNullOrEmpty(returnValue) && returnValue != "Cancel"){
                         // The chosen colour replaces the whole notes text on both the entry and
                         // the order. The action sheet's strings include their trailing spaces.
                         OrderNotesEntry.Text = returnValue;

@@ -608,9 +608,6 @@ namespace BrineRex
             if (string.IsNullOrEmpty(so) || so.ToLower().Contains("error"))
             {
                 DisplayTicketMessage.Invoke("Network issue! Unable to submit to database server::" + so);
-                // On failure the whole order is cleared, so the entered items are not kept for
-                // another try.
-                ResetOrder();
             }
             else
             {
@@ -636,7 +633,7 @@ namespace BrineRex
                             await CheckoutOrder(App.SaleOrder, command);
                             // Order-only kiosks show the order number and table instead of going
                             // on to payment.
-                            DisplayTicketMessage.Invoke("Order #: " + App.SaleOrder.OrderNumber + Environment.NewLine + "Table: " + App.SaleOrder.TableName);
+                            DisplayTicketMessage.Invoke("Order #: " + _myOrderToCheckout.OrderNumber + Environment.NewLine + "Table: " + _myOrderToCheckout.TableName);
                             break;
                         }
                     default:

@@ -57,6 +57,7 @@ namespace BrineRex.Admin
                         {
                             await Navigation.PopAsync();
                             await System.Threading.Tasks.Task.Delay(500);
+                            vm.SearchTerm = result.Text;
                         });
                     };
                     await Navigation.PushAsync(scanPage);

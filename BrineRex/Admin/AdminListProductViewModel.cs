@@ -252,7 +252,7 @@ namespace BrineRex.Admin
             try
             {
                 var fetchItems = await new PrinozoApi<List<ListProductDto>>().GetAsync("ListProducts");
-                _unfilterItemList = new System.Collections.ObjectModel.ObservableCollection<ListProductDto>(fetchItems);
+                _unfilterItemList = new System.Collections.ObjectModel.ObservableCollection<ListProductDto>(fetchItems.Where(x => cat.ListProducts.Any(l => l.Id == x.Id)));
                 // ItemList and _unfilterItemList share one collection here. Only a search replaces
                 // ItemList with a new filtered copy, so the full list stays intact.
                 ItemList = _unfilterItemList;

@@ -2106,6 +2106,7 @@ namespace BrineRex.Payment
                 using var content = new StringContent(jsonContent, Encoding.UTF8, "application/json");
 
                 using var httpClient = new HttpClient();
+                httpClient.BaseAddress = new Uri(App.ServerURL);
                 httpClient.DefaultRequestHeaders.Accept.Clear();
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", App.Token);

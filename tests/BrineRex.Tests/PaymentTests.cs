@@ -175,6 +175,19 @@ namespace BrineRex.Tests
             s.App.Type("#1", "50");
             s.App.Tap("REDEEM NOW");
             s.App.WaitFor("BALANCE DUE: $  4.40");
+            BrineRex.Stubs.Server.Order order;
+            lock (s.Server.Store.Gate)
+            {
+                order = s.Server.Store.Orders.Single();
+                s.Server.Store.Orders.Clear();                  // for a while the server has no such order
+            }
+            s.App.Type("#1", "10");
+            s.App.Tap("REDEEM NOW");
+            s.App.WaitFor("not found");                         // the refusal is shown and nothing is taken off
+            Assert.Contains("BALANCE DUE: $  4.40", s.App.Screen());
+            s.App.Answer("Done");
+            lock (s.Server.Store.Gate)
+                s.Server.Store.Orders.Add(order);
             s.App.Type("#1", "30");                             // a second redemption on the same page
             s.App.Tap("REDEEM NOW");
             s.App.WaitFor("BALANCE DUE: $  4.10");

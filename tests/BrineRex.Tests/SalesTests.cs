@@ -79,7 +79,7 @@ namespace BrineRex.Tests
         }
 
         [Fact]
-        public void ServerErrorReplyIsShownAndTicketCleared()
+        public void ServerErrorReplyIsShownAndTicketKept()
         {
             using var s = new Session();
             Ready(s, null);
@@ -94,7 +94,8 @@ namespace BrineRex.Tests
             s.App.Tap("SUBMIT");
             s.App.WaitFor("Unable to submit to database server::\"Error: order #1001 was cancelled\"");
             s.App.Answer("DONE");
-            s.App.WaitFor("[shopping_cart.png]  0");           // the ticket is dropped
+            OpenTicket(s);
+            s.App.WaitFor("Club Sandwich");                     // the ticket is kept for another try
         }
 
         [Fact]
@@ -129,6 +130,16 @@ namespace BrineRex.Tests
             s.App.Enter("#7");
             s.App.WaitFor("SubTotal:   $19.05");
             s.App.WaitFor(() => s.Server.Store.Logs.Any(l => l.Notes.Contains("Club Sandwich change price from $8.95 to $8.06")));
+            Line(s, "Club Sandwich", "MODIFY");
+            s.App.WaitFor("Extra cheese");
+            s.App.Tap("switch 1");                              // kitchen print not required
+            s.App.Tap("DONE");
+            OpenTicket(s);
+            s.App.Tap("SUBMIT");
+            s.App.WaitFor(() => s.Printer.JobCount > 0);
+            var kitchen = File.ReadAllText(s.Printer.TextPath);
+            Assert.Contains("ESPRESSO DOUBLE", kitchen);
+            Assert.DoesNotContain("Club Sandwich", kitchen);
         }
 
         [Fact]
@@ -192,9 +203,12 @@ namespace BrineRex.Tests
             AddItem(s, "Coffee", "Latte", "LATTE SMALL", 1);
             OpenTicket(s);
             s.App.Pick("select table", "Patio 1");              // from the list of GET tables
+            s.App.Type("Notes", "Window");
+            s.App.Tap("car.png");
+            s.App.Answer("Cancel");                             // no vehicle colour: the notes stay
             s.App.Tap("SUBMIT");
             s.App.WaitFor(() => s.Server.Store.Orders.Count == 1);
-            Assert.Equal("Patio 1", s.Server.Store.Orders[0].TableName);
+            Assert.Equal(("Patio 1", "Window"), (s.Server.Store.Orders[0].TableName, s.Server.Store.Orders[0].Field("Notes")?.GetString()));
 
             Settings(s, null, "Use table mapping");            // now with the table map
             s.App.Tap("SELECT TABLE");
@@ -206,6 +220,31 @@ namespace BrineRex.Tests
             s.App.Tap("SUBMIT");
             s.App.WaitFor(() => s.Server.Store.Orders.Count == 2);
             Assert.Equal(("Patio 1", 5L), (s.Server.Store.Orders[1].TableName, s.Server.Store.Orders[1].TableId));
+        }
+
+        [Fact]
+        public void OrderOnlyKioskShowsTheOrderAndItsTable()
+        {
+            using var s = new Session();
+            Ready(s, null);
+            s.OpenMenu("Settings");
+            s.App.Tap("APP SETTINGS");
+            s.App.WaitFor("App Function");
+            s.App.Pick("#1", "KIOSK_OrderOnly");
+            s.App.Type("Table Name", "Patio 1");                // the kiosk's own table
+            s.App.Tap("Save");
+            s.App.WaitFor("Setting updated");
+            s.App.Answer("OK");
+            s.Restart();
+            s.SignIn();
+            s.App.Answer("DINE-IN");
+            AddItem(s, "Coffee", "Latte", "LATTE SMALL", 1);
+            OpenTicket(s);
+            s.App.Type("#1", "2175550456");                     // a kiosk asks for the phone
+            s.App.Enter("#1");
+            s.App.Answer("CHECK OUT");
+            s.App.WaitFor("Order #: 1001");
+            Assert.Contains("Table: Patio 1", s.App.Screen());
         }
 
         [Fact]

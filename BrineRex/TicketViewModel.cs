@@ -633,7 +633,7 @@ namespace BrineRex
                             await CheckoutOrder(App.SaleOrder, command);
                             // Order-only kiosks show the order number and table instead of going
                             // on to payment.
-                            DisplayTicketMessage.Invoke("Order #: " + _myOrderToCheckout.OrderNumber + Environment.NewLine + "Table: " + _myOrderToCheckout.TableName);
+                            DisplayTicketMessage.Invoke("Order #: " + _orderNumber + Environment.NewLine + "Table: " + _myOrderToCheckout.TableName);
                             break;
                         }
                     default:
